@@ -51,7 +51,7 @@ public class Bowl : MonoBehaviour
     /// </summary>
     public void InitBowl(StuffInfo s_info,
                         TABLE_TYPE table_type, int table_id,
-                        Vector3 pos, Vector3 scale,string formatter)
+                        Vector3 pos, Vector3 scale,string formatter = "")
     {
         m_GoodsType = GoodsType.None;
 

@@ -110,7 +110,7 @@ public class BurgerCoke : MonoBehaviour
 
         MyAssetBundle.ChangeShader(gameObject);
         string sname = GameExtern.Instance.GetAreaString();
-        m_GoodsPrefab = MyAssetBundle.LoadPrefab(sname, GoodsItems.B_12003.ToString());
+        m_GoodsPrefab = MyAssetBundle.LoadPrefab(sname, BowlItems.B_12003.ToString());
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ public class BurgerCoke : MonoBehaviour
         prefab.transform.parent = gameObject.transform;
         prefab.transform.localPosition = new Vector3(-19.0f, -34.4999695f, -1.0f);
         Bowl boowlobj = prefab.AddComponent<Bowl>();
-        boowlobj.InitBowl(GoodsItems.B_12003.ToString(), TABLE_TYPE.THIRD, 0, prefab.transform.position, new Vector3(1.0f, 1.0f, 1.0f), GoodsType.Combine);
+        boowlobj.InitBowl(BowlItems.B_12003.ToString(), TABLE_TYPE.THIRD, 0, prefab.transform.position, new Vector3(1.0f, 1.0f, 1.0f), GoodsType.Combine);
         boowlobj.AddStuff(stuff);
         ThemeManager.Instance.m_ObjShop.SendMessage("AddBowlList", boowlobj);
 

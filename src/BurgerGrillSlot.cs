@@ -172,7 +172,7 @@ public class BurgerGrillSlot : MonoBehaviour
             m_Collider.enabled = false;
             m_Spr.color = new Color(255f, 255f, 255f, 255f);
         }
-        m_PattyPrefab = MyAssetBundle.LoadPrefab(GameExtern.Instance.GetAreaString(), MachineItems.Machine_12001_Beef.ToString());
+        m_PattyPrefab = MyAssetBundle.LoadPrefab(GameExtern.Instance.GetAreaString(), "Machine_12001_Beef");
         LoadEffectPrefabs();
     }
 

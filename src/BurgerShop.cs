@@ -93,7 +93,7 @@ public class BurgerShop : GameManager
 				CheckCollisionBurgerCoke();
 				// Only a drop that actually landed on a plate returns an item other than NONE, so
 				// the plate sound plays just for real additions.
-				if( stuff_item != StuffItems.NONE )
+				if( stuff_item != StuffItems.None )
 				{
 					CollisonBowlSound(stuff_item);
 				}

@@ -315,7 +315,7 @@ public class ChefMissionPopup : MonoBehaviour
 		{
 			// For area missions the explain text is a format string whose first placeholder takes
 			// the theme name.
-			string text = string.Format(inGameData.Explain, GameExtern.Instance.GetThemeName(inGameData.Area));
+			string text = string.Format(inGameData.Explain, GameExtern.Instance.GetThemeName((AreaItems)inGameData.Area));
 			explainLabel.text = text;
 			m_sprThemaIcon.spriteName = "thema_" + inGameData.Area;
 			m_sprThemaIcon.gameObject.SetActive(true);

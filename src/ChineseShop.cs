@@ -77,10 +77,10 @@ public class ChineseShop : GameManager {
 
 				CustomerManager.Instance.CheckCollisionCustomer();
 
-				// CheckCollisionBowl returns S_0000 when nothing was dropped into a bowl, so no
+				// CheckCollisionBowl returns StuffItems.None when nothing was dropped into a bowl, so no
 				// sound plays then.
 				StuffItems stuff_item = CheckCollisionBowl(m_BowlList);
-				if (stuff_item != StuffItems.S_0000) {
+				if (stuff_item != StuffItems.None) {
 					CollisonBowlSound(stuff_item);
 				}
 				

@@ -109,8 +109,8 @@ public class CoffeeShop : GameManager
 
                 // 개인 접시 위치에 이동 했는지 체크
                 StuffItems stuff_item = CheckCollisionBowl(m_BowlList);
-                // S_EMPTY means no bowl took the item, so no drop sound plays.
-                if (stuff_item != StuffItems.S_EMPTY)
+                // StuffItems.None means no bowl took the item, so no drop sound plays.
+                if (stuff_item != StuffItems.None)
                 {
                     CollisonBowlSound(stuff_item);
                 }

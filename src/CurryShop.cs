@@ -98,9 +98,9 @@ public class CurryShop : GameManager
 
                 //음식 사발과 충돌되는지 체크
                 StuffItems collisionResult = CheckCollisionBowl(m_BowlList);
-                // S_0000 means no bowl took the item. Any other result is the stuff placed and
+                // StuffItems.None means no bowl took the item. Any other result is the stuff placed and
                 // picks the sound.
-                if (collisionResult != StuffItems.S_0000)
+                if (collisionResult != StuffItems.None)
                 {
                     CollisonBowlSound(collisionResult);
                 }

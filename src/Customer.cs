@@ -2268,7 +2268,7 @@ public class Customer : MonoBehaviour
 				return false;
 
 			
-			if(bowl.m_CompleteGoods == GoodsItems.NONE)
+			if(bowl.m_CompleteGoods == GoodsItems.None)
 				return false;
 			
 			if(!WantedGoods(bowl.m_CompleteGoods.ToString()))
@@ -2322,7 +2322,7 @@ public class Customer : MonoBehaviour
 				return false;
 			if(!obj.name.Equals("B_ITEM"))
 			{
-				if(bowl.m_CompleteGoods == GoodsItems.NONE)
+				if(bowl.m_CompleteGoods == GoodsItems.None)
 					return false;
 
 				if(!WantedGoods(bowl.m_CompleteGoods.ToString()))
@@ -2390,7 +2390,7 @@ public class Customer : MonoBehaviour
 			if(bowl == null)
 				return false;
 			
-			if(bowl.m_CompleteGoods == GoodsItems.NONE)
+			if(bowl.m_CompleteGoods == GoodsItems.None)
 				return false;
 			
 			if(!WantedGoods(bowl.m_CompleteGoods.ToString()))
@@ -2561,7 +2561,7 @@ public class Customer : MonoBehaviour
 					DoughBowl dBow = col.gameObject.GetComponent<DoughBowl>();
 					if(dBow != null)
 					{
-						if(dBow.m_CompleteGoods == GoodsItems.NONE)
+						if(dBow.m_CompleteGoods == GoodsItems.None)
 							return;
 						
 						// At A_0017, dough bowls count only in the DANGER or END motion.
@@ -2580,7 +2580,7 @@ public class Customer : MonoBehaviour
 						if(bowl == null)
 							return;
 						
-						if(bowl.m_CompleteGoods == GoodsItems.NONE)
+						if(bowl.m_CompleteGoods == GoodsItems.None)
 							return;
 					}
 				}
@@ -2590,7 +2590,7 @@ public class Customer : MonoBehaviour
 					if(bowl == null)
 						return;
 					
-					if(bowl.m_CompleteGoods == GoodsItems.NONE)
+					if(bowl.m_CompleteGoods == GoodsItems.None)
 						return;
 				}
 			}
@@ -2601,7 +2601,7 @@ public class Customer : MonoBehaviour
 			if(pot == null)
 				return;
 			
-			if(pot.m_CompleteGoods == GoodsItems.NONE)
+			if(pot.m_CompleteGoods == GoodsItems.None)
 				return;
 		}
 		else

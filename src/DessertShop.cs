@@ -148,7 +148,7 @@ public class DessertShop : GameManager
 
 	public void PauseSound(SOUND_TYPE type)
 	{
-		if (type == SOUND_TYPE.SOUND && (bool)m_DessertBgm)
+		if (type == SOUND_TYPE.BGM && (bool)m_DessertBgm)
 		{
 			m_DessertBgm.Pause();
 		}
@@ -156,7 +156,7 @@ public class DessertShop : GameManager
 
 	public void ResumeSound(SOUND_TYPE type)
 	{
-		if (type == SOUND_TYPE.SOUND)
+		if (type == SOUND_TYPE.BGM)
 		{
 			// If the BGM was never started, resuming starts it instead.
 			if ((bool)m_DessertBgm)

@@ -242,6 +242,7 @@ public enum REFEREE_MOTION
 	WAIT,
 	GOOD, 
 	MISS,
+	END,
 };
 
 public enum KOREAN_PAN_MOTION
@@ -310,6 +311,7 @@ public enum MONEY_MOTION
 	START,
 	WAIT,
 	TOUCH,
+	END,
 };
 
 

@@ -456,8 +456,8 @@ public class FriendsInviteSendPopup : MonoBehaviour
 		OperaterMailManager.Instance.Init(postArray);
 
 		// New-mail checking runs only in the two world scenes, and only when the menu exists.
-		if(Extern.m_CurScene == DefaultNamespace.SCENE.FIRST_WORLD
-			|| Extern.m_CurScene == DefaultNamespace.SCENE.SECOND_WORLD)
+		if(Extern.m_CurScene == SCENE.FIRST_WORLD
+			|| Extern.m_CurScene == SCENE.SECOND_WORLD)
 		{
 			if( WorldMenuUI.IsCreatedInstance() == true )
 				WorldMenuUI.Instance.CheckNewMail();

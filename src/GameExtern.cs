@@ -320,13 +320,13 @@ public class GameExtern : MonoBehaviour
 		MasterStage = master;
 	}
 
-	public static void ConfirmBoxForShop(string str, PopupCallBackFunc yes, PopupCallBackFunc no)
+	public static void ConfirmBoxForShop(string str, PopupCallBackFunc yes, PopupCallBackFunc no = null)
 	{
 		GoShopPopup popup = new GameObject().AddComponent<GoShopPopup>();
 		popup.ShowYesNoBox(str, yes, no);
 	}
 
-	public static void ConfirmBox(string str, PopupCallBackFunc yes, PopupCallBackFunc no)
+	public static void ConfirmBox(string str, PopupCallBackFunc yes, PopupCallBackFunc no = null)
 	{
 		DefaultPopup popup = new GameObject().AddComponent<DefaultPopup>();
 		popup.ShowYesNoBox(str, yes, no, false);
@@ -338,7 +338,7 @@ public class GameExtern : MonoBehaviour
 		popup.ShowYesNoBox(str, yes, no, true);
 	}
 
-	public static void OkBox(string str, PopupCallBackFunc ok)
+	public static void OkBox(string str, PopupCallBackFunc ok = null)
 	{
 		DefaultPopup popup = new GameObject().AddComponent<DefaultPopup>();
 		popup.ShowOkBox(str, ok, false);
@@ -381,7 +381,7 @@ public class GameExtern : MonoBehaviour
 		return null;
 	}
 
-	public static void ChangeUITextures(UITexture texture, Texture src, float percent, float alpha = 1f)
+	public static void ChangeUITextures(UITexture texture, Texture src, float percent = 1f, float alpha = 1f)
 	{
 		if (src == null) return;
 		texture.mainTexture = src;

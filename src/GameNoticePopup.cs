@@ -35,7 +35,7 @@ public class GameNoticePopup : MonoBehaviour
     static GameNoticePopup _instance = null;
 	
 	// NOCTICE VIEW TYPE
-	private NOTICE_VIEW_TYPE		viewType = NOTICE_VIEW_TYPE.ALL;
+	private NOTICE_VIEW_TYPE		viewType = NOTICE_VIEW_TYPE.ONCE;
 
 	// Today Button
 	private bool					isShowTodayButton = false;
@@ -287,11 +287,11 @@ public class GameNoticePopup : MonoBehaviour
 
 	private void ClickClose()
 	{
-		// Ticked ("check2"): the ID is always saved. Unticked: it is saved only for the ALL view
+		// Ticked ("check2"): the ID is always saved. Unticked: it is saved only for the ONCE view
 		// type.
 		if (sprCheckMark.spriteName.Equals("check"))
 		{
-			if (NOTICE_VIEW_TYPE.ALL == viewType)
+			if (NOTICE_VIEW_TYPE.ONCE == viewType)
 			{
 				GameSetting.Instance.SaveGameNoticeID(strID);
 			}

@@ -162,7 +162,7 @@ public class GrillShop : GameManager
 
     public void PauseSound(SOUND_TYPE type)
     {
-        if (type == SOUND_TYPE.BACKGROUND)
+        if (type == SOUND_TYPE.BGM)
         {
             if (m_GrillBgm)
             {
@@ -190,7 +190,7 @@ public class GrillShop : GameManager
 
     public void ResumeSound(SOUND_TYPE type)
     {
-        if(type == SOUND_TYPE.BACKGROUND)
+        if(type == SOUND_TYPE.BGM)
         {
             if(m_GrillBgm)
             {

@@ -46,4 +46,5 @@ public enum GuestItems
   C_9008,
   C_9009,
   C_9010,
+  END,
 }

@@ -130,12 +130,9 @@ public class IcecreamShop : GameManager
         IcecreamManager.Instance.ResumeGame();
     }
 
-    /// <summary>
-    /// The bgm is paused here only when the SE type is passed, not the BGM type.
-    /// </summary>
     public void PauseSound(SOUND_TYPE type)
     {
-        if (type == SOUND_TYPE.SE)
+        if (type == SOUND_TYPE.BGM)
         {
             if (m_IcecreamBgm)
                 m_IcecreamBgm.Pause();
@@ -147,7 +144,7 @@ public class IcecreamShop : GameManager
     /// </summary>
     public void ResumeSound(SOUND_TYPE type)
     {
-        if (type == SOUND_TYPE.SE)
+        if (type == SOUND_TYPE.BGM)
         {
             if (m_IcecreamBgm)
                 m_IcecreamBgm.Resume();

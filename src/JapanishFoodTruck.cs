@@ -131,9 +131,9 @@ public class JapanishFoodTruck : GameManager
                         // タッチ終了処理, ドロップ処理 //
                         CustomerManager.Instance.CheckCollisionCustomer();
 
-                        // S_00000 means no bowl took the item, so no sound plays for that drop.
+                        // StuffItems.None means no bowl took the item, so no sound plays for that drop.
                         StuffItems bowl_item = CheckCollisionBowl(m_BowlList);
-                        if (bowl_item != StuffItems.S_00000)
+                        if (bowl_item != StuffItems.None)
                         {
                             CollisonBowlSound(bowl_item);
                         }

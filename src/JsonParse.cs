@@ -2864,15 +2864,15 @@ public class JsonParse: MonoBehaviour
 		return null;
 	}
 
-	public InappShopV3 GetSeasonShopInappShopV3(int nSlot)
+	public InappShopV3 GetSeasonShopInappShopV3(int nSlot = 1)
 	{
 		return m_SeasonShopV3.GetInappShopV3(nSlot);
 	}
-	public InappShopV3 GetWelcomeShopInappShopV3(int nSlot)
+	public InappShopV3 GetWelcomeShopInappShopV3(int nSlot = 1)
 	{
 		return m_WelcomeShopv3.GetInappShopV3(nSlot);
 	}
-	public InappShopV3 GetComeBackInappShopV3(int nSlot)
+	public InappShopV3 GetComeBackInappShopV3(int nSlot = 1)
 	{
 		return m_ComeBackShopv3.GetInappShopV3(nSlot);
 	}

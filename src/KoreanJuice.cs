@@ -19,7 +19,7 @@ public class KoreanJuice : MonoBehaviour
     private KOREAN_JUICE_MOTION m_CurMotion = KOREAN_JUICE_MOTION.NONE;
     private SkeletonAnimation m_Ani = null;
     private MachineInfo m_MachineInfo = null;
-    private StuffItems m_SelectItem = StuffItems.NONE;
+    private StuffItems m_SelectItem = StuffItems.None;
     /// <summary>
     /// Pause saves the scale and Resume restores it, so calling Pause twice in a row would save 0
     /// and Resume would leave the animation frozen.

@@ -84,7 +84,7 @@ public class MasterStageObj : MonoBehaviour {
 			if( m_IsClearMasterMode == false ) {
 				// The gift box table is indexed by StageID and must cover it.
 				StageGiftBox box = CircleManager.Instance.m_MasterGiftBox[m_StageID];
-				if( box != StageGiftBox.NONE ) {
+				if( box != StageGiftBox.GB_0000 ) {
 					GameObject eve = Instantiate( CircleManager.Instance.m_OpenEventPrefab ) as GameObject;
 					SkeletonAnimation skull = eve.GetComponent<SkeletonAnimation>();
 					skull.state.SetAnimation( 0 , "animation" , true );

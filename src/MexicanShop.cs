@@ -103,7 +103,7 @@ public class MexicanShop : GameManager
                 // RemoveSelectObj runs last, so each check can still see the held object.
                 CustomerManager.Instance.CheckCollisionCustomer();
                 StuffItems stuff_item = CheckCollisionBowl(m_BowlList);
-                if (stuff_item != StuffItems.NULL)
+                if (stuff_item != StuffItems.None)
                 {
                     CollisonBowlSound(stuff_item);
                 }

@@ -165,7 +165,7 @@ public class MilkShake : MonoBehaviour
 		} else {
 			Sound.Play (SND.ICECREAM_MAIN_SND);
 		}
-		if (m_MachineInfo.IsCompleteStuff () == true) {
+		if (m_MachineInfo.IsCompleteStuff () != null) {
 			int i = 0;
 			// Making is called before PLAY is set; its out value is not used here, since the timer
 			// runs on m_MakeTime.

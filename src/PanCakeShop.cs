@@ -398,11 +398,11 @@ public class PanCakeShop : GameManager
         tk2dSprite[] srList = pInterior.GetComponentsInChildren<tk2dSprite>();
 
         Dictionary<string, int> itemDic = new Dictionary<string, int>();
-        itemDic[InGameItems.I_18001.ToString()] = m_Model.GetItemData().GetPlaytimeLv(InGameItems.I_18001.ToString());
-        itemDic[InGameItems.I_18002.ToString()] = m_Model.GetItemData().GetWaittimeLv(InGameItems.I_18002.ToString());
-        itemDic[InGameItems.I_18004.ToString()] = m_Model.GetItemData().GetPlaytimeLv(InGameItems.I_18004.ToString());
-        itemDic[InGameItems.I_18005.ToString()] = m_Model.GetItemData().GetWaittimeLv(InGameItems.I_18005.ToString());
-        itemDic[InGameItems.I_18006.ToString()] = m_Model.GetItemData().GetBonusLv(InGameItems.I_18006.ToString());
+        itemDic[InteriorItems.I_18001.ToString()] = m_Model.GetItemData().GetPlaytimeLv(InteriorItems.I_18001.ToString());
+        itemDic[InteriorItems.I_18002.ToString()] = m_Model.GetItemData().GetWaittimeLv(InteriorItems.I_18002.ToString());
+        itemDic[InteriorItems.I_18004.ToString()] = m_Model.GetItemData().GetPlaytimeLv(InteriorItems.I_18004.ToString());
+        itemDic[InteriorItems.I_18005.ToString()] = m_Model.GetItemData().GetWaittimeLv(InteriorItems.I_18005.ToString());
+        itemDic[InteriorItems.I_18006.ToString()] = m_Model.GetItemData().GetBonusLv(InteriorItems.I_18006.ToString());
 
         foreach (tk2dSprite sr in srList)
         {
@@ -410,31 +410,31 @@ public class PanCakeShop : GameManager
             {
                 // Each interior sprite is chosen by "<item>_<level>", so the atlas must contain a
                 // sprite for every reachable level.
-                sr.SetSprite(InGameItems.I_18001 + "_" + itemDic[InGameItems.I_18001.ToString()]);
+                sr.SetSprite(InteriorItems.I_18001 + "_" + itemDic[InteriorItems.I_18001.ToString()]);
             }
 
             if (sr.name.Equals("Table"))
             {
-                sr.SetSprite(InGameItems.I_18002 + "_" + itemDic[InGameItems.I_18002.ToString()]);
+                sr.SetSprite(InteriorItems.I_18002 + "_" + itemDic[InteriorItems.I_18002.ToString()]);
             }
 
             if (sr.name.Equals("Swing"))
             {
-                sr.SetSprite(InGameItems.I_18004 + "_" + itemDic[InGameItems.I_18004.ToString()]);
+                sr.SetSprite(InteriorItems.I_18004 + "_" + itemDic[InteriorItems.I_18004.ToString()]);
             }
 
             if (sr.name.Equals("TreePot"))
             {
-                sr.SetSprite(InGameItems.I_18005 + "_" + itemDic[InGameItems.I_18005.ToString()]);
+                sr.SetSprite(InteriorItems.I_18005 + "_" + itemDic[InteriorItems.I_18005.ToString()]);
             }
 
             if (sr.name.Equals("Light"))
             {
-                sr.SetSprite(InGameItems.I_18006 + "_" + itemDic[InGameItems.I_18006.ToString()]);
+                sr.SetSprite(InteriorItems.I_18006 + "_" + itemDic[InteriorItems.I_18006.ToString()]);
             }
         }
 
-        int nLv = m_Model.GetItemData().GetBonusLv(InGameItems.I_18003.ToString());
+        int nLv = m_Model.GetItemData().GetBonusLv(InteriorItems.I_18003.ToString());
         FerrisWheel.Instance.InitFerrisWheel(nLv);
     }
 

@@ -91,8 +91,8 @@ public class PastaShop : GameManager
                 CustomerManager.Instance.CheckCollisionCustomer();
 
                 StuffItems item = CheckCollisionBowl(m_BowlList);
-                // S_0000 means no bowl took the item, so no sound plays.
-                if(item != StuffItems.S_0000)
+                // StuffItems.None means no bowl took the item, so no sound plays.
+                if(item != StuffItems.None)
                 {
                     CollisonBowlSound(item);
                 }
@@ -334,7 +334,7 @@ public class PastaShop : GameManager
                 // Enum.Parse throws if the name without "UI_" is not a StuffItems member, so
                 // button names must match the enum exactly.
                 StuffItems item = (StuffItems)System.Enum.Parse(typeof(StuffItems), name);
-                string mergeid = GameExtern.InputSutff(item);
+                StuffInfo mergeid = GameExtern.InputSutff(item);
                 GameObject stuff = CreateSauce(mergeid);
                 stuff.transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 

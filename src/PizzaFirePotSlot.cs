@@ -52,7 +52,7 @@ public class PizzaFirePotSlot : MonoBehaviour
             return false;
         }
 
-        if (bowl.m_CompleteGoods == GOODS_COMPLETE.NONE)
+        if (bowl.m_CompleteGoods == GoodsItems.None)
         {
             // 완성품이 없다.
             return false;
@@ -178,7 +178,7 @@ public class PizzaFirePotSlot : MonoBehaviour
                 return;
             }
 
-            if (bowl.m_CompleteGoods != GOODS_COMPLETE.NONE)
+            if (bowl.m_CompleteGoods != GoodsItems.None)
             {
                 GameManager.Instance.TriggerEnter(col.gameObject, gameObject);
             }

@@ -56,8 +56,8 @@ internal class RAIL_DISH
 
         Bowl info = obj.GetComponent<Bowl>();
 
-        // Bowls with TA_0000 as their complete goods have nothing to put on the belt.
-        if (info.m_CompleteGoods == TABLEWARES.TA_0000)
+        // Bowls with no complete goods (None) have nothing to put on the belt.
+        if (info.m_CompleteGoods == GoodsItems.None)
         {
             return false;
         }
@@ -500,7 +500,7 @@ public class Rail : MonoBehaviour
         if (obj.name.Contains("B_"))
         {
             Bowl bowl = obj.GetComponent<Bowl>();
-            if (bowl.m_CompleteGoods == TABLEWARES.TA_0000)
+            if (bowl.m_CompleteGoods == GoodsItems.None)
             {
                 return false;
             }

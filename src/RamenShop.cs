@@ -97,9 +97,9 @@ public class RamenShop : GameManager
 
                     StuffItems item = CheckCollisionBowl(m_BowlList);
                     RicePanManager.Instance.CheckCollisionRicePan();
-                    // Only a drop that a bowl accepted plays an ingredient sound; StuffItems.NONE
+                    // Only a drop that a bowl accepted plays an ingredient sound; StuffItems.None
                     // means no bowl took it.
-                    if(item != StuffItems.NONE)
+                    if(item != StuffItems.None)
                     {
                         CollisonBowlSound(item);
                     }
@@ -177,7 +177,7 @@ public class RamenShop : GameManager
     {
         switch(type)
         {
-            case SOUND_TYPE.B:
+            case SOUND_TYPE.BGM:
                 {
                     if(m_RamenBgm)
                     {
@@ -202,7 +202,7 @@ public class RamenShop : GameManager
     {
         switch(type)
         {
-            case SOUND_TYPE.B:
+            case SOUND_TYPE.BGM:
                 {
                     if (m_RamenBgm)
                     {

@@ -3,13 +3,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-public enum RankingRunningState
-{
-	LOCK,
-	PLAY,
-	REWARD,
-}
-
 public enum E_RANKING_AREA_STATUS
 {
 	PLAY,

@@ -285,7 +285,7 @@ public class RankingLobbyManager : MonoBehaviour
 	/// </summary>
 	void	GoWorldScene()
 	{
-		if (GameSetting.Instance.CurWorld == WORLD.ZERO_WORLD)
+		if (GameSetting.Instance.CurWorld == WORLD.FIRST_WORLD)
 		{
 			Extern.GoScene(SCENE.FIRST_WORLD, SCENE.RANKING_LOBBY);
 		}
@@ -648,7 +648,7 @@ public class RankingLobbyManager : MonoBehaviour
 
 		Sound.Play(SND.SELECT_BT_SND);
 
-		if (GameSetting.Instance.CurWorld == WORLD.ZERO_WORLD)
+		if (GameSetting.Instance.CurWorld == WORLD.FIRST_WORLD)
 		{
 			Extern.GoScene(SCENE.FIRST_WORLD, SCENE.NONE);
 		}

@@ -50,7 +50,7 @@ public class RankingRewardSlot : MonoBehaviour
 			m_sprRewardIcon_1.gameObject.SetActive (true);
 			
 			// Any reward type other than gem is shown with the tiara icon.
-			if ((int)RewardType_1 == (int)MoneyTypes.MONEY_GEM) {
+			if ((int)RewardType_1 == (int)MoneyTypes.Gem) {
 				m_sprRewardIcon_1.spriteName = "top100_icon_gem";
 			} else {
 				m_sprRewardIcon_1.spriteName = "top100_icon_tiara";
@@ -65,7 +65,7 @@ public class RankingRewardSlot : MonoBehaviour
 		} else {
 			m_sprRewardIcon_2.gameObject.SetActive (true);
 			
-			if ((int)RewardType_2 == (int)MoneyTypes.MONEY_GEM) {
+			if ((int)RewardType_2 == (int)MoneyTypes.Gem) {
 				m_sprRewardIcon_2.spriteName = "top100_icon_gem";
 			} else {
 				m_sprRewardIcon_2.spriteName = "top100_icon_tiara";

@@ -46,7 +46,7 @@ public class RankingStageSlotCtrl : MonoBehaviour
 				{
 					// m_nNowStageIndex is 0-based, so index 2 unlocks slot 2 as stage 3; an index
 					// of 5 or more means every stage is done.
-					if (rankingUserInfoArea.m_rankingAreaStatus == E_RANKING_AREA_STATUS.TRYING && rankingUserInfoArea.m_nNowStageIndex < 5)
+					if (rankingUserInfoArea.m_rankingAreaStatus == E_RANKING_AREA_STATUS.PLAY && rankingUserInfoArea.m_nNowStageIndex < 5)
 					{
 						m_rankingStageSlots[rankingUserInfoArea.m_nNowStageIndex].InitData(0, rankingUserInfoArea.m_nNowStageIndex + 1, false, 0);
 					}

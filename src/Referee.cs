@@ -1,14 +1,5 @@
 using UnityEngine;
 
-public enum REFEREE_MOTION
-{
-    START,
-    WAIT,
-    MISS,
-    GOOD,
-    END
-}
-
 public class Referee : MonoBehaviour
 {
     private byte[] _maxMiss;

@@ -69,7 +69,7 @@ public class ResultPopup : MonoBehaviour {
 
 	private bool isScoreAni = false;
 
-	private StageGiftBox eventType = StageGiftBox.GB_NONE;
+	private StageGiftBox eventType = StageGiftBox.GB_0000;
 	private int eventValue = 0;
 	private string eventName =string.Empty;
 
@@ -427,7 +427,7 @@ public class ResultPopup : MonoBehaviour {
 
 				if(isSuccess)
 				{
-					if(eventType != StageGiftBox.GB_NONE)
+					if(eventType != StageGiftBox.GB_0000)
 						sprMentBack.gameObject.SetActive(false);
 				}
 
@@ -733,7 +733,7 @@ public class ResultPopup : MonoBehaviour {
 
 			// A pending gift box hides every exit button until the box's reward motion has
 			// finished. EndBoxMotion brings them back.
-			if(eventType != StageGiftBox.GB_NONE){
+			if(eventType != StageGiftBox.GB_0000){
 				btnNextStage.gameObject.SetActive(false);
 				btnRetry.gameObject.SetActive(false);
 				btnOk.gameObject.SetActive(false);

@@ -258,7 +258,7 @@ public class RicePan : MonoBehaviour
                 // recipe.
                 m_MachineInfo.AddStuff(stuff.m_StuffInfo);
 
-                StuffInfo info = m_MachineInfo.IsCompleteStuff();
+                MachineTable info = m_MachineInfo.IsCompleteStuff();
 
                 if (info != null)
                 {

@@ -76,7 +76,7 @@ public class SakeWine : MonoBehaviour {
     {
         var from = GameExtern.Instance.GetAreaString();
         // Table prefab names use a 1-based slot number. For example, slot 0 loads T_21002_1.
-        GameObject table = MyAssetBundle.LoadPrefab( from, TableItems.T_21002 + "_" + ( m_SlotID + 1 ) );
+        GameObject table = MyAssetBundle.LoadPrefab( from, "T_21002_" + ( m_SlotID + 1 ) );
         GameObject prefab = Instantiate( table ) as GameObject;
         prefab.transform.parent = gameObject.transform;
         prefab.transform.localScale = new Vector3( 1f, 1f, 1f );

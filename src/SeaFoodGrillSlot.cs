@@ -3,22 +3,6 @@ using Spine;
 using UnityEngine;
 
 /// <summary>
-/// Grill cycle: START, PLAY_1, TRUN (turn), PLAY_2, DANGER, then FAIL if left too long.
-/// </summary>
-enum SEAFOOD_GRILL_MOTION
-{
-    NONE = 0,
-    START = 1,
-    PLAY_1 = 2,
-    TRUN = 3,
-    PLAY_2 = 4,
-    DANGER = 5,
-    FAIL_START = 6,
-    FAIL = 7,
-    
-};
-
-/// <summary>
 /// One grill slot. It holds at most one item; the cooked output appears as DANGER begins, and the
 /// burnt waste replaces it after m_BurnTime seconds.
 /// </summary>
@@ -56,7 +40,7 @@ public class SeaFoodGrillSlot : MonoBehaviour
 
     BoxCollider2D m_Collider = null;
 
-    StuffItems m_SelectItem = StuffItems.NONE;
+    StuffItems m_SelectItem = StuffItems.None;
 
     tk2dSprite m_Spr = null;
 

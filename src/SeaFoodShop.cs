@@ -92,9 +92,9 @@ public class SeaFoodShop : GameManager {
                 SeaFoodPotManager.Instance.CheckCollisionSeaFoodPot();
                 CheckCollisionSeaFoodWine();
 
-                // The move sound plays only when a bowl accepted the item. SZ_NONE means no bowl
+                // The move sound plays only when a bowl accepted the item. StuffItems.None means no bowl
                 // took it.
-                if (tmp_item != StuffItems.SZ_NONE) {
+                if (tmp_item != StuffItems.None) {
                     CollisonBowlSound(tmp_item);    
                 }
 

@@ -67,7 +67,7 @@ public class Sound : MonoBehaviour {
 	}
 
 	//-----------------------------------------------------------------------------
-	public static Sound Play(SND idx, bool bgm, bool ranking = false) {
+	public static Sound Play(SND idx, bool bgm = false, bool ranking = false) {
 		Sound snd = null;
 		// Returns null when the matching setting is 0 or nothing is created; callers must check
 		// before using it.

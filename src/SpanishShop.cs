@@ -154,7 +154,7 @@ public class SpanishShop : GameManager
                 
 
                 // NONE means no bowl accepted the drop, so no stacking sound plays.
-                if (collisionItem != StuffItems.NONE)
+                if (collisionItem != StuffItems.None)
                 {
                     CollisonBowlSound(collisionItem);
                 }
@@ -233,7 +233,7 @@ public class SpanishShop : GameManager
             case SOUND_TYPE.BGM:
                 if (m_SpanishBgm) m_SpanishBgm.Pause();
                 break;
-            case SOUND_TYPE.SFX:
+            case SOUND_TYPE.EFFECT:
                 break;
         }
     }
@@ -254,7 +254,7 @@ public class SpanishShop : GameManager
                     m_SpanishBgm.Resume();
                 }
                 break;
-            case SOUND_TYPE.SFX:
+            case SOUND_TYPE.EFFECT:
                 break;
         }
     }

@@ -874,7 +874,7 @@ public class StageMenuUI : MonoBehaviour {
 
 		m_bRunDestory = true;
 		Sound.Play(SND.SELECT_BT_SND);
-		if (GameSetting.Instance.CurWorld == WORLD.INIT_WORLD)
+		if (GameSetting.Instance.CurWorld == WORLD.FIRST_WORLD)
 		{
 			Extern.GoScene(SCENE.FIRST_WORLD, SCENE.NONE);
 		}

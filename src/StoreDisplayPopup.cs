@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using SimpleJSON;
 
 /// <summary>
 /// Store tab content: fills each tab's grid with slots once, routes slot clicks to energy-for-gem

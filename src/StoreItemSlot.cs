@@ -41,10 +41,10 @@ public class StoreItemSlot : MonoBehaviour {
 	/// Sprites are found by child object name, so renaming a child in the prefab silently leaves
 	/// its field null and later lines throw on it.
 	/// </summary>
-	public void InitData(InappShopV3 data, EnergyShop energyData)
+	public void InitData(InappShopV3 shopData, EnergyShop energyData)
 	{
 		m_energyData = energyData;
-		m_shopData = data;
+		m_shopData = shopData;
 
 		// 공통 Sprite 컴포넌트 가져오기
 		UISprite[] sprArray = this.gameObject.GetComponentsInChildren<UISprite>();

@@ -490,7 +490,7 @@ public class SushiShop : GameManager
 
 					// Bowl 목록에 충돌했는지 체크
 					StuffItems stuffItems = CheckCollisionBowl(m_BowlList);
-					if (stuffItems != StuffItems.NONE)
+					if (stuffItems != StuffItems.None)
 					{
 						CollisonBowlSound(stuffItems);
 					}

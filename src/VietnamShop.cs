@@ -114,7 +114,7 @@ public class VietnamShop : GameManager {
 
                 // The combine sound plays only when the bowl check reports an actual ingredient.
                 // NONE means no bowl took it.
-                if(collistion_item != StuffItems.NONE)
+                if(collistion_item != StuffItems.None)
                 {
                     CollisonBowlSound(collistion_item);
                 }

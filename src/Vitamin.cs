@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum MONEY_MOTION
-{
-    START,
-    WAIT,
-    TOUCH,
-    END
-}
-
 public class Vitamin : MonoBehaviour
 {
     Spine.Unity.SkeletonAnimation m_Ani;

@@ -1,25 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Values are cast from random ints elsewhere, so the order is fixed: GOOD=1 and HAPPY=2 come from
-/// Range(1,3), and the wait motions come from ranges starting at 3 or 4.
-/// </summary>
-public enum WORLD_CHAR_MOTION
-{    
-    MOVE, 
-    GOOD, 
-    HAPPY, 
-    WAIT_0, 
-    WAIT_1, 
-    WAIT_2,
-}
-
-public enum QUEST_ICON_MOTION
-{
-    COMPLETE,
-    PROCEEDING,
-}
-
 public class WorldChar : MonoBehaviour {
 
     const int MOVE_SPEED = 2;

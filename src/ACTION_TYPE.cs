@@ -1,0 +1,5 @@
+public enum ACTION_TYPE
+{
+	START_TIME,
+	END_TIME,
+}

@@ -1,0 +1,6 @@
+public enum BALLBOX_MOTION
+{
+	WAIT,
+	IN,
+	OUT,
+}

@@ -1,0 +1,5 @@
+public enum BALLOON_TYPE
+{
+	MENT,
+	ORDER,
+}

@@ -1,0 +1,11 @@
+public enum BARBECUE_MOTION
+{
+	NONE,
+	START,
+	PLAY_1,
+	PLAY_2,
+	ACTION,
+	DANGER,
+	FAIL_START,
+	FAIL,
+}

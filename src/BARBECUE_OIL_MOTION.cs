@@ -1,0 +1,6 @@
+public enum BARBECUE_OIL_MOTION
+{
+	NONE,
+	WAIT,
+	CATCH,
+}

@@ -1,0 +1,6 @@
+public enum BOX_MOTION
+{
+	WAIT,
+	OPEN,
+	REWARD,
+}

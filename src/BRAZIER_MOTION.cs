@@ -1,0 +1,10 @@
+public enum BRAZIER_MOTION
+{
+	NONE,
+	WAIT,
+	START,
+	PLAY,
+	DANGER,
+	FAIL_START,
+	FAIL,
+}

@@ -1,0 +1,10 @@
+public enum BURGER_PAN_MOTION
+{
+	WAIT,
+	READY,
+	START,
+	PLAY,
+	DANGER,
+	FAIL_PLAY,
+	FAIL,
+}

@@ -1,0 +1,5 @@
+public enum COMPILE
+{
+	PRODUCT,
+	AWS_DEV,
+}

@@ -1,0 +1,8 @@
+public enum CUSTOMER_STATE
+{
+	ORDER,
+	WAIT,
+	MENT,
+	SPECIAL_ACT,
+	GET_OUT,
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called when the notices are done.
+/// </summary>
+public delegate void CallbackNotice();

@@ -1,0 +1,6 @@
+public enum DIR
+{
+	NONE,
+	LEFT,
+	RIGHT,
+}

@@ -1,0 +1,8 @@
+public enum DOG_REWARD
+{
+	EMPTY,
+	GEM,
+	HEART,
+	TIARA,
+	TICKET,
+}

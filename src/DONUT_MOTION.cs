@@ -1,0 +1,10 @@
+public enum DONUT_MOTION
+{
+	NONE,
+	STEP_1,
+	STEP_2,
+	STEP_3,
+	COMPLETE,
+	DANGER,
+	FAIL,
+}

@@ -1,0 +1,10 @@
+public enum DOUGH_BOWL_MOTION
+{
+	WAIT,
+	START,
+	PLAY,
+	DANGER,
+	END,
+	FAIL_START,
+	FAIL,
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Called with a request once its answer has arrived.
+/// </summary>
+public delegate void DeleFunc(Request req);

@@ -1,0 +1,6 @@
+public enum ENERGY_MOTION
+{
+	wait,
+	play,
+	touch,
+}

@@ -1,0 +1,7 @@
+public enum E_CONDITION_SHOP
+{
+	CHEER_UP_AND_NICE,
+	SEASON,
+	WELCOME,
+	COMEBACK,
+}

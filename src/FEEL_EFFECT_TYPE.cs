@@ -1,0 +1,6 @@
+public enum FEEL_EFFECT_TYPE
+{
+	NONE,
+	SCARE,
+	SONG,
+}

@@ -1,0 +1,4 @@
+public enum ITEM_TYPE
+{
+	SELL = 0,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The Input.GetMouseButton number of the button.
+/// </summary>
+public enum MOUSE_BUTTON
+{
+	MIDDLE = 2,
+}

@@ -1,0 +1,4 @@
+public enum SPRITE_UI
+{
+	FoodTruckUI,
+}
