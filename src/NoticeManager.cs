@@ -6,7 +6,7 @@ using SimpleJSON;
 /// <summary>
 /// Reads notice.txt from the notice server at the start of the title: the server addresses
 /// (Network.SetIP reads them from the top level), "system_notice" (SystemNotice), "game_notice"
-/// (an array for GameNotice) and "ranking_event" (RankingEvent; missing or {} means no event).
+/// (an array for GameNotice), what GameSetting reads of this app version, and "ranking_event" (RankingEvent; missing or {} means no event).
 /// The ranking-only form refreshes just the ranking event. After three failed tries a box offers
 /// to go back to the title.
 /// </summary>
@@ -82,6 +82,7 @@ public class NoticeManager : MonoBehaviour
 		if (m_OnlyRankingEvent == false)
 		{
 			Network.Instance.SetIP(json);
+			GameSetting.Instance.SetNotice(json);
 			SystemNotice.Instance.SetNotice(json["system_notice"]);
 			JSONArray gameNotice = json["game_notice"] as JSONArray;
 			if (gameNotice != null)

@@ -3,9 +3,6 @@
 // ad button's reward callback through the server's ADVERTISEMENT_VIEW answer.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using SimpleJSON;
@@ -17,45 +14,22 @@ namespace Game.Tests
 {
 	public class BillingAndAdsTests : IDisposable
 	{
-		readonly GameServer.Server m_Server;
-		readonly string m_Dir;
+		readonly Play play = new Play();
 
 		public BillingAndAdsTests()
 		{
-			string dir = m_Dir = Path.Combine(Path.GetTempPath(), "billing-ads-" + Guid.NewGuid().ToString("N"));
-			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", dir);
-			Engine.Reset();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			m_Server = GameServer.Server.Start(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(dir, "server"));
-			Environment.SetEnvironmentVariable("GAME_SERVER", m_Server.Url);
-
-			// The start: logo, title, notices and static data up to the terms, then the guest login as the
-			// sign-up popup completes it (session, USER_INFO, AREA_INFO, QUEST).
-			Player.Program.Out = TextWriter.Null;
-			Player.Program.Start();
-			RunUntil(() => GlobalTermsManager.IsCreatedInstance(), 60f);
-			Assert.True(GlobalTermsManager.IsCreatedInstance(), "the title did not reach the terms");
-			GlobalTitleManager.Instance.ClickGuestLoginButton();
-			GlobalTitleManager.Instance.LoadAssetBundle();
-			RunUntil(() => VirtualServer.Instance.GetConnectStatus(), 30f);
-			Engine.Run(5f);
+			play.SignUp();
 		}
 
 		public void Dispose()
 		{
 			Advertisement.TestResult = ShowResult.Finished;
-			Engine.Reset();
-			m_Server.Stop();
-			Directory.Delete(m_Dir, true);
+			play.Dispose();
 		}
 
 		static void RunUntil(Func<bool> done, float seconds)
 		{
-			for (float t = 0; t < seconds && !done(); t += Engine.FrameTime)
-				Engine.Step();
+			Play.RunUntil(done, seconds);
 		}
 
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
