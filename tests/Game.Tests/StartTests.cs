@@ -46,15 +46,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SecondStartSignsInWithTheStoredAccount()
+		public void SecondStartSignsInWithTheStoredAccountAndGoesToTheWorld()
 		{
 			play.SignUp();
 			string user = GameSetting.Instance.UserID;
+			// The player has cleared a stage since (a star makes a returning player).
+			GameServer.User record = play.Server.Store.Load(user);
+			record.stages["A_0003"] = new System.Collections.Generic.Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 1 } } };
+			play.Server.Store.Save(record);
 
 			play.Launch();
 			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Out);
 			Assert.False(play.Shows("GuestSignUpPopup"));
 			Assert.Equal(user, GameSetting.Instance.UserID);
+			Assert.False(GameExtern.Instance.NewUser);
+			play.Do("touch TouchScreenUI", "wait 1");
+			Assert.Equal("FIRST_WORLD", Engine.CurrentScene);
 		}
 
 		[Fact]
