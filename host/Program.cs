@@ -6,7 +6,7 @@
 //   call <Component>.<Method> [args]  call a handler the missing prefab would have wired
 //   type <object> <text>      set the text of the UIInput on that object
 //   touch <object>            pointer down and up at a world object's position
-//   drag <object> <target>    pointer down at the object, move to the target, up
+//   drag <object> <target>    pointer down at the object, move until what it holds is on the target, up
 //   wait <seconds>            run that many seconds of frames
 //   look                      print the live UI: popups, label texts, buttons, sprites
 //   quit
@@ -240,6 +240,8 @@ namespace Player
 			Engine.Step();
 		}
 
+		// A finger aims what it holds at the target: the game may hold the dragged object off the finger
+		// (the shops hold it 50 units above), so the pointer ends where the held object lands on the target.
 		static void Drag(string rest)
 		{
 			string[] words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -247,13 +249,24 @@ namespace Player
 			Vector3 to = Find(words[1]).transform.position;
 			Engine.PointerDown(from);
 			Engine.Step();
+			GameObject held = Held();
+			Vector3 offset = held == null ? Vector3.zero : held.transform.position - from;
+			Vector3 end = new Vector3(to.x - offset.x, to.y - offset.y, to.z);
 			for (int i = 1; i <= 5; i++)
 			{
-				Engine.PointerMove(Vector3.Lerp(from, to, i / 5f));
+				Engine.PointerMove(Vector3.Lerp(from, end, i / 5f));
 				Engine.Step();
 			}
-			Engine.PointerUp(to);
+			Engine.PointerUp(end);
 			Engine.Step();
+		}
+
+		// What the game's pointer holds in a restaurant (GameManager.m_SelectObj), if anything.
+		static GameObject Held()
+		{
+			Type manager = FindType("GameManager");
+			object game = manager == null ? null : manager.GetField("Instance").GetValue(null);
+			return game == null ? null : manager.GetField("m_SelectObj").GetValue(game) as GameObject;
 		}
 
 		// The live UI: each active object under "UI Root" with a label text, a sprite or a button.

@@ -590,6 +590,8 @@ public class FacebookSDKManager : MonoBehaviour
     {
         if (!Login)
         {
+            if (completeCallFunc != null)
+                completeCallFunc(false);
             return;
         }
         m_AfterUrl = string.Empty;

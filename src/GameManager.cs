@@ -708,6 +708,8 @@ public abstract class GameManager : MonoBehaviour
 		request.JsonInsertString(area.ToString(), "area_id");
 		request.JsonInsertInt(stage, "stage");
 		request.JsonInsertInt(m_TotalCoin, "score");
+		// What the round earned: receipts, tips and time bonus.
+		request.JsonInsertInt(m_TotalCoin, "coin");
 		request.JsonInsertInt(m_Star, "star");
 		request.JsonInsertInt(m_TotalVitamin, "energy");
 		request.JsonInsertString(ext.SignKey, "signed_key");

@@ -188,10 +188,10 @@ public class GuestQuestManager
 
 		List<GuestQuestItems> quests = m_Parser.GetTriggerQuest(guest);
 
-		// Any related quest that is not in the NotEnought state blocks more trigger progress.
+		// Any related quest still in progress (NotEnought) blocks more trigger progress.
 		foreach (GuestQuestItems quest in quests)
 		{
-			if (m_Quests[quest].Status != GuestQuestStatus.NotEnought)
+			if (m_Quests[quest].Status == GuestQuestStatus.NotEnought)
 			{
 				return QuestTriggerResult.OtherQuest;
 			}

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A short "+N" (or "-N") of a currency shown at a UI position when the player gains or spends
-/// some; it goes by itself after a moment, or at once with DeleteInGameMoney.
+/// some; it goes by itself after a moment, or at once with DeleteInGameMoney, and the currency bar
+/// then shows the new balance.
 /// </summary>
 public class InGameMoney : MonoBehaviour
 {
@@ -26,6 +27,9 @@ public class InGameMoney : MonoBehaviour
 
 	public void DeleteInGameMoney()
 	{
+		UserMoneyUI bar = FindObjectOfType(typeof(UserMoneyUI)) as UserMoneyUI;
+		if (bar != null)
+			bar.UpdateUserMoney(true);
 		Destroy(gameObject);
 	}
 }

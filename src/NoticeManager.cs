@@ -6,7 +6,8 @@ using SimpleJSON;
 /// <summary>
 /// Reads notice.txt from the notice server at the start of the title: the server addresses
 /// (Network.SetIP reads them from the top level), "system_notice" (SystemNotice), "game_notice"
-/// (an array for GameNotice), what GameSetting reads of this app version, and "ranking_event" (RankingEvent; missing or {} means no event).
+/// (an array for GameNotice), "event_costume" (the event costumes on display, EventCostume), what
+/// GameSetting reads of this app version, and "ranking_event" (RankingEvent; missing or {} means no event).
 /// The ranking-only form refreshes just the ranking event. After three failed tries a box offers
 /// to go back to the title.
 /// </summary>
@@ -87,6 +88,7 @@ public class NoticeManager : MonoBehaviour
 			JSONArray gameNotice = json["game_notice"] as JSONArray;
 			if (gameNotice != null)
 				GameNotice.Instance.SetNotice(gameNotice);
+			EventCostume.Instance.Init(json["event_costume"] as JSONArray ?? new JSONArray());
 		}
 		RankingEvent.Instance.Init(json["ranking_event"]);
 

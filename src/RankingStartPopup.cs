@@ -79,9 +79,6 @@ public class RankingStartPopup : MonoBehaviour
 
 		UIButton btnStart = transform.Find("BasePanel/btn_start").gameObject.GetComponent<UIButton>();
 		btnStart.onClick.Add(new EventDelegate(ClickStart));
-		UILabel startLabel = btnStart.transform.Find("Label").gameObject.GetComponent<UILabel>();
-		startLabel.trueTypeFont = Config.Instance.FONT;
-		startLabel.text = Extern.GetMsg("STAGE_SCREEN_TEXT5");
 
 		UIButton btnExit = transform.Find("BasePanel/btn_exit").gameObject.GetComponent<UIButton>();
 		btnExit.onClick.Add(new EventDelegate(ClickClose));

@@ -163,7 +163,6 @@ public class RankingTopInfoBasePopup : MonoBehaviour
 		m_MoneyFx.RunRewardEffect();
 		UserMoneyUI.Instance.UpdateUserMoney(true);
 
-		DefaultToast.Instance.Init(Extern.GetMsg("RANKING_ETCPOPUP_MENT8"));
 		RefreshRewardButton();
 	}
 

@@ -58,7 +58,7 @@ namespace GameServer
 			Add("stage/", "STAGE_INFO", StageInfo);
 			Add("stage/area", "AREA_INFO", (u, q) => new JObject { ["areas"] = new JArray(u.areas.Select(a => new JObject { ["area"] = a, ["stars"] = Stars(u, a) })) });
 			Add("stage/buy", "AREA_BUY", AreaBuy);
-			Add("user/dailyv2", "DAILY", (u, q) => new JObject { ["user"] = UserOut(u), ["bonus"] = new JObject() });
+			Add("user/dailyv2", "DAILY", Daily);
 			Add("stage/normal/start", "NORMAL_STAGE_START", (u, q) => StageStart(u, q, false));
 			Add("stage/normal/clear/v3", "NORMAL_STAGE_CLEAR", (u, q) => StageClear(u, q, false));
 			Add("stage/master/start", "MASTER_STAGE_START", (u, q) => StageStart(u, q, true));
@@ -80,7 +80,7 @@ namespace GameServer
 			Add("user/quest_trigger", "QUEST_TRIGGER", QuestTrigger);
 			Add("user/quest_update", "QUEST_UPDATE", QuestUpdate);
 			Add("user/quest_reward", "QUEST_REWARD", QuestReward);
-			Add("user/puppyv3", "PUPPY", Plain);
+			Add("user/puppyv3", "PUPPY", Puppy);
 			Add("user/post", "POST_MAIL", (u, q) => new JObject { ["post_data"] = new JArray() });
 			Add("shopv2/buy/custume", "COSTUME_BUY", CostumeBuy);
 			Add("shopv2/buy/custume/free", "EVENT_COSTUME_BUY", (u, q) => { throw new Fail(Codes.NOT_FOUND_PRODUCT); });
@@ -96,7 +96,7 @@ namespace GameServer
 			Add("social/post/recive", "POST_RECV", PostRecv);
 			Add("social/post/recive/all", "POST_ALL_RECV", PostRecvAll);
 			Add("user/costume/equip", "COSTUME_EQUIP", Equip);
-			Add("user/ingame/event/reward", "CHEFMISSION_REWARD", Empty);
+			Add("user/ingame/event/reward", "CHEFMISSION_REWARD", MissionReward);
 			Add("user/restaurant_levelup", "RESTAURANT_LEVELUP", LevelUp);
 			Add("user/scenario/test", "SCENARIO_TEST", Empty);
 			Add("user/scenario/reward", "SCENARIO_REWARD", (u, q) => new JObject { ["isPostSend"] = 0 });
@@ -118,8 +118,8 @@ namespace GameServer
 			Add("shopv2/compensationads", "COMPENSATION_ADS", Plain);
 			Add("user/vod", "ANNIVERSARY_VOD", Empty);
 			Add("stage/play_out", "PLAY_OUT", Empty);
-			Add("user/advertisement_info", "ADVERTISEMENT_INFO", Empty);
-			Add("user/advertisement_view", "ADVERTISEMENT_VIEW", Plain);
+			Add("user/advertisement_info", "ADVERTISEMENT_INFO", (u, q) => Ads(u, null));
+			Add("user/advertisement_view", "ADVERTISEMENT_VIEW", AdView);
 		}
 
 		void Add(string path, string name, Handler h)
@@ -154,6 +154,7 @@ namespace GameServer
 			try
 			{
 				JObject output = cmd.Value(u, new Req(request));
+				output["ingame_event_status"] = Missions(u);
 				m_Store.Save(u);
 				return output;
 			}
@@ -394,9 +395,10 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Keeps the best score and stars of the stage and adds the coins the client reports. Request:
-		/// area_id, stage, score, coin, and star (when absent, the stars are counted from the stage's
-		/// "star" thresholds).
+		/// Keeps the best score and stars of the stage and adds the coins the client reports, and in
+		/// normal mode a gem for each star the stage earns for the first time (the result popup shows
+		/// one per new star). Request: area_id, stage, score, coin, and star (when absent, the stars
+		/// are counted from the stage's "star" thresholds).
 		/// </summary>
 		JObject StageClear(User u, Req q, bool master)
 		{
@@ -412,12 +414,14 @@ namespace GameServer
 			Best b;
 			if (!bests.TryGetValue(stage.ToString(), out b))
 				bests[stage.ToString()] = b = new Best();
+			int gem = master ? 0 : Math.Max(0, star - b.star);
 			b.score = Math.Max(b.score, score);
 			b.star = Math.Max(b.star, star);
 			b.date = m_Now;
 			u.coin += coin;
+			u.gem += gem;
 			JToken best = master ? (JToken)MasterBests(u, area) : new JArray(new JObject { ["stage"] = stage, ["score"] = b.score, ["star"] = b.star });
-			return new JObject { ["user"] = UserOut(u, "add_coin", coin), ["best"] = best };
+			return new JObject { ["user"] = UserOut(u, "add_coin", coin, "add_gem", gem), ["best"] = best };
 		}
 
 		// ------------------------------------------------------------------ items
@@ -719,8 +723,10 @@ namespace GameServer
 				if (u.free_power_ball_time > m_Now) throw new Fail(Codes.TRY_NEXT, Stamp(u.free_power_ball_time));
 				u.free_power_ball_time = m_Now.AddDays(1);
 			}
+			else if (kind == 0) UsePass(u, "AD_1001");
 			else if (kind == 1) Pay(u, Price(1, (int)pb["SPIN_COIN"]["value"]));
 			else if (kind == 2) Pay(u, Price(2, (int)pb["SPIN_TICKET"]["value"]));
+			CountMission(u, q);
 			var drawn = Enumerable.Range(1, 25).OrderBy(x => m_Random.Next()).Take(4).ToList();
 			int match = q.List("numbers", '|').Count(n => drawn.Contains(int.TryParse(n, out int v) ? v : -1));
 			var extra = new List<object> { "add_heart_point", 0, "box_gem", 0 };
@@ -737,6 +743,169 @@ namespace GameServer
 				["user"] = UserOut(u, extra.ToArray()),
 				["spin"] = new JObject { ["kind"] = kind, ["match"] = match, ["result"] = new JArray(drawn) },
 			};
+		}
+
+		// ------------------------------------------------------------------ login calendar, pets, rewarded ads
+
+		/// <summary>The first call of a UTC day claims the next day of the notice's calendar (new 1); later calls show it again (new 0).</summary>
+		JObject Daily(User u, Req q)
+		{
+			var adds = new List<object>();
+			bool claim = u.daily_date < m_Now.Date;
+			if (claim)
+			{
+				JToken bonus = Server.Notice(string.Empty)["daily_bonus"][u.daily_days % 28];
+				int type = (int)bonus["money_type"], amount = (int)bonus["money_amount"];
+				Money(u, type, amount);
+				adds.Add(AddKey[type]);
+				adds.Add(amount);
+				u.daily_days++;
+				u.daily_date = m_Now.Date;
+			}
+			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["bonus"] = new JObject { ["id"] = (u.daily_days - 1) % 28, ["new"] = claim ? 1 : 0 } };
+		}
+
+		/// <summary>
+		/// Playing with a pet (PetPlayTypes): 1000, 5000 or 10000 coins, or a free play an ad earned, give a
+		/// tenth of the price (100 for a free play) in heart points; every 1000 points open a box of 5 gems.
+		/// </summary>
+		JObject Puppy(User u, Req q)
+		{
+			int type = q.Int("type");
+			int[] prices = { 1000, 5000, 10000, 0, 0 };
+			if (type < 0 || type >= prices.Length) throw new Fail(Codes.NOT_FOUND_PRODUCT);
+			if (type >= 3) UsePass(u, type == 3 ? "AD_1002" : "AD_1003");
+			else Pay(u, Price(1, prices[type]));
+			CountMission(u, q);
+			int heart = type >= 3 ? 100 : prices[type] / 10, box = 0;
+			u.heart_point += heart;
+			if (u.heart_point >= 1000)
+			{
+				u.heart_point -= 1000;
+				box = 5;
+				u.gem += box;
+			}
+			return new JObject { ["user"] = UserOut(u, "add_coin", -prices[type], "add_heart_point", heart, "box_gem", box), ["advertisement"] = Ads(u, null) };
+		}
+
+		/// <summary>Ads counted per day with a reward per view (moneytype, moneyamount): the store's energy and tiara, and the day's list.</summary>
+		static readonly Dictionary<string, int[][]> DayAds = new Dictionary<string, int[][]>
+		{
+			["AD_2001"] = new[] { new[] { 3, 1 }, new[] { 3, 1 }, new[] { 3, 1 } },
+			["AD_2002"] = new[] { new[] { 4, 1 }, new[] { 4, 1 }, new[] { 4, 1 } },
+			["AD_2003"] = new[] { new[] { 1, 100 }, new[] { 0, 1 }, new[] { 1, 200 }, new[] { 3, 1 }, new[] { 1, 300 }, new[] { 4, 1 }, new[] { 0, 3 } },
+		};
+		/// <summary>Ads that earn a free play (pass): the power ball's spin, the dog's and Looloo's play.</summary>
+		static readonly string[] FreeAds = { "AD_1001", "AD_1002", "AD_1003" };
+		const int FreeAdLimit = 3;
+
+		int Seen(User u, string id)
+		{
+			if (u.ads_date != m_Now.Date)
+			{
+				u.ads_date = m_Now.Date;
+				u.ads.Clear();
+				u.ad_pass.Clear();
+			}
+			return u.ads.ContainsKey(id) ? u.ads[id] : 0;
+		}
+
+		/// <summary>The ads' state as AdvertisementInfo reads it: "days" and "free" by ad id, each with its reset time (next UTC midnight); only is one ad id or null for all.</summary>
+		JObject Ads(User u, string only)
+		{
+			string reset = Stamp(m_Now.Date.AddDays(1));
+			var days = new JObject { ["resettime"] = reset };
+			var free = new JObject { ["resettime"] = reset };
+			foreach (var ad in DayAds)
+			{
+				if (only != null && only != ad.Key) continue;
+				var next = new JObject();
+				for (int i = 0; i < ad.Value.Length; i++)
+					next[(i + 1).ToString()] = new JObject { ["moneytype"] = ad.Value[i][0], ["moneyamount"] = ad.Value[i][1] };
+				days[ad.Key] = new JObject { ["count"] = Seen(u, ad.Key), ["limit"] = ad.Value.Length, ["next"] = next };
+			}
+			foreach (string id in FreeAds)
+				if (only == null || only == id)
+					free[id] = new JObject { ["count"] = Seen(u, id), ["limit"] = FreeAdLimit, ["pass"] = u.ad_pass.ContainsKey(id) ? u.ad_pass[id] : 0 };
+			return new JObject { ["days"] = days, ["free"] = free };
+		}
+
+		/// <summary>An ad watched to the end (ad_id): a day ad pays its next reward, a free ad earns a free play.</summary>
+		JObject AdView(User u, Req q)
+		{
+			string id = q.Str("ad_id");
+			int seen = Seen(u, id);
+			var adds = new List<object>();
+			if (DayAds.ContainsKey(id))
+			{
+				if (seen >= DayAds[id].Length) throw new Fail(Codes.TRY_NEXT, Stamp(m_Now.Date.AddDays(1)));
+				int[] reward = DayAds[id][seen];
+				Money(u, reward[0], reward[1]);
+				adds.Add(AddKey[reward[0]]);
+				adds.Add(reward[1]);
+			}
+			else if (Array.IndexOf(FreeAds, id) >= 0)
+			{
+				if (seen >= FreeAdLimit) throw new Fail(Codes.TRY_NEXT, Stamp(m_Now.Date.AddDays(1)));
+				u.ad_pass[id] = 1;
+			}
+			else throw new Fail(Codes.NOT_FOUND_PRODUCT);
+			u.ads[id] = seen + 1;
+			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["advertisement"] = Ads(u, id) };
+		}
+
+		/// <summary>The chef mission the server runs: a weekly event counted by each pet play and power ball spin that names its code (ingame_evt_code); its reward comes as a post.</summary>
+		const string Mission = "CM_0001";
+		const int MissionMax = 2;
+
+		/// <summary>The running chef missions as InGameEvent reads them (every answer carries them): status 1 running, 2 reward ready, 0 claimed.</summary>
+		JObject Missions(User u)
+		{
+			int count;
+			u.missions.TryGetValue(Mission, out count);
+			int status = count < 0 ? 0 : count >= MissionMax ? 2 : 1;
+			DateTime end = m_Now.Date.AddDays(7 - (int)m_Now.DayOfWeek);
+			return new JObject
+			{
+				[Mission] = new JObject
+				{
+					["event_code"] = Mission, ["resource_id"] = Mission, ["title"] = "Pet and ball week",
+					["explain"] = "Play with a pet or spin the power ball twice.", ["area"] = "ALL", ["status"] = status,
+					["count"] = count < 0 ? MissionMax : count, ["max_count"] = MissionMax, ["end_date"] = Stamp(end),
+					["reward"] = new JArray(new JObject { ["type"] = 0, ["value"] = 5 }),
+				},
+			};
+		}
+
+		void CountMission(User u, Req q)
+		{
+			int count;
+			u.missions.TryGetValue(Mission, out count);
+			if (q.List("ingame_evt_code", '|').Contains(Mission) && count >= 0 && count < MissionMax)
+				u.missions[Mission] = count + 1;
+		}
+
+		/// <summary>A finished mission (ingame_evt_code) sends its reward to the mailbox.</summary>
+		JObject MissionReward(User u, Req q)
+		{
+			int count;
+			u.missions.TryGetValue(Mission, out count);
+			if (q.Str("ingame_evt_code") != Mission || count < MissionMax) throw new Fail(Codes.NOT_EXIST_ITEM);
+			u.missions[Mission] = -1;
+			u.posts.Add(new Post
+			{
+				post_id = Mission, title = "Chef mission", content = "Pet and ball week", expire_date = m_Now.AddDays(30),
+				reward = new Dictionary<int, int> { [0] = 5 },
+			});
+			return new JObject();
+		}
+
+		/// <summary>Uses the free play a watched ad earned.</summary>
+		void UsePass(User u, string id)
+		{
+			Seen(u, id);
+			if (!u.ad_pass.ContainsKey(id) || u.ad_pass[id] == 0) throw new Fail(Codes.TRY_NEXT, Stamp(m_Now.Date.AddDays(1)));
+			u.ad_pass[id] = 0;
 		}
 
 		// ------------------------------------------------------------------ ranking (no event is running)

@@ -261,7 +261,7 @@ namespace GameServer
 		{
 			string cdn = baseUrl + "cdn/{0}/{1}/", asset = baseUrl + "bundle/{0}/{1}/{2}/";
 			var daily = new JArray();
-			for (int day = 1; day <= 7; day++)
+			for (int day = 1; day <= 28; day++)
 				daily.Add(new JObject { ["money_type"] = 1, ["money_amount"] = 100 * day });
 			return new JObject
 			{

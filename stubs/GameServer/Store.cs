@@ -27,6 +27,12 @@ namespace GameServer
 		public Dictionary<string, string> equip = new Dictionary<string, string> { ["0"] = "CUS_1000", ["1"] = "CUS_2000", ["2"] = "CUS_3000", ["3"] = "CUS_5000" };
 		public Dictionary<string, DateTime> restaurant_time = new Dictionary<string, DateTime>();
 		public Dictionary<string, int> restaurant_level = new Dictionary<string, int>();
+		/// <summary>Rewarded ads seen on ads_date (UTC day) by ad id, and the free plays they earned; the days claimed of the login calendar and the day of the last claim.</summary>
+		public DateTime ads_date, daily_date;
+		public Dictionary<string, int> ads = new Dictionary<string, int>(), ad_pass = new Dictionary<string, int>();
+		public int daily_days;
+		/// <summary>Chef mission code → its count, -1 once its reward is claimed.</summary>
+		public Dictionary<string, int> missions = new Dictionary<string, int>();
 		public bool ranking_registered;
 		public string nickname = string.Empty;
 		public int photo;

@@ -10,7 +10,9 @@
 // GetComponentInChildren add a blank component when there is none.
 // View format: one object per line, `<path>: <Component> <Component> ...`, the path relative to
 // the prefab root ('/'-separated, `.` for the root), components by class name (any loaded
-// assembly), a last word `inactive` makes the object inactive, `#` starts a comment.
+// assembly), a last word `inactive` makes the object inactive, a word `at=x,y[,z]` sets the object's local
+// position (where the prefab places it), a word `Component.field=value` sets a value the prefab sets in the
+// inspector (an enum member by name), `#` starts a comment.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,6 +88,9 @@ namespace UnityEngine
 					foreach (string w in words)
 					{
 						if (w == "inactive") { t.go.m_ActiveSelf = false; continue; }
+						if (w.StartsWith("at=")) { t.localPosition = ParsePosition(w.Substring(3)); continue; }
+						int eq = w.IndexOf('=');
+						if (eq > 0 && w.IndexOf('.') > 0 && w.IndexOf('.') < eq) { SetField(t.go, w.Substring(0, eq), w.Substring(eq + 1)); continue; }
 						Type type = FindType(w);
 						if (type == null || !typeof(Component).IsAssignableFrom(type))
 							Engine.Log?.Invoke(file + ":" + n + ": unknown component " + w);
@@ -96,6 +101,23 @@ namespace UnityEngine
 			}
 			finally { Engine.assetMode--; }
 			return root;
+		}
+
+		// "Component.field=value": a value the prefab sets in the inspector (an enum by name, or a number/text).
+		static void SetField(GameObject go, string target, string value)
+		{
+			int dot = target.LastIndexOf('.');
+			Component c = go.Find(FindType(target.Substring(0, dot)));
+			var f = c.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+		}
+
+		// "x,y" or "x,y,z": where the prefab places the object (its local position).
+		static Vector3 ParsePosition(string text)
+		{
+			string[] v = text.Split(',');
+			Func<int, float> at = i => i < v.Length ? float.Parse(v[i], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+			return new Vector3(at(0), at(1), at(2));
 		}
 
 		internal static Type FindType(string name)

@@ -59,6 +59,12 @@ namespace Game.Tests
 			return Player.Program.Look().Contains(text);
 		}
 
+		// The text of the label on the live object of that name.
+		public static string Text(string name)
+		{
+			return Player.Program.Find(name).GetComponent<UILabel>().text;
+		}
+
 		// A new guest: terms, sign-up with an e-mail and password, the session and the user sync.
 		public void SignUp(string email = "cook@example.com", string password = "secret12")
 		{

@@ -1,0 +1,55 @@
+// A round in the first restaurant (A_0003, the steak grill) from the program's start: the world, the
+// stage map, stage 1 served by drag and drop until everyone is served, the result, and the stage's best
+// kept by the server and shown on the stage map.
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PlayTests
+	{
+		// One guest: a raw steak from its dispenser onto the grill, a plate, the steak (rare from 6 s to 12 s)
+		// onto the plate and the plate to the newest guest.
+		static readonly string[] ServeOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
+			"drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
+
+		[Fact]
+		public void NewPlayerServesTheSteakGrillsFirstStage()
+		{
+			using (Play play = new Play())
+			{
+				play.SignUp();
+				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
+					"touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
+					"touch Shop_A_0003/StarIcon", "wait 2", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+				Assert.Equal("GAME", Engine.CurrentScene);
+				Assert.Equal("2/2", Play.Text("MaxPlayer"));
+				GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);
+
+				play.Do(ServeOne);
+				Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 1), "not served:\n" + play.Out);
+				// The served guest walks out; then the other one is the only guest left.
+				play.Do("wait 6");
+				play.Do(ServeOne);
+				Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Out);
+				play.Do("wait 5");
+				int receipts = int.Parse(Play.Text("ReceiptsScore")), tip = int.Parse(Play.Text("TipScore"));
+				int bonus = int.Parse(Play.Text("TimeBonusScore")), total = int.Parse(Play.Text("TotalScore"));
+				Assert.Equal(30, receipts);   // two steaks at 15: plate 10 and steak 5
+				Assert.Equal(4, tip);         // a 10 % tip each, rounded up
+				Assert.True(bonus > 0);       // a coin for each second left
+				Assert.Equal(receipts + tip + bonus, total);
+
+				play.Do("press OKBtn", "wait 3");
+				Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
+				GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+				Assert.Equal(total, user.stages["A_0003"]["1"].score);
+				Assert.Equal(3, user.stages["A_0003"]["1"].star);
+				Assert.Equal(before.coin + total, user.coin);
+				Assert.Equal(before.gem + 3, user.gem);   // a gem for each new star
+				Assert.Equal(3, ModelManager.Instance.GetStageModel().GetNoramlStage(1, AreaItems.A_0003).STAR);
+				Assert.True(play.Shows("sprite star_3"));
+			}
+		}
+	}
+}
