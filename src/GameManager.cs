@@ -330,26 +330,18 @@ public abstract class GameManager : MonoBehaviour
 	/// </summary>
 	protected StuffItems CheckCollisionBowl(List<Bowl> list)
 	{
-		if (m_SelectObj == null || m_CollisionObj == null)
-			return StuffItems.None;
-
-		for (int i = 0; i < list.Count; i++)
-		{
-			if (list[i] == null || list[i].gameObject != m_CollisionObj)
-				continue;
-
-			StuffItems item = list[i].Collision(m_SelectObj);
-			if (item != StuffItems.None)
-				DeleteSelectObj("success");
-			return item;
-		}
-		return StuffItems.None;
+		return CheckCollision(list, bowl => bowl.Collision(m_SelectObj));
 	}
 
 	/// <summary>
 	/// PizzaShop's dough bowls, the same way as CheckCollisionBowl.
 	/// </summary>
 	protected StuffItems CheckCollisionDoughBowl(List<DoughBowl> list)
+	{
+		return CheckCollision(list, bowl => bowl.Collision(m_SelectObj));
+	}
+
+	StuffItems CheckCollision<T>(List<T> list, System.Func<T, StuffItems> collide) where T : Component
 	{
 		if (m_SelectObj == null || m_CollisionObj == null)
 			return StuffItems.None;
@@ -359,7 +351,7 @@ public abstract class GameManager : MonoBehaviour
 			if (list[i] == null || list[i].gameObject != m_CollisionObj)
 				continue;
 
-			StuffItems item = list[i].Collision(m_SelectObj);
+			StuffItems item = collide(list[i]);
 			if (item != StuffItems.None)
 				DeleteSelectObj("success");
 			return item;
