@@ -87,6 +87,16 @@ public class CircleManager : MonoBehaviour
 		ModelManager.Instance.GetStageModel().GetAreaStars(area);
 		ModelManager.Instance.GetStageModel().SelectArea(area);
 		ModelManager.Instance.GetItemData().SetArea(area);
+		// The items of the stage after the last one cleared open at level 1, as the world's
+		// STAGE_INFO opened them; a round's clear may have made a new stage the next one.
+		ModelManager.Instance.GetItemData().SetDefault(area, ModelManager.Instance.GetStageModel().GetClearStage());
+		// The stage in focus, which the start popup and the menu read: the one last tapped, or the
+		// next one after a result's Next (ResultPopup.SetAddStageInfo); at first the stage to try.
+		int[] focus = Config.Instance.GetFocusStage(area);
+		int masterCount = JsonParse.Instance.GetMasterStageCount(area);
+		GameExtern.Instance.NormalStage = focus[0] >= 1 && focus[0] <= JsonParse.Instance.GetNormalStageCount(area)
+			? focus[0] : ModelManager.Instance.GetStageModel().GetNormalTryStage();
+		GameExtern.Instance.MasterStage = focus[1] >= 1 && focus[1] <= masterCount ? focus[1] : GetMasterCurStage(masterCount);
 
 		m_Point = new GameObject("CirclePoint");
 		m_Point.transform.parent = GameObject.Find("UI Root").transform;
@@ -257,6 +267,27 @@ public class CircleManager : MonoBehaviour
 			GameExtern.Instance.m_IsStartPopup = false;
 			StartPopup.Instance.Init();
 		}
+		else
+		{
+			CheckTutorial();
+		}
+	}
+
+	/// <summary>
+	/// The upgrade the result popup sent the player here for (ResultPopup.CheckTutorial keeps only
+	/// its OK then): in the steak grill before stage 2 while the worktable has one slot, and before
+	/// stage 4 while sauce S_3007 is not open, the "Upgrade" tutorial points at the kitchen button;
+	/// the upgrade popup then goes on with its own tutorial, whose upgrade is free.
+	/// </summary>
+	void CheckTutorial()
+	{
+		if (GameExtern.Instance.m_GameMode != GameMode.NORMAL || GameExtern.Instance.AreaItem != AreaItems.A_0003)
+			return;
+
+		int stage = ModelManager.Instance.GetStageModel().GetNormalTryStage();
+		ItemModel items = ModelManager.Instance.GetItemData();
+		if ((stage == 2 && items.GetSlotLv("T_3001") == 1) || (stage == 4 && items.GetPriceLv("S_3007") == 0))
+			UITutorialManager.Instance.InitUITutorialManager("Upgrade", false);
 	}
 
 	public void ShowStageHand()
@@ -456,6 +487,7 @@ public class CircleManager : MonoBehaviour
 			Sound.Play(SND.STAGE_BT_SND);
 			stage.DeletePointHand();
 			GameExtern.Instance.NormalStage = stage.m_StageID;
+			Config.Instance.SetNormalFocusStage(GameExtern.Instance.AreaItem, stage.m_StageID);
 			StartPopup.Instance.Init();
 			return;
 		}
@@ -469,6 +501,7 @@ public class CircleManager : MonoBehaviour
 				return;
 			Sound.Play(SND.STAGE_BT_SND);
 			GameExtern.Instance.MasterStage = stage.m_StageID;
+			Config.Instance.SetMasterFocusStage(GameExtern.Instance.AreaItem, stage.m_StageID);
 			StartPopup.Instance.Init();
 			return;
 		}

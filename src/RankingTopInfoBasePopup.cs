@@ -5,7 +5,9 @@ using SimpleJSON;
 /// <summary>
 /// Leaderboard of the ranking event (the lobby's leaderboard button; in the REWARD state the lobby
 /// opens it until the rewards are collected): one RankingTopInfoRankingSlot per ranker of the last
-/// RANKING_RANK and one for the player, one RankingRewardSlot per reward bracket. When the event is
+/// RANKING_RANK and one for the player, one RankingRewardSlot per reward bracket. The rankings are
+/// asked again (RANKING_RANK) when they are a minute old or a round has been played since
+/// (RankingResultPopup clears m_fLeaderBoardRefreshTime), and the rows follow the answer. When the event is
 /// over and rewards are pending, the reward button collects them one a click: the medal ranking
 /// reward (RANKING_GET_REWARD), then each open area's score reward (RANKING_GET_REWARD_SCORE). The popup is
 /// the "RankingTopInfoBasePopup" prefab of the "ranking" bundle, its rows the slot prefabs there.
@@ -13,6 +15,7 @@ using SimpleJSON;
 public class RankingTopInfoBasePopup : MonoBehaviour
 {
 	const float ROW_HEIGHT = 100f;
+	const float REFRESH_TIME = 60f;
 
 	private static RankingTopInfoBasePopup _instance = null;
 
@@ -56,22 +59,10 @@ public class RankingTopInfoBasePopup : MonoBehaviour
 		title.trueTypeFont = Config.Instance.FONT;
 		title.text = Extern.GetMsg("RANKING_TEXT1");
 
-		Transform list = transform.Find("BasePanel/RankingList");
-		GameObject rowPrefab = MyAssetBundle.LoadPrefab("ranking", "RankingTopInfoRankingSlot");
-		for (int i = 0; i < ranking.m_listLeaderBoardInfo.Count; i++)
-		{
-			RankingLeaderBoardInfo info = ranking.m_listLeaderBoardInfo[i];
-			RankingTopInfoRankingSlot slot = MakeRow<RankingTopInfoRankingSlot>(rowPrefab, list, i);
-			slot.InitData(info.m_nProfileIndex, info.m_nRankNum, info.m_strNickName, info.m_nMedalCount,
-				info.m_strID == ModelManager.Instance.GetUserData().UserID);
-		}
-
-		if (ranking.m_myLeaderBoardInfo != null)
-		{
-			RankingLeaderBoardInfo me = ranking.m_myLeaderBoardInfo;
-			RankingTopInfoRankingSlot mySlot = MakeRow<RankingTopInfoRankingSlot>(rowPrefab, transform.Find("BasePanel/MyRanking"), 0);
-			mySlot.InitData(ranking.m_nPhotoIndex, me.m_nRankNum, ranking.m_strNickName, me.m_nMedalCount, true);
-		}
+		SetRankingRows();
+		if (ranking.m_myLeaderBoardInfo == null || ranking.m_fLeaderBoardRefreshTime <= 0f
+			|| Time.time - ranking.m_fLeaderBoardRefreshTime >= REFRESH_TIME)
+			SendRankPacket();
 
 		// Brackets run from one past the previous bracket's last rank; the other reward is the rest.
 		List<RankingReward> rewards = ranking.RankReward();
@@ -100,6 +91,50 @@ public class RankingTopInfoBasePopup : MonoBehaviour
 		btnExit.onClick.Add(new EventDelegate(ClickClose));
 
 		PopupUIManager.Instance.StartOpenShow_GrowEdge(gameObject, gameObject, null);
+	}
+
+	// The rankers of the last RANKING_RANK, and the player's own row.
+	void SetRankingRows()
+	{
+		RankingEvent ranking = RankingEvent.Instance;
+		Transform list = transform.Find("BasePanel/RankingList");
+		Transform mine = transform.Find("BasePanel/MyRanking");
+		foreach (Transform parent in new Transform[] { list, mine })
+		{
+			foreach (RankingTopInfoRankingSlot old in parent.GetComponentsInChildren<RankingTopInfoRankingSlot>(true))
+				Destroy(old.gameObject);
+		}
+
+		GameObject rowPrefab = MyAssetBundle.LoadPrefab("ranking", "RankingTopInfoRankingSlot");
+		for (int i = 0; i < ranking.m_listLeaderBoardInfo.Count; i++)
+		{
+			RankingLeaderBoardInfo info = ranking.m_listLeaderBoardInfo[i];
+			RankingTopInfoRankingSlot slot = MakeRow<RankingTopInfoRankingSlot>(rowPrefab, list, i);
+			slot.InitData(info.m_nProfileIndex, info.m_nRankNum, info.m_strNickName, info.m_nMedalCount,
+				info.m_strID == ModelManager.Instance.GetUserData().UserID);
+		}
+
+		if (ranking.m_myLeaderBoardInfo != null)
+		{
+			RankingLeaderBoardInfo me = ranking.m_myLeaderBoardInfo;
+			RankingTopInfoRankingSlot mySlot = MakeRow<RankingTopInfoRankingSlot>(rowPrefab, mine, 0);
+			mySlot.InitData(ranking.m_nPhotoIndex, me.m_nRankNum, ranking.m_strNickName, me.m_nMedalCount, true);
+		}
+	}
+
+	void SendRankPacket()
+	{
+		RankingEvent.Instance.m_fLeaderBoardRefreshTime = Time.time;
+		Request req = new GameObject("Request").AddComponent<Request>();
+		req.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		req.JsonInsertString(RankingEvent.Instance.EventCode, "event_code");
+		req.DoneFun = delegate(JSONNode response, Errors error)
+		{
+			if (error == Errors.OK && this != null)
+				SetRankingRows();
+		};
+		req.m_nCmd = Cmds.RANKING_RANK;
+		VirtualServer.Instance.PushPacket(req);
 	}
 
 	T MakeRow<T>(GameObject prefab, Transform parent, int index) where T : Component

@@ -304,7 +304,7 @@ public class WorldManager : MonoBehaviour
 
 	/// <summary>
 	/// The ranking lobby, while the event runs or gives its rewards (RankingBoard, the menu's
-	/// ranking button).
+	/// ranking button), with the player's part in it (RANKING_INFO) that the lobby shows.
 	/// </summary>
 	public void GoRankingLobby()
 	{
@@ -316,10 +316,25 @@ public class WorldManager : MonoBehaviour
 		}
 
 		m_bEnableClick = false;
-		LoadMyAssetBundle.Instance.Load("ranking", delegate
+		Request req = new GameObject("Request").AddComponent<Request>();
+		req.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		req.JsonInsertString(RankingEvent.Instance.EventCode, "event_code");
+		req.DoneFun = delegate(JSONNode response, Errors error)
 		{
-			Extern.GoScene(SCENE.RANKING_LOBBY, Extern.m_CurScene);
-		}, true);
+			if (error == Errors.RANKING_CLOSE)
+				GameExtern.OkBox(Extern.GetMsg("RANKING_CLOSE"), delegate { NoticeManager.Instance.InitForOnlyRankingEvent(null); });
+			if (error != Errors.OK)
+			{
+				m_bEnableClick = true;
+				return;
+			}
+			LoadMyAssetBundle.Instance.Load("ranking", delegate
+			{
+				Extern.GoScene(SCENE.RANKING_LOBBY, Extern.m_CurScene);
+			}, true);
+		};
+		req.m_nCmd = Cmds.RANKING_INFO;
+		VirtualServer.Instance.PushPacket(req);
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ namespace GameServer
 		public const int NOT_ENOUGHT_COIN = 22, NOT_ENOUGHT_GEM = 23, NOT_ENOUGHT_ENERGY = 24, NOT_ENOUGHT_TIARA = 25, NOT_ENOUGHT_TICKET = 26;
 	}
 
-	public class Game
+	public partial class Game
 	{
 		class Fail : Exception
 		{
@@ -100,21 +100,8 @@ namespace GameServer
 			Add("user/restaurant_levelup", "RESTAURANT_LEVELUP", LevelUp);
 			Add("user/scenario/test", "SCENARIO_TEST", Empty);
 			Add("user/scenario/reward", "SCENARIO_REWARD", (u, q) => new JObject { ["isPostSend"] = 0 });
-			Add("ranking/", "RANKING_INFO", (u, q) => Ranking(u, "normal_stage", new JObject(), "winner_history", new JObject(), "medal_reward_step", new JArray()));
-			Add("ranking/rank", "RANKING_RANK", (u, q) => new JObject { ["top"] = new JArray() });
-			Add("ranking/pool", "RANKING_POOL", (u, q) => Ranking(u, "winner_history", new JObject()));
-			Add("ranking/stage/start", "RANKING_STAGE_START", (u, q) => Ranking(u, "use_item", new JArray(), "signed_key", Key()));
-			Add("ranking/stage/end/v3", "RANKING_STAGE_END", (u, q) => Ranking(u, "winner_history", new JObject(), "medal_reward_step", new JArray(), "medal_step", new JArray()));
-			Add("ranking/regist", "RANKING_REGIST", (u, q) =>
-			{
-				u.ranking_registered = true;
-				u.nickname = q.Str("nickname");
-				u.photo = q.Int("photo");
-				return Ranking(u);
-			});
+			AddRanking();
 			Add("shopv2/buy/product", "BUY_RANKING_TICKET", RankingTicket);
-			Add("ranking/reward", "RANKING_GET_REWARD", (u, q) => Ranking(u));
-			Add("ranking/reward/score", "RANKING_GET_REWARD_SCORE", (u, q) => Ranking(u));
 			Add("shopv2/compensationads", "COMPENSATION_ADS", Plain);
 			Add("user/vod", "ANNIVERSARY_VOD", Empty);
 			Add("stage/play_out", "PLAY_OUT", Empty);
@@ -906,20 +893,6 @@ namespace GameServer
 			Seen(u, id);
 			if (!u.ad_pass.ContainsKey(id) || u.ad_pass[id] == 0) throw new Fail(Codes.TRY_NEXT, Stamp(m_Now.Date.AddDays(1)));
 			u.ad_pass[id] = 0;
-		}
-
-		// ------------------------------------------------------------------ ranking (no event is running)
-
-		JObject Ranking(User u, params object[] extra)
-		{
-			var o = new JObject
-			{
-				["user"] = UserOut(u),
-				["ranking_stage"] = new JObject { ["Registered"] = u.ranking_registered ? 1 : 0, ["nickname"] = u.nickname, ["photo"] = u.photo },
-			};
-			for (int i = 0; i + 1 < extra.Length; i += 2)
-				o[(string)extra[i]] = JToken.FromObject(extra[i + 1]);
-			return o;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game's server and CDN: the console entry point. Settings (environment variables):
 // GAME_SERVER_PORT (default 8650), GAME_DATA (default: the data folder beside the program),
-// GAME_SERVER_STATE (default: server-state under the current directory).
+// GAME_SERVER_STATE (default: server-state under the current directory), GAME_RANKING_EVENT (Ranking.cs).
 using System;
 using System.IO;
 using System.Threading;

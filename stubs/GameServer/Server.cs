@@ -165,7 +165,11 @@ namespace GameServer
 			switch (path)
 			{
 				case "notice.txt":
-					return Notice(baseUrl);
+				{
+					JObject notice = Notice(baseUrl);
+					notice["ranking_event"] = Game.RankingNotice();
+					return notice;
+				}
 				case "accountv2/times":
 					type = "text/plain";
 					raw = Encoding.ASCII.GetBytes(Game.Stamp(DateTime.UtcNow));
@@ -254,8 +258,9 @@ namespace GameServer
 		/// CdnURL, AssetURL and their CN twins are format strings: {0} build, {1} static folder or
 		/// platform, {2} asset folder) and the folders under AssetVersion.Android."40500"; neutral
 		/// notice parts: system_notice (SystemNotice), game_notice (GameNotice), ranking_event
-		/// (RankingEvent; {} is no event); and the GameSetting notice keys: no update asked, no review
-		/// or test server, ads on, no event or season shop, a daily bonus of coins.
+		/// (RankingEvent; {} here, notice.txt puts Game.RankingNotice there); and the GameSetting notice
+		/// keys: no update asked, no review or test server, ads on, no event or season shop, a daily
+		/// bonus of coins.
 		/// </summary>
 		public static JObject Notice(string baseUrl)
 		{

@@ -33,9 +33,31 @@ namespace GameServer
 		public int daily_days;
 		/// <summary>Chef mission code → its count, -1 once its reward is claimed.</summary>
 		public Dictionary<string, int> missions = new Dictionary<string, int>();
-		public bool ranking_registered;
+		public Ranking ranking = new Ranking();
+	}
+
+	/// <summary>A user's part in the ranking event (event_code; a new event starts it over).</summary>
+	public class Ranking
+	{
+		public string event_code;
+		public bool registered;
 		public string nickname = string.Empty;
 		public int photo;
+		/// <summary>Ranking areas played: their stages with medals (star) and score.</summary>
+		public Dictionary<string, RankingArea> areas = new Dictionary<string, RankingArea>();
+		/// <summary>Medal mission steps reached (1-7).</summary>
+		public List<int> steps = new List<int>();
+		/// <summary>The stage started and not yet ended ("area:stage") and its signed key.</summary>
+		public string playing, signed_key;
+		/// <summary>Rewards collected after the event: "medal" for the medal ranking, area ids for the score rankings.</summary>
+		public List<string> rewarded = new List<string>();
+	}
+
+	public class RankingArea
+	{
+		public Dictionary<string, Best> stages = new Dictionary<string, Best>();
+		/// <summary>When the fifth stage was won: the player became the area's champion then.</summary>
+		public DateTime? champion;
 	}
 
 	public class Best { public int score, star; public DateTime date; }
@@ -134,6 +156,13 @@ namespace GameServer
 		{
 			string path = UserPath(id);
 			return File.Exists(path) ? JsonConvert.DeserializeObject<User>(File.ReadAllText(path), Json) : null;
+		}
+
+		/// <summary>Every user the state folder holds.</summary>
+		public IEnumerable<User> Users()
+		{
+			foreach (string path in Directory.GetFiles(m_Dir, "user-*.json"))
+				yield return JsonConvert.DeserializeObject<User>(File.ReadAllText(path), Json);
 		}
 
 		public void Save(User u)

@@ -17,8 +17,10 @@ namespace Game.Tests
 		public readonly string Dir;
 		public readonly StringWriter Out = new StringWriter();
 
-		public Play()
+		// rankingEvent: the server stand-in's GAME_RANKING_EVENT ("on", "reward"; null: no event).
+		public Play(string rankingEvent = null)
 		{
+			Environment.SetEnvironmentVariable("GAME_RANKING_EVENT", rankingEvent);
 			Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(Dir, "save"));
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
