@@ -249,6 +249,9 @@ namespace Player
 			Vector3 to = Find(words[1]).transform.position;
 			Engine.PointerDown(from);
 			Engine.Step();
+			// Some machines hand what they hold to the finger a frame after the press.
+			Engine.PointerMove(from);
+			Engine.Step();
 			GameObject held = Held();
 			Vector3 offset = held == null ? Vector3.zero : held.transform.position - from;
 			Vector3 end = new Vector3(to.x - offset.x, to.y - offset.y, to.z);

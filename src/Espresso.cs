@@ -22,6 +22,7 @@ public class Espresso : MonoBehaviour
 	float m_Time;
 	float m_OldTimeScale;
 	int m_ShotCnt;
+	StuffInfo m_ShotInfo;
 	Sound m_Sound;
 
 	public void InitEspresso(ModelManager model)
@@ -47,6 +48,7 @@ public class Espresso : MonoBehaviour
 			if (m_Time >= m_MachineInfo.OperationTime)
 			{
 				m_ShotCnt = m_MachineInfo.SlotCount;
+				m_ShotInfo = Brew();
 				SetEspressoMotion(ESPRESSO_MOTION.COMPLETE);
 			}
 		}
@@ -88,11 +90,25 @@ public class Espresso : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The machine takes what its recipe puts in (the coffee, as the steamer takes its milk) and
+	/// makes the shot, priced as its input.
+	/// </summary>
+	StuffInfo Brew()
+	{
+		m_MachineInfo.Clear();
+		foreach (StuffItems item in JsonParse.Instance.GetMachineFunc(m_MachineInfo.ID)[0].Input1)
+			m_MachineInfo.AddStuff(GameExtern.InputSutff(item));
+
+		int expire;
+		m_MachineInfo.Making(out expire);
+		return m_MachineInfo.Output[0];
+	}
+
 	void CreateShot()
 	{
-		// The shot is what the machine's recipe makes, priced as this stage's items are.
-		StuffItems id = JsonParse.Instance.GetMachineFunc(m_MachineInfo.ID)[0].Output[0];
-		StuffInfo info = GameManager.Instance.m_Info.GetInfo(id);
+		StuffInfo info = m_ShotInfo;
+		StuffItems id = info.ID;
 
 		GameObject obj = Instantiate(MyAssetBundle.LoadPrefab(GameExtern.Instance.GetAreaString(), id.ToString())) as GameObject;
 		MyAssetBundle.ChangeShader(obj);

@@ -186,6 +186,11 @@ public abstract class GameManager : MonoBehaviour
 		m_SelectPos = obj.transform.position;
 		m_bSelectNew = IsMadeForDrag(obj);
 		ActionCallBack(obj, "catch");
+
+		// An item may rest with its collider off (a cooker's rice, taken from its basket); held,
+		// it must meet its targets. Its maker turns it off again when it goes back (DeleteRice).
+		foreach (BoxCollider2D col in obj.GetComponents<BoxCollider2D>())
+			col.enabled = true;
 	}
 
 	/// <summary>

@@ -153,10 +153,12 @@ namespace Game.Tests
 		[Fact]
 		public void LockedRestaurantOpensForCoins()
 		{
-			play.Do("call WorldManager.CollisionObject Shop_A_0004", "wait 2", "press OpenBtn_2", "wait 1", "press BtnYes", "wait 2");
+			play.Do("call WorldManager.CollisionObject Shop_A_0004", "wait 2", "press OpenBtn_2", "wait 1", "press BtnYes");
+			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("OPEN_NEW_STORE")), 2), "no opening message:\n" + play.Out);
 			Assert.Equal(0, User.Coin);
 			Assert.True(ModelManager.Instance.GetStageModel().GetAreaStars(AreaItems.A_0004) >= 0);
-			AssertShows(Extern.GetMsg("OPEN_NEW_STORE"));
+			// When its opening has played, the new restaurant's stage map follows.
+			Assert.True(Play.RunUntil(() => Engine.CurrentScene == "CIRCLE_STAGE", 5));
 		}
 
 		[Fact]
