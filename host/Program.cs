@@ -28,7 +28,7 @@ namespace Player
 		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
 			{ "LOGO", new[] { "LogoManager" } },
-			{ "TITLE", new[] { "GlobalTitleManager" } },
+			{ "TITLE", new[] { "CMPGDPRUtils:GDPRDialogReceiver", "GlobalTitleManager" } },
 			{ "FIRST_INTRO", new[] { "UI Root/IntroText:UILabel", "UI Root/SkipText:UILabel", "UI Root/BtnSkip:UIButton,BoxCollider", "FirstIntro" } },
 			{ "SECOND_INTRO", new[] { "UI Root/IntroText:UILabel", "UI Root/SkipText:UILabel", "UI Root/BtnSkip:UIButton,BoxCollider", "SecondIntro" } },
 			{ "FIRST_WORLD", new[] { "WorldManager" } },

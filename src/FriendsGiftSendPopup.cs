@@ -379,7 +379,7 @@ public class FriendsGiftSendPopup : MonoBehaviour
 		UnityEngine.Transform checker = btnAllSelect.transform.Find("Checker");
 
 		// The marker's visibility is the select-all state. Deselect only clears CHECK, and select
-		// only promotes NONE, so sent friends are never touched.
+		// checks every friend not yet sent, so sent friends are never touched.
 		if (checker.gameObject.activeInHierarchy)
 		{
 			// 전체 선택 해제
@@ -398,7 +398,7 @@ public class FriendsGiftSendPopup : MonoBehaviour
 
 			for (int i = 0; i < iMaxCellCount; ++i)
 			{
-				if (giftFriendsList[i].SEND_TICKET == (int)TICKET_GIFT_STATE.NONE)
+				if (giftFriendsList[i].SEND_TICKET != (int)TICKET_GIFT_STATE.SEND)
 					giftFriendsList[i].SEND_TICKET = (int)TICKET_GIFT_STATE.CHECK;
 			}
 		}

@@ -755,6 +755,10 @@ public abstract class GameManager : MonoBehaviour
 			}
 		}
 
+		// Once the area's master mode is cleared, a master stage is won once a day (till a reset).
+		if (ext.m_GameMode == GameMode.MASTER && error == Errors.NO_ERROR && m_Star > 0 && ModelManager.Instance.GetStageModel().GetMasterClear(ext.AreaItem))
+			ModelManager.Instance.GetStageModel().SetClearMasterChallengeStage(ext.MasterStage);
+
 		int tiara = output != null ? output["user"]["add_tiara"].AsInt : 0;
 		ChairManager chair = ChairManager.Instance;
 		ResultPopup.Instance.Init(chair.m_Receipts, chair.m_Tip, m_TimeBonus, tiara, m_OldStar, m_OldScore,

@@ -52,7 +52,7 @@ public class TimeControl : MonoBehaviour
                 }
             }
 
-            yield return new WaitForSeconds(CHECK_TIME);
+            yield return new WaitForSeconds(_check_time);
         }
     }
 

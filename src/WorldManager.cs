@@ -114,6 +114,10 @@ public class WorldManager : MonoBehaviour
 		}
 		SetChangeSkinWorldNorma();
 
+		// The expiry timers of the event costumes she owns start checking once she is on the map.
+		if (FindObjectOfType(typeof(EventCostumeExpireControl)) != null)
+			EventCostumeExpireControl.Instance.CheckTimeBonus();
+
 		// Coming from the second world's intro, the player is told the new world is open.
 		if (GameSetting.Instance.CurWorld == WORLD.SECOND_WORLD && GameSetting.Instance.AlertMsgOfSecondWorld)
 		{

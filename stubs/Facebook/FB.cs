@@ -2,9 +2,11 @@
 // succeeds at once; login, the signed-in user and the friend list come from the settings GAME_FB_USER
 // ("id" or "id:name"; empty = nobody can log in, so a default run is a guest) and GAME_FB_FRIENDS
 // ("id,id:name,..."). Graph calls, app requests and shares answer from them; Canvas.Pay is never paid.
-// Callbacks are called synchronously.
+// As the SDK keeps its access token in the app's storage, a login is kept in GAME_SAVE_DIR (default
+// "save") until LogOut, and FB.Init restores it. Callbacks are called synchronously.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 
 namespace Facebook.Unity
@@ -44,6 +46,8 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
 			IsInitialized = true;
+			if (File.Exists(TokenPath))
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = File.ReadAllText(TokenPath) };
 			if (onInitComplete != null)
 				onInitComplete();
 		}
@@ -56,13 +60,24 @@ namespace Facebook.Unity
 		{
 			string[] user = Split(Setting("GAME_FB_USER"));
 			if (user != null)
+			{
 				AccessToken.CurrentAccessToken = new AccessToken { UserId = user[0] };
+				Directory.CreateDirectory(Path.GetDirectoryName(TokenPath));
+				File.WriteAllText(TokenPath, user[0]);
+			}
 			Answer(callback, user == null ? Cancel() : new Result(null, "{\"user_id\":" + Quote(user[0]) + "}", false));
 		}
 
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+			if (File.Exists(TokenPath))
+				File.Delete(TokenPath);
+		}
+
+		static string TokenPath
+		{
+			get { return Path.Combine(Path.GetFullPath(Setting("GAME_SAVE_DIR").Length > 0 ? Setting("GAME_SAVE_DIR") : "save"), "facebook_token"); }
 		}
 
 		// Graph API: "me", "me/friends" and "me/apprequests" are read from the settings; DELETE is accepted.

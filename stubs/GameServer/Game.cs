@@ -17,6 +17,7 @@ namespace GameServer
 	{
 		public const int NO_ERROR = 0;
 		public const int REQUIRE_FIELD = 2, NO_ACCOUNT = 3, WRONG_PASSWORD = 5, EXIST_EMAIL = 6, TRY_NEXT = 14;
+		public const int BLACK_LIST = 9, REQUESTED_UNLINK = 11;
 		public const int NOT_FOUND_PRODUCT = 18, ALREADY_BUY = 20, NOT_EXIST_ITEM = 21;
 		public const int NOT_ENOUGHT_COIN = 22, NOT_ENOUGHT_GEM = 23, NOT_ENOUGHT_ENERGY = 24, NOT_ENOUGHT_TIARA = 25, NOT_ENOUGHT_TICKET = 26;
 	}
@@ -64,7 +65,7 @@ namespace GameServer
 			Add("stage/master/start", "MASTER_STAGE_START", (u, q) => StageStart(u, q, true));
 			Add("stage/master/clear/v3", "MASTER_STAGE_CLEAR", (u, q) => StageClear(u, q, true));
 			Add("account/merge", "FACEBOOK", (u, q) => new JObject { ["assign_userid"] = u.user_id });
-			Add("stage/scorev2", "FRIEND_SCORE", (u, q) => new JObject { ["scores"] = new JObject() });
+			Add("stage/scorev2", "FRIEND_SCORE", FriendScore);
 			Add("shopv3/info", "SHOP_INFO", (u, q) => new JObject { ["product_id"] = q.Str("product_id") });
 			foreach (string market in new[] { "tester", "android", "ios", "wechat", "facebook" })
 				Add("shopv3/buy/" + market, "SHOP_" + (market == "tester" ? "TESTER" : market.ToUpperInvariant()), Unpaid);
@@ -86,11 +87,11 @@ namespace GameServer
 			Add("shopv2/buy/custume/free", "EVENT_COSTUME_BUY", (u, q) => { throw new Fail(Codes.NOT_FOUND_PRODUCT); });
 			Add("social/", "SOCIAL", Social);
 			Add("social/invitev2", "SOCIAL_INVITE", (u, q) => new JObject { ["user"] = UserOut(u), ["invite"] = Invite() });
-			Add("social/gift/sendv2", "SOCIAL_GIFT_SEND", (u, q) => new JObject { ["user"] = UserOut(u), ["gift"] = new JObject { ["today_sent"] = new JArray() } });
-			Add("social/gift/recive", "SOCIAL_GIFT_RECIVE", Plain);
+			Add("social/gift/sendv2", "SOCIAL_GIFT_SEND", GiftSend);
+			Add("social/gift/recive", "SOCIAL_GIFT_RECIVE", GiftReceive);
 			Add("shopv2/buy/energy", "VITAMIN_SHOP", EnergyShop);
-			Add("stage/challenge", "STAGE_CHALLENGE", Challenge);
-			Add("stage/challenge/reset", "STAGE_CHALLENGE_RESET", Challenge);
+			Add("stage/challenge", "STAGE_CHALLENGE", (u, q) => Challenge(u, q, false));
+			Add("stage/challenge/reset", "STAGE_CHALLENGE_RESET", (u, q) => Challenge(u, q, true));
 			Add("user/tv/ads", "TV_ADS", (u, q) => { u.tv_ads++; return Plain(u, q); });
 			Add("social/request/timebonus", "REQUEST_TIME_BONUS", Empty);
 			Add("social/post/recive", "POST_RECV", PostRecv);
@@ -99,7 +100,7 @@ namespace GameServer
 			Add("user/ingame/event/reward", "CHEFMISSION_REWARD", MissionReward);
 			Add("user/restaurant_levelup", "RESTAURANT_LEVELUP", LevelUp);
 			Add("user/scenario/test", "SCENARIO_TEST", Empty);
-			Add("user/scenario/reward", "SCENARIO_REWARD", (u, q) => new JObject { ["isPostSend"] = 0 });
+			Add("user/scenario/reward", "SCENARIO_REWARD", ScenarioReward);
 			AddRanking();
 			Add("shopv2/buy/product", "BUY_RANKING_TICKET", RankingTicket);
 			Add("shopv2/compensationads", "COMPENSATION_ADS", Plain);
@@ -142,6 +143,7 @@ namespace GameServer
 			{
 				JObject output = cmd.Value(u, new Req(request));
 				output["ingame_event_status"] = Missions(u);
+				output["scenario"] = new JObject(u.scenario.Select(p => new JProperty(p.Key, new JObject { ["status"] = p.Value })));
 				m_Store.Save(u);
 				return output;
 			}
@@ -294,7 +296,7 @@ namespace GameServer
 			}
 			o["hash"] = new JObject { ["area"] = Sha1(u.areas.Select(a => a + ":" + Stars(u, a))), ["quest"] = Sha1(u.quests), ["item"] = item, ["stage"] = stage, ["mstage"] = mstage };
 			o["costume"] = JObject.FromObject(u.costumes);
-			o["event_costume"] = new JObject();
+			o["event_costume"] = new JObject(u.event_costumes.Select(p => new JProperty(p.Key, new JArray(p.Value.Select(e => new JObject { ["id"] = e.id, ["event_code"] = e.event_code, ["expire_date"] = Stamp(e.expire_date) })))));
 			o["equip"] = JObject.FromObject(u.equip);
 			return o;
 		}
@@ -308,9 +310,9 @@ namespace GameServer
 				["area"] = area,
 				["stage"] = new JArray(Bests(u.stages, area).Select(p => new JObject { ["stage"] = int.Parse(p.Key), ["score"] = p.Value.score, ["star"] = p.Value.star })),
 				["mstages"] = MasterBests(u, area),
-				["master_clear"] = 0,
+				["master_clear"] = MasterClear(u, area) ? 1 : 0,
 				["today"] = Stamp(today),
-				["master_challenge"] = Challenge(),
+				["master_challenge"] = ChallengeOut(u, area),
 			};
 		}
 
@@ -319,14 +321,58 @@ namespace GameServer
 			return new JArray(Bests(u.mstages, area).Select(p => new JObject { ["stage"] = int.Parse(p.Key), ["score"] = p.Value.score, ["star"] = p.Value.star, ["date"] = Stamp(p.Value.date) }));
 		}
 
-		static JObject Challenge()
+		/// <summary>The area's master mode is cleared when each of its master stages has a star.</summary>
+		bool MasterClear(User u, string area)
 		{
-			return new JObject { ["today"] = "", ["reset_count"] = 0, ["stage"] = new JArray() };
+			int count = (Doc(area)["master"] as JObject)?.Count ?? 0;
+			Dictionary<string, Best> bests = Bests(u.mstages, area);
+			Best b;
+			return count > 0 && Enumerable.Range(1, count).All(i => bests.TryGetValue(i.ToString(), out b) && b.star > 0);
 		}
 
-		JObject Challenge(User u, Req q)
+		/// <summary>
+		/// The day's master area, whose cleared master stages can be won again that day (DailyData's
+		/// "master"): the user's areas that have master stages take turns, one a UTC day.
+		/// </summary>
+		string MasterArea(User u)
 		{
-			return new JObject { ["user"] = UserOut(u), ["area"] = q.Str("area_id"), ["today"] = Stamp(m_Now.Date), ["master_challenge"] = Challenge() };
+			List<string> areas = u.areas.Where(a => (Doc(a)["master"] as JObject)?.Count > 0).ToList();
+			return areas.Count == 0 ? string.Empty : areas[(int)(m_Now.Date.Ticks / TimeSpan.TicksPerDay % areas.Count)];
+		}
+
+		/// <summary>Today's challenge of the area (its resets, the stages won since the last one); a new day starts a new one.</summary>
+		MasterDay Today(User u, string area)
+		{
+			MasterDay d;
+			if (!u.master.TryGetValue(area, out d) || d.day != m_Now.Date)
+				u.master[area] = d = new MasterDay { day = m_Now.Date };
+			return d;
+		}
+
+		/// <summary>The challenge as StageModel.SetMasterChallenge reads it: none ("today" empty) but in the day's master area once cleared.</summary>
+		JObject ChallengeOut(User u, string area)
+		{
+			if (!MasterClear(u, area) || MasterArea(u) != area)
+				return new JObject { ["today"] = "", ["reset_count"] = 0, ["stage"] = new JArray() };
+			MasterDay d = Today(u, area);
+			return new JObject { ["today"] = Stamp(d.day), ["reset_count"] = d.reset_count, ["stage"] = new JArray(d.stages) };
+		}
+
+		/// <summary>STAGE_CHALLENGE answers the day's challenge; STAGE_CHALLENGE_RESET opens its won stages again for the area's next reset price in gems (reset1 … reset5).</summary>
+		JObject Challenge(User u, Req q, bool reset)
+		{
+			string area = q.Str("area_id");
+			int gem = 0;
+			if (reset)
+			{
+				MasterDay d = Today(u, area);
+				JToken info = Doc("area")[area]?["info"];
+				gem = (int?)info?["reset" + Math.Min(d.reset_count + 1, 5)] ?? 0;
+				Pay(u, Price(0, gem));
+				d.reset_count++;
+				d.stages.Clear();
+			}
+			return new JObject { ["user"] = UserOut(u, "add_gem", -gem), ["area"] = area, ["today"] = Stamp(m_Now.Date), ["master_challenge"] = ChallengeOut(u, area) };
 		}
 
 		/// <summary>Opening a restaurant: open_type 0-3 picks the prices gem1/cony1 … gem4/cony4 of the area record.</summary>
@@ -384,8 +430,11 @@ namespace GameServer
 		/// <summary>
 		/// Keeps the best score and stars of the stage and adds the coins the client reports, and in
 		/// normal mode a gem for each star the stage earns for the first time (the result popup shows
-		/// one per new star). Request: area_id, stage, score, coin, and star (when absent, the stars
-		/// are counted from the stage's "star" thresholds).
+		/// one per new star); in master mode the stage's tara_reward for the stars won (1, 2, 3 stars:
+		/// its first, second, third number), and a stage won once master mode was cleared is done for
+		/// the day. The first win of a stage opens its gift box (event_type GB_0001 gems, GB_0002
+		/// coins, GB_0005 tiaras: event_value). Request: area_id, stage, score, coin, and star (when
+		/// absent, the stars are counted from the stage's "star" thresholds).
 		/// </summary>
 		JObject StageClear(User u, Req q, bool master)
 		{
@@ -398,17 +447,32 @@ namespace GameServer
 				star = t == null ? 0 : t.Count(x => score >= (int)x);
 			}
 			Dictionary<string, Best> bests = Bests(master ? u.mstages : u.stages, area);
+			if (master && star > 0 && MasterClear(u, area) && MasterArea(u) == area && !Today(u, area).stages.Contains(stage))
+				Today(u, area).stages.Add(stage);
 			Best b;
 			if (!bests.TryGetValue(stage.ToString(), out b))
 				bests[stage.ToString()] = b = new Best();
 			int gem = master ? 0 : Math.Max(0, star - b.star);
+			JToken setting = StageSetting(area, stage, master);
+			int tiara = master && star > 0 ? (int?)setting?["tara_reward"]?[Math.Min(star, 3) - 1] ?? 0 : 0;
+			u.tiara += tiara;
+			if (b.star == 0 && star > 0)
+			{
+				int value = (int?)setting?["event_value"] ?? 0;
+				switch ((string)setting?["event_type"])
+				{
+					case "GB_0001": u.gem += value; break;
+					case "GB_0002": u.coin += value; break;
+					case "GB_0005": u.tiara += value; break;
+				}
+			}
 			b.score = Math.Max(b.score, score);
 			b.star = Math.Max(b.star, star);
 			b.date = m_Now;
 			u.coin += coin;
 			u.gem += gem;
 			JToken best = master ? (JToken)MasterBests(u, area) : new JArray(new JObject { ["stage"] = stage, ["score"] = b.score, ["star"] = b.star });
-			return new JObject { ["user"] = UserOut(u, "add_coin", coin, "add_gem", gem), ["best"] = best };
+			return new JObject { ["user"] = UserOut(u, "add_coin", coin, "add_gem", gem, "add_tiara", tiara), ["best"] = best };
 		}
 
 		// ------------------------------------------------------------------ items
@@ -597,9 +661,82 @@ namespace GameServer
 		{
 			return new JObject
 			{
-				["gift"] = new JObject { ["post_list"] = PostsOut(u), ["today_sent"] = new JArray(), ["received"] = new JArray() },
+				["gift"] = new JObject { ["post_list"] = PostsOut(u), ["today_sent"] = SentToday(u), ["received"] = new JArray(u.gifts.Select(g => new JObject { ["user_id"] = g.Key, ["count"] = g.Value })) },
 				["invite"] = Invite(),
 			};
+		}
+
+		/// <summary>The Facebook friends sent a gift today (UTC day); a new day starts the list over.</summary>
+		JArray SentToday(User u)
+		{
+			if (u.gift_day != m_Now.Date)
+			{
+				u.gift_day = m_Now.Date;
+				u.gift_sent.Clear();
+			}
+			return new JArray(u.gift_sent);
+		}
+
+		/// <summary>
+		/// A gift ticket to each target (Facebook ids "id|id") not sent one today; a target who is a user of
+		/// this server finds it among the received gifts, under the sender's social_id. The sender earns
+		/// facebookgiftcoin coins a gift.
+		/// </summary>
+		JObject GiftSend(User u, Req q)
+		{
+			SentToday(u);
+			string from = q.Str("social_id");
+			int sent = 0;
+			foreach (string id in q.List("target", '|'))
+			{
+				if (u.gift_sent.Contains(id)) continue;
+				u.gift_sent.Add(id);
+				sent++;
+				string friendId = m_Store.Linked("facebook:" + id);
+				if (friendId == null || friendId == u.user_id) continue;
+				User f = m_Store.Load(friendId);
+				int n;
+				f.gifts.TryGetValue(from, out n);
+				f.gifts[from] = n + 1;
+				m_Store.Save(f);
+			}
+			int coin = sent * Setting("facebookgiftcoin");
+			u.coin += coin;
+			return new JObject { ["user"] = UserOut(u, "add_coin", coin), ["gift"] = new JObject { ["today_sent"] = SentToday(u) } };
+		}
+
+		/// <summary>Every waiting gift becomes a ticket.</summary>
+		JObject GiftReceive(User u, Req q)
+		{
+			int tickets = u.gifts.Values.Sum();
+			u.gifts.Clear();
+			u.ticket += tickets;
+			return new JObject { ["user"] = UserOut(u, "add_ticket", tickets) };
+		}
+
+		/// <summary>
+		/// The normal-stage scores of the asked Facebook ids ("id|id") who are users of this server:
+		/// scores{id: {area: {complete_stage, stage_N: {score}}}}, complete_stage the last stage with stars.
+		/// </summary>
+		JObject FriendScore(User u, Req q)
+		{
+			var scores = new JObject();
+			foreach (string id in q.List("socialid", '|'))
+			{
+				string userId = m_Store.Linked("facebook:" + id);
+				User f = userId == null ? null : userId == u.user_id ? u : m_Store.Load(userId);
+				if (f == null) continue;
+				var areas = new JObject();
+				foreach (var area in f.stages)
+				{
+					var o = new JObject { ["complete_stage"] = area.Value.Where(s => s.Value.star > 0).Select(s => int.Parse(s.Key)).DefaultIfEmpty(0).Max() };
+					foreach (var stage in area.Value)
+						o["stage_" + stage.Key] = new JObject { ["score"] = stage.Value.score };
+					areas[area.Key] = o;
+				}
+				scores[id] = areas;
+			}
+			return new JObject { ["scores"] = scores };
 		}
 
 		/// <summary>Claims posts (what each holds is added) and answers the totals as add_*.</summary>
@@ -668,6 +805,27 @@ namespace GameServer
 			return new JObject();
 		}
 
+		/// <summary>
+		/// A watched story is played (1). A new one (2) whose scenario.json entry names a gift ({MoneyTypes
+		/// number: amount}) sends it as a post (isPostSend 1).
+		/// </summary>
+		JObject ScenarioReward(User u, Req q)
+		{
+			string story = q.Str("story");
+			int status;
+			bool isNew = u.scenario.TryGetValue(story, out status) && status == 2;
+			u.scenario[story] = 1;
+			JObject gift = Doc("scenario")["story"]?[story]?["gift"] as JObject;
+			if (!isNew || gift == null)
+				return new JObject { ["isPostSend"] = 0 };
+			u.posts.Add(new Post
+			{
+				post_id = Key(), title = "Story gift", content = "A gift for watching a story.", expire_date = m_Now.AddDays(30),
+				reward = gift.Properties().ToDictionary(p => int.Parse(p.Name), p => (int)p.Value),
+			});
+			return new JObject { ["isPostSend"] = 1 };
+		}
+
 		/// <summary>An energy pack of shop_display "10": price gems for charge energy and freetime seconds of free play.</summary>
 		JObject EnergyShop(User u, Req q)
 		{
@@ -734,7 +892,7 @@ namespace GameServer
 
 		// ------------------------------------------------------------------ login calendar, pets, rewarded ads
 
-		/// <summary>The first call of a UTC day claims the next day of the notice's calendar (new 1); later calls show it again (new 0).</summary>
+		/// <summary>The first call of a UTC day claims the next day of the notice's calendar (new 1); later calls show it again (new 0). "master" is the day's master area.</summary>
 		JObject Daily(User u, Req q)
 		{
 			var adds = new List<object>();
@@ -749,7 +907,7 @@ namespace GameServer
 				u.daily_days++;
 				u.daily_date = m_Now.Date;
 			}
-			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["bonus"] = new JObject { ["id"] = (u.daily_days - 1) % 28, ["new"] = claim ? 1 : 0 } };
+			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["bonus"] = new JObject { ["id"] = (u.daily_days - 1) % 28, ["new"] = claim ? 1 : 0, ["master"] = MasterArea(u) } };
 		}
 
 		/// <summary>

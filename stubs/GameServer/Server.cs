@@ -1,5 +1,7 @@
 // Stand-in for the game's server and CDN: one HttpListener on 127.0.0.1 that answers by path.
-//   notice.txt                      the notice/config JSON (server URLs for Network.SetIP, notices, ranking)
+//   notice.txt                      the notice/config JSON (server URLs for Network.SetIP, notices, ranking);
+//                                   the setting GAME_NOTICE names a JSON file whose keys replace its own
+//   notice/<file>                   the files beside that JSON file (a game notice's image)
 //   accountv2/..., support/..., account/unlink/cancel   account and session calls (plain JSON)
 //   game/<command path>             the 66 commands (Rijndael-256, see Crypto and Game)
 //   cdn/<build>/<folder>/<file>     game.txt, MySource_StaticFiles.zip and the loose data files
@@ -115,6 +117,7 @@ namespace GameServer
 				}
 				else
 				{
+					form["Authorization"] = ctx.Request.Headers["Authorization"] ?? string.Empty;
 					JObject reply = Account(path, form, baseUrl, ref status, ref type, out answer);
 					if (reply != null)
 					{
@@ -168,6 +171,9 @@ namespace GameServer
 				{
 					JObject notice = Notice(baseUrl);
 					notice["ranking_event"] = Game.RankingNotice();
+					string extra = Environment.GetEnvironmentVariable("GAME_NOTICE");
+					if (!string.IsNullOrEmpty(extra))
+						notice.Merge(JObject.Parse(File.ReadAllText(extra)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
 					return notice;
 				}
 				case "accountv2/times":
@@ -193,10 +199,33 @@ namespace GameServer
 				case "accountv2/sign/facebook":
 				case "accountv2/sign/wechat":
 					return SignIn(path.Substring(path.LastIndexOf('/') + 1), form);
-				case "accountv2/privacy_policy/agree":
-				case "support/push/regist2":
 				case "account/unlink/cancel":
+				{
+					// Authorization: "Bearer {<app>-<user id>}".
+					string auth = Field(form, "Authorization");
+					User u = Store.Load(auth.Substring(auth.LastIndexOf('-') + 1).TrimEnd('}'));
+					if (u == null) return Result(Codes.NO_ACCOUNT);
+					u.unlink_time = null;
+					Store.Save(u);
 					return Result(Codes.NO_ERROR);
+				}
+				case "accountv2/privacy_policy/agree":
+				{
+					User u = Store.Load(Field(form, "user_id"));
+					if (u == null) return Result(Codes.NO_ACCOUNT);
+					u.privacy_policy = Field(form, "policyversion");
+					Store.Save(u);
+					return Result(Codes.NO_ERROR);
+				}
+				case "support/push/regist2":
+					return Result(Codes.NO_ERROR);
+			}
+			string noticeFile = Environment.GetEnvironmentVariable("GAME_NOTICE");
+			if (path.StartsWith("notice/") && !string.IsNullOrEmpty(noticeFile) && File.Exists(Path.Combine(Path.GetDirectoryName(noticeFile), path.Substring(7))))
+			{
+				raw = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(noticeFile), path.Substring(7)));
+				type = "image/png";
+				return null;
 			}
 			status = 404;
 			raw = new byte[0];
@@ -231,6 +260,14 @@ namespace GameServer
 			else
 				userId = Store.UserFor(kind + ":" + Field(form, "socialid"));
 
+			User user = Store.Load(userId);
+			if (user.blacklisted) return Result(Codes.BLACK_LIST);
+			if (user.unlink_time != null)
+			{
+				JObject unlink = Result(Codes.REQUESTED_UNLINK);
+				unlink["unlink_time"] = Game.Stamp(user.unlink_time.Value);
+				return unlink;
+			}
 			var session = new Session { UserId = userId, EncryptKey = Random32() };
 			string key = Random32();
 			m_Sessions[key] = session;

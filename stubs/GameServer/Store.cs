@@ -17,13 +17,17 @@ namespace GameServer
 		/// <summary>area → stage → best; master stages keep their play date.</summary>
 		public Dictionary<string, Dictionary<string, Best>> stages = new Dictionary<string, Dictionary<string, Best>>();
 		public Dictionary<string, Dictionary<string, Best>> mstages = new Dictionary<string, Dictionary<string, Best>>();
+		/// <summary>area → the day's master challenge once the area's master stages are cleared.</summary>
+		public Dictionary<string, MasterDay> master = new Dictionary<string, MasterDay>();
 		/// <summary>area → func id ("0" operation … "5" bonus) → item → level, for upgraded items.</summary>
 		public Dictionary<string, Dictionary<string, Dictionary<string, int>>> items = new Dictionary<string, Dictionary<string, Dictionary<string, int>>>();
 		public Dictionary<string, int> triggers = new Dictionary<string, int>();
 		public Dictionary<string, Quest> quests = new Dictionary<string, Quest>();
 		public List<Post> posts = new List<Post>();
-		/// <summary>CostumeParts number → owned costume ids, and the worn id (or event key) per part.</summary>
-		public Dictionary<string, List<string>> costumes = new Dictionary<string, List<string>>();
+		/// <summary>CostumeParts number → owned costume ids (the four defaults from the start), and the worn id (or event key) per part.</summary>
+		public Dictionary<string, List<string>> costumes = new Dictionary<string, List<string>> { ["0"] = new List<string> { "CUS_1000" }, ["1"] = new List<string> { "CUS_2000" }, ["2"] = new List<string> { "CUS_3000" }, ["3"] = new List<string> { "CUS_5000" } };
+		/// <summary>CostumeParts number → event costumes owned until their expire_date.</summary>
+		public Dictionary<string, List<EventWear>> event_costumes = new Dictionary<string, List<EventWear>>();
 		public Dictionary<string, string> equip = new Dictionary<string, string> { ["0"] = "CUS_1000", ["1"] = "CUS_2000", ["2"] = "CUS_3000", ["3"] = "CUS_5000" };
 		public Dictionary<string, DateTime> restaurant_time = new Dictionary<string, DateTime>();
 		public Dictionary<string, int> restaurant_level = new Dictionary<string, int>();
@@ -34,6 +38,17 @@ namespace GameServer
 		/// <summary>Chef mission code → its count, -1 once its reward is claimed.</summary>
 		public Dictionary<string, int> missions = new Dictionary<string, int>();
 		public Ranking ranking = new Ranking();
+		/// <summary>Story → StoryStatus number (0 closed, 1 played, 2 new); a story not named is locked.</summary>
+		public Dictionary<string, int> scenario = new Dictionary<string, int>();
+		/// <summary>A blocked account; an account whose deletion was asked, final at unlink_time.</summary>
+		public bool blacklisted;
+		public DateTime? unlink_time;
+		/// <summary>The privacy policy version the player agreed to at the title.</summary>
+		public string privacy_policy;
+		/// <summary>Friends' gift tickets waiting, by the sender's Facebook id; the Facebook ids sent one on gift_day (UTC day).</summary>
+		public Dictionary<string, int> gifts = new Dictionary<string, int>();
+		public DateTime gift_day;
+		public List<string> gift_sent = new List<string>();
 	}
 
 	/// <summary>A user's part in the ranking event (event_code; a new event starts it over).</summary>
@@ -60,7 +75,10 @@ namespace GameServer
 		public DateTime? champion;
 	}
 
+	public class EventWear { public string id, event_code; public DateTime expire_date; }
 	public class Best { public int score, star; public DateTime date; }
+	/// <summary>A day of master challenges: the resets bought that day and the master stages won since the last one.</summary>
+	public class MasterDay { public DateTime day; public int reset_count; public List<int> stages = new List<int>(); }
 	public class Quest { public int count, status; }
 	public class Post
 	{
@@ -123,6 +141,13 @@ namespace GameServer
 				SaveAccounts();
 			}
 			return id;
+		}
+
+		/// <summary>The user linked to a device or social id, or null.</summary>
+		public string Linked(string link)
+		{
+			string id;
+			return m_Accounts.links.TryGetValue(link, out id) ? id : null;
 		}
 
 		/// <summary>A new player: full energy, some coins, gems and tiaras, the first restaurant open and a welcome post.</summary>
