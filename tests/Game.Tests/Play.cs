@@ -1,6 +1,7 @@
 // Runs the game in a test as the player does: a fresh save folder, the server stand-in in process on a
 // free port, the engine reset, and the player's commands.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -76,6 +77,55 @@ namespace Game.Tests
 				"type PanelSignUp/text_input_id " + email, "type PanelSignUp/text_input_password " + password,
 				"press btn_sign_up", "press BtnYes", "wait 1", "press BtnOk");
 			Assert.True(RunUntil(() => Shows("TouchScreenUI")), "no touch screen:\n" + Out);
+		}
+
+		// A new guest given what earlier play would have left: the grill's first stage and the area's normal
+		// stages up to `won` won with three stars, every restaurant up to `area` open, in the server's record.
+		// The next start goes to the restaurant's world (world 2 by the limousine, its intro skipped) and
+		// enters the restaurant by its star (in world 1 the first touch collects its income); the level-ups
+		// and quests that the stage map brings are closed.
+		public void EnterStageMap(int area, int won = 0)
+		{
+			string id = string.Format("A_{0:0000}", area);
+			SignUp();
+			GameServer.User u = Server.Store.Load(GameSetting.Instance.UserID);
+			u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } };
+			if (!u.stages.ContainsKey(id))
+				u.stages[id] = new Dictionary<string, GameServer.Best>();
+			for (int i = 1; i <= won; i++)
+				u.stages[id][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
+			for (int i = 1; i <= area; i++)
+			{
+				if (!u.areas.Contains(string.Format("A_{0:0000}", i)))
+					u.areas.Add(string.Format("A_{0:0000}", i));
+			}
+			Server.Store.Save(u);
+
+			Launch();
+			Assert.True(RunUntil(() => Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+			Do("touch TouchScreenUI", "wait 3");
+			Assert.Equal("FIRST_WORLD", Engine.CurrentScene);
+			if (Shows("DailyRewardPopup"))
+				Do("wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
+			string shop = "Shop_" + id + "/StarIcon";
+			if (area >= 13)
+			{
+				Do("touch Limousine", "wait 2", "press BtnSkip", "wait 3");
+				Assert.True(Engine.CurrentScene == "SECOND_WORLD", "not in world 2:\n" + Tail());
+				Do("touch " + shop, "wait 2");
+			}
+			else
+				Do("touch " + shop, "wait 1", "press Get/btn", "wait 1", "touch " + shop, "wait 2");
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
+			for (int i = 0; i < 10 && (Shows("LevelUpPopup") || Shows("QuestPopup")); i++)
+				Do(Shows("LevelUpPopup") ? "press LevelUpPopup/Bg/CloseBtn" : "press QuestPopup/Bg/OkBtn", "wait 1");
+		}
+
+		// What the player shows now and the end of what it printed, for a failed assertion.
+		public string Tail()
+		{
+			string all = Out.ToString();
+			return Player.Program.Look() + all.Substring(Math.Max(0, all.Length - 6000));
 		}
 
 		public void Dispose()

@@ -20,55 +20,24 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		string Tail()
-		{
-			string all = play.Out.ToString();
-			return Player.Program.Look() + all.Substring(Math.Max(0, all.Length - 6000));
-		}
-
 		// Plays stage 1 of the area: serveOne serves the newest guest (the served guest walks out before
 		// the next one is served); receipts and tips as given, a coin for each second left, the total kept
 		// as the stage's best by the server, and back on the stage map the stage's three stars.
 		void PlayStageOne(int area, int receipts, int tip, params string[] serveOne)
 		{
 			string id = string.Format("A_{0:0000}", area);
-			play.SignUp();
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
-			u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } };
-			for (int i = 1; i <= area; i++)
-			{
-				if (!u.areas.Contains(string.Format("A_{0:0000}", i)))
-					u.areas.Add(string.Format("A_{0:0000}", i));
-			}
-			play.Server.Store.Save(u);
-
-			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
-			play.Do("touch TouchScreenUI", "wait 3");
-			Assert.Equal("FIRST_WORLD", Engine.CurrentScene);
-			if (play.Shows("DailyRewardPopup"))
-				play.Do("wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
-			string shop = "Shop_" + id + "/StarIcon";
-			if (area >= 13)
-			{
-				play.Do("touch Limousine", "wait 2", "press BtnSkip", "wait 3");
-				Assert.True(Engine.CurrentScene == "SECOND_WORLD", "not in world 2:\n" + Tail());
-				play.Do("touch " + shop, "wait 2");
-			}
-			else
-				play.Do("touch " + shop, "wait 1", "press Get/btn", "wait 1", "touch " + shop, "wait 2");
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
+			play.EnterStageMap(area);
 			// Both guests are seated 17 s after the start.
 			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + Tail());
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
 			Assert.Equal("2/2", Play.Text("MaxPlayer"));
 
 			GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);
 			play.Do(serveOne);
-			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
 			play.Do("wait 6");
 			play.Do(serveOne);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
 			play.Do("wait 5");
 			Assert.Equal(receipts, int.Parse(Play.Text("ReceiptsScore")));
 			Assert.Equal(tip, int.Parse(Play.Text("TipScore")));   // a 10 % tip each, rounded up
@@ -77,7 +46,7 @@ namespace Game.Tests
 			Assert.Equal(receipts + tip + bonus, total);
 
 			play.Do("press OKBtn", "wait 3");
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + Tail());
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
 			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
 			Assert.Equal(total, user.stages[id]["1"].score);
 			Assert.Equal(3, user.stages[id]["1"].star);
