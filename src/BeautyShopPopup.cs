@@ -787,7 +787,7 @@ public class BeautyShopPopup : MonoBehaviour {
 
 	private void ChangeCellBg_Selected(GameObject Cell)
 	{
-		UIButton btn = Cell.GetComponentInChildren<UIButton>();
+		UIButton btn = Cell.GetComponentInChildren<UIButton>(true);
 		btn.normalSprite = "itembox_2";
 
 		UISprite spr = btn.GetComponent<UISprite>();
@@ -805,7 +805,7 @@ public class BeautyShopPopup : MonoBehaviour {
 		UISprite Icon = null;
 		UISprite Bg = null;
 
-		UISprite[] sprites = Cell.GetComponentsInChildren<UISprite>();
+		UISprite[] sprites = Cell.GetComponentsInChildren<UISprite>(true);
 
 		foreach(UISprite obj in sprites)
 		{
@@ -819,8 +819,8 @@ public class BeautyShopPopup : MonoBehaviour {
 			}
 		}
 
-		UILabel Price_Text = Cell.GetComponentInChildren<UILabel>();
-		UIButton BtnClick = Cell.GetComponentInChildren<UIButton>();
+		UILabel Price_Text = Cell.GetComponentInChildren<UILabel>(true);
+		UIButton BtnClick = Cell.GetComponentInChildren<UIButton>(true);
 
 		if(IsMyInven == false)
 		{
@@ -866,7 +866,7 @@ public class BeautyShopPopup : MonoBehaviour {
 		UISprite Icon = null;
 		UISprite Bg = null;
 		
-		UISprite[] sprites = Cell.GetComponentsInChildren<UISprite>();
+		UISprite[] sprites = Cell.GetComponentsInChildren<UISprite>(true);
 		
 		foreach(UISprite obj in sprites)
 		{
@@ -880,9 +880,9 @@ public class BeautyShopPopup : MonoBehaviour {
 			}
 		}
 
-		UILabel remainingTime = Cell.GetComponentInChildren<UILabel>();
+		UILabel remainingTime = Cell.GetComponentInChildren<UILabel>(true);
 		remainingTime.trueTypeFont = Config.Instance.FONT;
-		UIButton BtnClick = Cell.GetComponentInChildren<UIButton>();
+		UIButton BtnClick = Cell.GetComponentInChildren<UIButton>(true);
 		if(IsMyInven == false)
 		{
 			BtnClick.normalSprite = "itembox_0";

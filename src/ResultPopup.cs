@@ -930,8 +930,9 @@ public class ResultPopup : MonoBehaviour {
 	private bool CheckMasterOpen()
 	{
 		int areaMaxStage = JsonParse.Instance.GetNormalStageCount(GameExtern.Instance.AreaItem);
-		// Uses the normal stage count even in master mode.
-		if(GameExtern.Instance.GetStage() == areaMaxStage &&
+		// Only a normal round opens master mode.
+		if(GameExtern.Instance.m_GameMode == GameMode.NORMAL &&
+		   GameExtern.Instance.GetStage() == areaMaxStage &&
 		   oldStarCount == 0 && 
 		   curStarCount >= 1 && 
 		   m_bRunRetry == false)

@@ -143,6 +143,7 @@ namespace GameServer
 			{
 				JObject output = cmd.Value(u, new Req(request));
 				output["ingame_event_status"] = Missions(u);
+				OpenStories(u);
 				output["scenario"] = new JObject(u.scenario.Select(p => new JProperty(p.Key, new JObject { ["status"] = p.Value })));
 				m_Store.Save(u);
 				return output;
@@ -469,6 +470,7 @@ namespace GameServer
 			b.score = Math.Max(b.score, score);
 			b.star = Math.Max(b.star, star);
 			b.date = m_Now;
+			if (star > 0) CountStory(u, "StageClear");
 			u.coin += coin;
 			u.gem += gem;
 			JToken best = master ? (JToken)MasterBests(u, area) : new JArray(new JObject { ["stage"] = stage, ["score"] = b.score, ["star"] = b.star });
@@ -631,6 +633,7 @@ namespace GameServer
 			int gem = (int)def["gem"], coin = (int)def["coin"], ticket = (int)def["ticket"];
 			u.gem += gem; u.coin += coin; u.ticket += ticket;
 			u.quests[id] = new Quest();
+			CountStory(u, "QuestComplete");
 			return new JObject
 			{
 				["user"] = UserOut(u, "add_gem", gem, "add_coin", coin, "add_ticket", ticket),
@@ -641,13 +644,14 @@ namespace GameServer
 
 		// ------------------------------------------------------------------ posts and social
 
-		/// <summary>Posts as OperaterMail reads them: {post_id, title, content, expire_date, icon, reward: [{type, value}]}.</summary>
+		/// <summary>Posts as OperaterMail reads them: {post_id, title, content, expire_date, icon, reward: [{type, value}]}; the icon is the
+		/// first reward's MoneyTypes number.</summary>
 		JArray PostsOut(User u)
 		{
 			return new JArray(u.posts.Select(p => new JObject
 			{
 				["post_id"] = p.post_id, ["title"] = p.title, ["content"] = p.content, ["expire_date"] = Stamp(p.expire_date),
-				["icon"] = 0, ["reward"] = new JArray(p.reward.Select(r => new JObject { ["type"] = r.Key, ["value"] = r.Value })),
+				["icon"] = p.reward.Keys.FirstOrDefault(), ["reward"] = new JArray(p.reward.Select(r => new JObject { ["type"] = r.Key, ["value"] = r.Value })),
 			}));
 		}
 
@@ -791,6 +795,7 @@ namespace GameServer
 			int price = (int)item["price"];
 			Pay(u, Price(4, price));
 			u.costumes[part].Add(id);
+			CountStory(u, "BuyCostume");
 			return new JObject { ["user"] = UserOut(u, "add_tiara", -price), ["costume"] = new JObject { [part] = new JArray(id) } };
 		}
 
@@ -824,6 +829,32 @@ namespace GameServer
 				reward = gift.Properties().ToDictionary(p => int.Parse(p.Name), p => (int)p.Value),
 			});
 			return new JObject { ["isPostSend"] = 1 };
+		}
+
+		/// <summary>The player did a thing of that StoryOpenKinds kind once more.</summary>
+		static void CountStory(User u, string kind)
+		{
+			int n;
+			u.story_counts.TryGetValue(kind, out n);
+			u.story_counts[kind] = n + 1;
+		}
+
+		/// <summary>
+		/// Opens stories as the player plays: a story whose prev_story was played (or that has none) is closed (0) until the
+		/// player has done its scenario.json open_kind (a StoryOpenKinds name) open_count times, then new (2).
+		/// </summary>
+		void OpenStories(User u)
+		{
+			foreach (JProperty p in ((JObject)Doc("scenario")["story"] ?? new JObject()).Properties())
+			{
+				int status, prev, done;
+				if (u.scenario.TryGetValue(p.Name, out status) && status != 0) continue;
+				string before = (string)p.Value["prev_story"];
+				if (before != "None" && !(u.scenario.TryGetValue(before, out prev) && prev == 1)) continue;
+				string kind = (string)p.Value["open_kind"];
+				u.story_counts.TryGetValue(kind ?? string.Empty, out done);
+				u.scenario[p.Name] = kind != null && done >= (int)p.Value["open_count"] ? 2 : 0;
+			}
 		}
 
 		/// <summary>An energy pack of shop_display "10": price gems for charge energy and freetime seconds of free play.</summary>
@@ -872,6 +903,7 @@ namespace GameServer
 			else if (kind == 1) Pay(u, Price(1, (int)pb["SPIN_COIN"]["value"]));
 			else if (kind == 2) Pay(u, Price(2, (int)pb["SPIN_TICKET"]["value"]));
 			CountMission(u, q);
+			CountStory(u, "LuckyBall");
 			var drawn = Enumerable.Range(1, 25).OrderBy(x => m_Random.Next()).Take(4).ToList();
 			int match = q.List("numbers", '|').Count(n => drawn.Contains(int.TryParse(n, out int v) ? v : -1));
 			var extra = new List<object> { "add_heart_point", 0, "box_gem", 0 };

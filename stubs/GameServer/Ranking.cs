@@ -22,9 +22,9 @@ namespace GameServer
 		const int NOT_ENOUGHT_PARTICIPATION = 27, MISMATCH_TRY_STAGE = 28, RANKING_CLOSE = 29, RANKING_FINSHED = 30,
 			RANKING_NOT_OPEN_AREA = 31, RANKING_NOT_REGIST = 32, RANKING_NOT_TRYING_MODE = 33, RANKING_REGISTERED = 34;
 
-		/// <summary>Medal ranking and area score ranking prizes: up to a rank (0: every rank after), gem, coin, tiara.</summary>
-		static readonly int[][] MedalPrizes = { new[] { 1, 30, 0, 5 }, new[] { 3, 20, 0, 0 }, new[] { 10, 10, 0, 0 }, new[] { 0, 0, 300, 0 } };
-		static readonly int[][] ScorePrizes = { new[] { 1, 10, 0, 0 }, new[] { 3, 5, 0, 0 }, new[] { 0, 0, 100, 0 } };
+		/// <summary>Medal ranking and area score ranking prizes, gems or tiaras (a leaderboard row draws no other): up to a rank (0: every rank after), gem, coin, tiara.</summary>
+		static readonly int[][] MedalPrizes = { new[] { 1, 30, 0, 5 }, new[] { 3, 20, 0, 0 }, new[] { 10, 10, 0, 0 }, new[] { 0, 5, 0, 0 } };
+		static readonly int[][] ScorePrizes = { new[] { 1, 10, 0, 0 }, new[] { 3, 5, 0, 0 }, new[] { 0, 2, 0, 0 } };
 		/// <summary>Medal missions: medals to reach, then gem, coin, tiara.</summary>
 		static readonly int[][] MedalGoals = { new[] { 1, 0, 100, 0 }, new[] { 5, 2, 0, 0 }, new[] { 10, 0, 500, 0 }, new[] { 20, 5, 0, 0 },
 			new[] { 30, 0, 0, 3 }, new[] { 45, 10, 0, 0 }, new[] { 60, 0, 0, 10 } };

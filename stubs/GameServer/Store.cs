@@ -40,6 +40,8 @@ namespace GameServer
 		public Ranking ranking = new Ranking();
 		/// <summary>Story → StoryStatus number (0 closed, 1 played, 2 new); a story not named is locked.</summary>
 		public Dictionary<string, int> scenario = new Dictionary<string, int>();
+		/// <summary>StoryOpenKinds name → how often the player did it (the stories' open conditions).</summary>
+		public Dictionary<string, int> story_counts = new Dictionary<string, int>();
 		/// <summary>A blocked account; an account whose deletion was asked, final at unlink_time.</summary>
 		public bool blacklisted;
 		public DateTime? unlink_time;

@@ -105,21 +105,22 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			var c = FindInChildren(tr, typeof(T));
+			var c = FindInChildren(tr, typeof(T), includeInactive);
 			if (c == null && placeholder) c = FindOrBlank(typeof(T));
 			return (T)(object)c;
 		}
 
-		static Component FindInChildren(Transform t, Type type)
+		static Component FindInChildren(Transform t, Type type, bool includeInactive)
 		{
-			if (!t.go.activeInHierarchy) return null;
+			if (!includeInactive && !t.go.activeInHierarchy) return null;
 			var c = t.go.Find(type);
 			if (c != null) return c;
 			foreach (var ch in t.children)
 			{
-				c = FindInChildren(ch, type);
+				c = FindInChildren(ch, type, includeInactive);
 				if (c != null) return c;
 			}
 			return null;

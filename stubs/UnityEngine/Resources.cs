@@ -12,7 +12,8 @@
 // the prefab root ('/'-separated, `.` for the root), components by class name (any loaded
 // assembly), a last word `inactive` makes the object inactive, a word `at=x,y[,z]` sets the object's local
 // position (where the prefab places it), a word `Component.field=value` sets a value the prefab sets in the
-// inspector (an enum member by name), `#` starts a comment.
+// inspector (an enum member by name; for a field that holds an object, the path of an object listed above
+// in the view, relative to the root), `#` starts a comment.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,7 +91,7 @@ namespace UnityEngine
 						if (w == "inactive") { t.go.m_ActiveSelf = false; continue; }
 						if (w.StartsWith("at=")) { t.localPosition = ParsePosition(w.Substring(3)); continue; }
 						int eq = w.IndexOf('=');
-						if (eq > 0 && w.IndexOf('.') > 0 && w.IndexOf('.') < eq) { SetField(t.go, w.Substring(0, eq), w.Substring(eq + 1)); continue; }
+						if (eq > 0 && w.IndexOf('.') > 0 && w.IndexOf('.') < eq) { SetField(root, t.go, w.Substring(0, eq), w.Substring(eq + 1)); continue; }
 						Type type = FindType(w);
 						if (type == null || !typeof(Component).IsAssignableFrom(type))
 							Engine.Log?.Invoke(file + ":" + n + ": unknown component " + w);
@@ -103,12 +104,19 @@ namespace UnityEngine
 			return root;
 		}
 
-		// "Component.field=value": a value the prefab sets in the inspector (an enum by name, or a number/text).
-		static void SetField(GameObject go, string target, string value)
+		// "Component.field=value": a value the prefab sets in the inspector (an enum by name, a number/text, or
+		// the path of an object of the view for a field that holds that object or one of its components).
+		static void SetField(GameObject root, GameObject go, string target, string value)
 		{
 			int dot = target.LastIndexOf('.');
 			Component c = go.Find(FindType(target.Substring(0, dot)));
 			var f = c.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			if (typeof(Object).IsAssignableFrom(f.FieldType))
+			{
+				GameObject o = root.tr.Find(value).go;
+				f.SetValue(c, f.FieldType == typeof(GameObject) ? (object)o : o.Find(f.FieldType));
+				return;
+			}
 			f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
 		}
 

@@ -2,6 +2,8 @@
 // intro and reaches the world, then opens each job from its menu button, currency bar or world object,
 // uses it and closes it, against the server stand-in.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -25,19 +27,48 @@ namespace Game.Tests
 
 		static UserData User { get { return ModelManager.Instance.GetUserData(); } }
 
+		// What earlier play would have left, written into the server's record; the player starts again and
+		// goes to the map, closing the day's login calendar when it opens by itself.
+		void Restart(Action<GameServer.User> change)
+		{
+			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
+			change(u);
+			play.Server.Store.Save(u);
+			play.Launch();
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Out);
+			play.Do("touch TouchScreenUI", "wait 1");
+			if (Engine.CurrentScene == "FIRST_INTRO")
+				play.Do("press BtnSkip");
+			Assert.True(Play.RunUntil(() => Engine.CurrentScene == "FIRST_WORLD"), "not in the world:\n" + play.Out);
+			if (Play.RunUntil(() => play.Shows("DailyRewardPopup"), 5f))
+				play.Do("wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
+		}
+
+		static void WinGrillStage(GameServer.User u, int stars)
+		{
+			u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = stars } };
+		}
+
 		void AssertShows(string text)
 		{
 			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 1500)));
 		}
 
+		// The mailbox counts its posts and shows each post's reward icon; a claim adds the post's gift.
 		[Fact]
 		public void MailClaimAddsThePostsGift()
 		{
+			Restart(u => u.posts.Add(new GameServer.Post { post_id = "2", title = "Coins", content = "Spend them well.",
+				expire_date = DateTime.UtcNow.AddDays(30), reward = { [1] = 100 } }));
 			play.Do("press BtnMail", "wait 1");
 			AssertShows("Welcome!");
-			play.Do("press RecvBtn", "wait 2");
+			Assert.Equal("2", Play.Text("Label_mail_count"));
+			Assert.Equal("icon_0", Player.Program.Find("cell_1/ReceiveIcon").GetComponent<UISprite>().spriteName);   // gems
+			Assert.Equal("icon_1", Player.Program.Find("cell_2/ReceiveIcon").GetComponent<UISprite>().spriteName);   // coins
+			play.Do("press cell_1/RecvBtn", "wait 2");
 			Assert.Equal(20, User.Gem);
 			Assert.False(play.Shows("Welcome!"));
+			Assert.Equal("1", Play.Text("Label_mail_count"));
 			play.Do("press MailPopup/Bg/CloseBtn", "wait 1");
 			Assert.False(play.Shows("MailPopup"));
 		}
@@ -119,6 +150,35 @@ namespace Game.Tests
 			Assert.False(play.Shows("BtnQuest"));
 		}
 
+		// Tries on a dress, then a hair on its own tab: Undo puts both back to what the chef wears.
+		[Fact]
+		public void BeautySalonUndoTakesOffTheTryOnsOfTwoTabs()
+		{
+			play.Do("touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
+				"press cell_CUS_1001", "wait 1", "press HairTap", "wait 2", "press cell_CUS_2001", "wait 1");
+			NormaSkinManager chef = GameExtern.Instance.m_Norma;
+			Assert.Equal("CUS_1001", chef.GetCurWearID(CostumeParts.DRESS));
+			Assert.Equal("CUS_2001", chef.GetCurWearID(CostumeParts.HAIR));
+			play.Do("press UndoBtn", "wait 1");
+			Assert.Equal("CUS_1000", chef.GetCurWearID(CostumeParts.DRESS));
+			Assert.Equal("CUS_2000", chef.GetCurWearID(CostumeParts.HAIR));
+		}
+
+		// The name help tells the chosen costume's name and what it is; once it and the salon are closed, the
+		// map takes taps again.
+		[Fact]
+		public void BeautySalonNameHelpTellsTheCostumeAndCloses()
+		{
+			play.Do("touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
+				"press cell_CUS_1001", "wait 1", "press NameHelpBtn", "wait 1");
+			AssertShows("CostumeName  \"Party dress\"");
+			AssertShows("CostumeExplain  \"A festive outfit.\"");
+			play.Do("press CostumeInfoPopup/Back/CloseBtn", "wait 1", "press BeautyShopPopup/CloseBtn", "wait 2");
+			Assert.False(play.Shows("CostumeInfoPopup"));
+			Assert.False(PopupUIManager.Instance.IsShowPopup());
+			Assert.True(WorldManager.Instance.m_bEnableClick);
+		}
+
 		[Fact]
 		public void BeautySalonSellsACostumeForTiaras()
 		{
@@ -150,15 +210,41 @@ namespace Game.Tests
 			Assert.Equal("shop_tab_select", Player.Program.Find("TiaraTap").GetComponent<UISprite>().spriteName);
 		}
 
+		// A tap on a restaurant's building enters that restaurant: the sushi bar's, then back on the map the grill's.
 		[Fact]
-		public void LockedRestaurantOpensForCoins()
+		public void TapOnABuildingEntersThatRestaurant()
 		{
-			play.Do("call WorldManager.CollisionObject Shop_A_0004", "wait 2", "press OpenBtn_2", "wait 1", "press BtnYes");
-			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("OPEN_NEW_STORE")), 2), "no opening message:\n" + play.Out);
-			Assert.Equal(0, User.Coin);
-			Assert.True(ModelManager.Instance.GetStageModel().GetAreaStars(AreaItems.A_0004) >= 0);
-			// When its opening has played, the new restaurant's stage map follows.
-			Assert.True(Play.RunUntil(() => Engine.CurrentScene == "CIRCLE_STAGE", 5));
+			Restart(u => u.areas.Add("A_0004"));
+			play.Do("touch Shop_A_0004", "wait 3");
+			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
+			Assert.Equal(AreaItems.A_0004, GameExtern.Instance.AreaItem);
+			play.Do("press ExitBtn", "wait 3", "touch Shop_A_0003", "wait 3");
+			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
+			Assert.Equal(AreaItems.A_0003, GameExtern.Instance.AreaItem);
+		}
+
+		// A tap on the locked sushi bar offers the one way to open it that the grill's stars reach: gems at 1
+		// star (refused without gems), coins at 2, free at 3 (the top offer takes the place of the first);
+		// each opens it and its stage map follows.
+		[Fact]
+		public void LockedRestaurantOffersTheOpeningItsStarsReach()
+		{
+			Restart(u => { WinGrillStage(u, 1); u.gem = 0; });
+			play.Do("touch Shop_A_0004", "wait 2", "press OpenBtn_1", "wait 1");
+			AssertShows(Extern.GetMsg("NOT_ENOUGH_GEM"));
+			foreach (int stars in new[] { 1, 2, 3 })
+			{
+				Restart(u => { WinGrillStage(u, stars); u.areas.Remove("A_0004"); u.gem = 10; u.coin = 1000; });
+				play.Do("touch Shop_A_0004", "wait 2");
+				Assert.Equal(new[] { stars < 3, stars == 1, stars == 2, stars == 3 },
+					Enumerable.Range(0, 4).Select(i => Player.Program.Find("OpenBtn_" + i).GetComponent<UIButton>().enabled));
+				play.Do("press OpenBtn_" + stars, "wait 1", "press BtnYes");
+				Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("OPEN_NEW_STORE")), 2), "no opening message:\n" + play.Out);
+				Assert.Equal(stars == 1 ? 0 : 10, User.Gem);
+				Assert.Equal(stars == 2 ? 0 : 1000, User.Coin);
+				Assert.True(Play.RunUntil(() => Engine.CurrentScene == "CIRCLE_STAGE", 5));
+				Assert.Equal(AreaItems.A_0004, GameExtern.Instance.AreaItem);
+			}
 		}
 
 		[Fact]
