@@ -152,6 +152,24 @@ namespace Game.Tests
 			Assert.Equal("Master 1", Play.Text("StartPopup/Back/StageNumber"));
 		}
 
+		// Master stage 1 won before, master stage 2's first clear goes back to the master stage map: only a normal
+		// round opens master mode.
+		[Fact]
+		public void MasterStage2sFirstClearGoesBackToTheStageMap()
+		{
+			EnterMasterMode(false);
+			GameServer.User u = Saved;
+			u.mstages["A_0003"] = Won(1);
+			play.Server.Store.Save(u);
+			play.Do("press ExitBtn", "wait 3", "touch Shop_A_0003", "wait 3");
+			ClosePopups();
+			play.Do("press ModeBtn", "wait 1");
+			PlayMasterStage("Stage_2");
+			play.Do("press OKBtn", "wait 3");
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
+			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
+		}
+
 		void AssertShowsConfirm()
 		{
 			Assert.True(play.Shows(Extern.GetMsg("MASTER_MODE_RESET")), "no confirm:\n" + Tail());

@@ -254,6 +254,10 @@ namespace Game.Tests
 				// The prize brackets; no prize to collect while the event runs.
 				Assert.Equal(new[] { "1~1", "2~3", "4~10", "11~" }, Player.Program.Find("RewardList").GetComponentsInChildren<RankingRewardSlot>()
 					.Select(s => s.transform.Find("Label_Ranking_Num").GetComponent<UILabel>().text));
+				// The last row shows what the server's last bracket pays: 5 gems.
+				Transform last = Player.Program.Find("RewardList").GetComponentsInChildren<RankingRewardSlot>().Last().transform;
+				Assert.Equal("top100_icon_gem", last.Find("Sprite_icon_1").GetComponent<UISprite>().spriteName);
+				Assert.Equal("5", last.Find("Sprite_icon_1/Label_Count").GetComponent<UILabel>().text);
 				Assert.False(play.Shows("btn_reward"));
 				play.Do("press RankingTopInfoBasePopup/BasePanel/btn_exit", "wait 1");
 				Assert.False(play.Shows("RankingTopInfoBasePopup"));

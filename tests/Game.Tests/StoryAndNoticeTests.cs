@@ -108,6 +108,30 @@ namespace Game.Tests
 			Assert.False(play.Shows("ScenarioEventCutPlayer"));
 		}
 
+		// A new player's first round won opens the first story (its condition in the story data): the stage map
+		// toasts it, and the album plays it.
+		[Fact]
+		public void TheFirstRoundWonOpensTheFirstStoryWhichTheAlbumPlays()
+		{
+			string[] serveOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7", "drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
+			play.SignUp();
+			EnterWorld();
+			Assert.Equal(StoryStatus.CLOSE, Story(StoryTypes.ST_0001).STATUS);
+			play.Do("touch Shop_A_0003", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+			play.Do(serveOne);
+			play.Do("wait 6");
+			play.Do(serveOne);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
+			play.Do("wait 5", "press OKBtn", "wait 3");
+			AssertShows(Extern.GetMsg("STORY_KEYWORD_0053"));
+			Assert.Equal(StoryStatus.NEW, Story(StoryTypes.ST_0001).STATUS);
+
+			play.Do("press ExitBtn", "wait 3", "press BtnAlbum", "wait 3", "press episode_story_ST_0001", "wait 5",
+				"press btnTouch", "wait 4", "press btn_skip", "wait 5");
+			Assert.Equal(1, Record().scenario["ST_0001"]);
+			AssertShows("LabelTitle  \"Opening day\"");
+		}
+
 		[Fact]
 		public void TheAlbumsPhotosShowAWatchedStorysPhoto()
 		{

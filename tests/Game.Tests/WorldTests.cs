@@ -272,6 +272,7 @@ namespace Game.Tests
 			play.Do("press VisitorTap", "wait 2");
 			AssertShows("cell_C_0001");
 			AssertShows("\"" + JsonParse.Instance.GetItemInfo(GuestItems.C_0001).Name + "\"");
+			AssertShows("Explain  \"A neighbour who drops in for a good meal.\"");
 			play.Do("press ScenarioPopup/Bg/CloseBtn", "wait 2");
 			Assert.False(play.Shows("ScenarioPopup"));
 		}
