@@ -1,6 +1,5 @@
 // The later stages of the donut shop, the chinese kitchen, the curry house and the taco stand (A_0005 to
 // A_0008), each played with the machines its later stages open, and a master round of the donut shop.
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -76,6 +75,7 @@ namespace Game.Tests
 			Assert.Equal("Master 1", Play.Text("ResultPopup/Back/title_name"));
 			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
 			Assert.True(user.mstages["A_0005"]["1"].star > 0);
+			// A tiara for each star (the stage's tara_reward is 1, 2, 3).
 			Assert.Equal(Play.Text("TiaraScore"), user.mstages["A_0005"]["1"].star.ToString());
 			Assert.DoesNotContain("Exception", play.Out.ToString());
 		}
