@@ -1,0 +1,48 @@
+// The later stages of the ramen shop, the korean kitchen, the ice cream parlour and the burger joint.
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public partial class LaterStageTests
+	{
+		// Starts stage `stage` of the area (the stages before it won) and waits till both guests are seated.
+		void StartWorld1cStage(int area, int stage)
+		{
+			play.EnterStageMap(area, won: stage - 1);
+			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			Assert.Equal("2/2", Play.Text("MaxPlayer"));
+		}
+
+		// Serves the newest guest, waits till it has left, serves the other and sees the round's result. The
+		// stage is the last normal one, so its first win opens master mode; then the stage map shows it won.
+		void ServeWorld1c(int area, int stage, string[] first, string[] second)
+		{
+			play.Do(first);
+			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
+			play.Do("wait 6");
+			play.Do(second);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
+			play.Do("wait 5", "press OKBtn", "wait 3");
+			Assert.True(play.Shows("Master mode is open!"), "master mode not opened:\n" + play.Tail());
+			play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
+			Assert.Equal(3, play.Server.Store.Load(GameSetting.Instance.UserID).stages[string.Format("A_{0:0000}", area)][stage.ToString()].star);
+			Assert.DoesNotContain("Exception", play.Out.ToString());
+		}
+
+		// Ramen stage 4: noodles boiled in the boiler's basket go into a bowl of stock, rice fried in a pan goes
+		// onto a side plate, and the beer tap pours a beer by itself.
+		[Fact]
+		public void RamenShopStage4()
+		{
+			StartWorld1cStage(9, 4);
+			play.Do("touch UI_S_9003", "drag UI_S_9011 M_9002_0", "touch UI_B_9001", "drag Soup B_9001", "touch UI_B_9002", "wait 7");
+			ServeWorld1c(9, 4,
+				new[] { "drag M_9001/RamenNoodle_0/S_9004 B_9001", "drag B_9001 C_0001_Prefab", "drag B_0000 C_0001_Prefab" },
+				new[] { "drag M_9002_0 B_9002", "drag B_9002 C_0001_Prefab" });
+		}
+	}
+}
