@@ -44,5 +44,18 @@ namespace Game.Tests
 				new[] { "drag M_9001/RamenNoodle_0/S_9004 B_9001", "drag B_9001 C_0001_Prefab", "drag B_0000 C_0001_Prefab" },
 				new[] { "drag M_9002_0 B_9002", "drag B_9002 C_0001_Prefab" });
 		}
+
+		// Korean stage 4: bulgogi fried in a pan and a galbi grilled on a brazier go onto side plates, and the
+		// black drink poured into a juicer fills a cup.
+		[Fact]
+		public void KoreanShopStage4()
+		{
+			StartWorld1cStage(10, 4);
+			play.Do("drag UI_S_10013 M_10002_0", "drag UI_S_10019 M_10003_1", "drag KoreanSpineUI M_10004_0", "touch UI_B_10002", "wait 7",
+				"drag M_10002_0 B_10002", "touch UI_B_10002", "drag S_10020 B_10002");
+			ServeWorld1c(10, 4,
+				new[] { "drag B_10002 C_0001_Prefab", "drag B_10003 C_0001_Prefab" },
+				new[] { "drag B_10002 C_0001_Prefab" });
+		}
 	}
 }
