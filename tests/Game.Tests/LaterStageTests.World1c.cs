@@ -57,5 +57,19 @@ namespace Game.Tests
 				new[] { "drag B_10002 C_0001_Prefab", "drag B_10003 C_0001_Prefab" },
 				new[] { "drag B_10002 C_0001_Prefab" });
 		}
+
+		// Ice cream stage 3: a scoop and the milk make a shake in the blender; the waffle iron bakes two waffles
+		// into the holder, and a waffle with cream goes onto a waffle plate.
+		[Fact]
+		public void IcecreamShopStage3()
+		{
+			StartWorld1cStage(11, 3);
+			play.Do("drag ScoopHolder M_11003_1", "touch M_11001", "touch UI_B_11003", "wait 7",
+				"drag S_11011 M_11002_1", "drag S_11018 M_11002_1", "touch M_11001", "wait 2",
+				"drag WaffleHolder B_11003", "drag S_11030 B_11003", "wait 4");
+			ServeWorld1c(11, 3,
+				new[] { "drag B_0000 C_0001_Prefab" },
+				new[] { "drag B_11003 C_0001_Prefab" });
+		}
 	}
 }
