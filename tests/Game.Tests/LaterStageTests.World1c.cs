@@ -71,5 +71,18 @@ namespace Game.Tests
 				new[] { "drag B_0000 C_0001_Prefab" },
 				new[] { "drag B_11003 C_0001_Prefab" });
 		}
+
+		// Burger stage 4: a patty from the grill and bacon fried in a pan go onto a bun, the drink machine turns a
+		// side into a combo, and the fryer plates fries on the fries tables.
+		[Fact]
+		public void BurgerJointStage4()
+		{
+			StartWorld1cStage(12, 4);
+			play.Do("drag UI_S_12001 M_12001_1", "drag UI_S_12011 M_12002_0", "touch M_12003", "drag UI_S_12018 M_12004_0",
+				"touch UI_B_12001", "wait 8", "drag M_12001_1/S_12002 B_12001", "drag M_12002_0 B_12001");
+			ServeWorld1c(12, 4,
+				new[] { "drag B_12001 C_0001_Prefab", "drag B_12003 C_0001_Prefab" },
+				new[] { "drag B_12002 C_0001_Prefab" });
+		}
 	}
 }
