@@ -84,5 +84,32 @@ namespace Game.Tests
 				new[] { "drag B_12001 C_0001_Prefab", "drag B_12003 C_0001_Prefab" },
 				new[] { "drag B_12002 C_0001_Prefab" });
 		}
+
+		// Burger master stage 1, once the normal stages are won: master mode builds every machine of the joint
+		// (the pans, the fryer, the drink machines, the sauces set out); both guests are served a burger and
+		// the result pays the stage's tiaras.
+		[Fact]
+		public void BurgerJointMasterStage1()
+		{
+			play.EnterStageMap(12, won: 4);
+			play.Do("press ModeBtn", "wait 1", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
+			Assert.NotNull(Player.Program.Find("M_12002_1"));
+			Assert.NotNull(Player.Program.Find("M_12003"));
+			Assert.NotNull(Player.Program.Find("M_12004_1"));
+			int tiara = play.Server.Store.Load(GameSetting.Instance.UserID).tiara;
+			string[] serveOne = { "drag UI_S_12001 M_12001_1", "touch UI_B_12001", "wait 8", "drag M_12001_1/S_12002 B_12001", "drag B_12001 C_0001_Prefab" };
+			play.Do(serveOne);
+			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
+			play.Do("wait 6");
+			play.Do(serveOne);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
+			play.Do("wait 5");
+			Assert.Equal("Master 1", Play.Text("ResultPopup/Back/title_name"));
+			Assert.Equal("3", Play.Text("TiaraScore"));
+			Assert.Equal(tiara + 3 + 2, play.Server.Store.Load(GameSetting.Instance.UserID).tiara);   // and the gift box's 2
+			Assert.DoesNotContain("Exception", play.Out.ToString());
+		}
 	}
 }
