@@ -1,5 +1,4 @@
 // The later stages of the ramen shop, the korean kitchen, the ice cream parlour and the burger joint.
-using System;
 using UnityEngine;
 using Xunit;
 
