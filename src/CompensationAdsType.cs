@@ -1,6 +1,7 @@
 /// <summary>
 /// Rewarded ad ids, by the names the static data ("ad_id") and the advertisement info use.
-/// None and NONE are the same "no ad" value: both spellings are used by the callers.
+/// None and NONE are the same "no ad" value: both spellings are used by the callers. AD_3001 is the
+/// restaurants' income ad (area.json reward.ad_id).
 /// </summary>
 public enum CompensationAdsType
 {
@@ -12,4 +13,5 @@ public enum CompensationAdsType
 	AD_2001 = 2001,
 	AD_2002 = 2002,
 	AD_2003 = 2003,
+	AD_3001 = 3001,
 }

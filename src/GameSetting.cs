@@ -166,7 +166,7 @@ public class GameSetting : MonoBehaviour {
 			JSONArray products = shops[i]["products"].AsArray;
 			for (int j = 0; products != null && j < products.Count; j++)
 			{
-				EventShopDic[j] = products[j];
+				EventShopDic[j + 1] = products[j];
 			}
 			return;
 		}

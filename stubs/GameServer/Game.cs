@@ -84,7 +84,7 @@ namespace GameServer
 			Add("user/puppyv3", "PUPPY", Puppy);
 			Add("user/post", "POST_MAIL", (u, q) => new JObject { ["post_data"] = new JArray() });
 			Add("shopv2/buy/custume", "COSTUME_BUY", CostumeBuy);
-			Add("shopv2/buy/custume/free", "EVENT_COSTUME_BUY", (u, q) => { throw new Fail(Codes.NOT_FOUND_PRODUCT); });
+			Add("shopv2/buy/custume/free", "EVENT_COSTUME_BUY", EventCostumeBuy);
 			Add("social/", "SOCIAL", Social);
 			Add("social/invitev2", "SOCIAL_INVITE", (u, q) => new JObject { ["user"] = UserOut(u), ["invite"] = Invite() });
 			Add("social/gift/sendv2", "SOCIAL_GIFT_SEND", GiftSend);
@@ -139,6 +139,8 @@ namespace GameServer
 			m_Now = DateTime.UtcNow;
 			User u = m_Store.Load(userId);
 			Regen(u);
+			foreach (List<EventWear> worn in u.event_costumes.Values)
+				worn.RemoveAll(e => e.expire_date <= m_Now);
 			try
 			{
 				JObject output = cmd.Value(u, new Req(request));
@@ -536,7 +538,11 @@ namespace GameServer
 
 		// ------------------------------------------------------------------ restaurant income and level
 
-		/// <summary>The area record's reward: normal&lt;grade&gt; coins, grade by the area's stars against level1-5, then normal_cooldown seconds.</summary>
+		/// <summary>
+		/// The area record's reward: normal&lt;grade&gt; coins, grade by the area's stars against level1-5, then
+		/// normal_cooldown seconds; right after its ad_id was watched (ADVERTISEMENT_VIEW), advertisement&lt;grade&gt;
+		/// coins and advertisement_cooldown.
+		/// </summary>
 		JObject Income(User u, Req q)
 		{
 			string area = q.Str("area_id");
@@ -548,9 +554,13 @@ namespace GameServer
 			int grade = 1;
 			for (int g = 1; g <= 5; g++)
 				if (Stars(u, area) >= (int)reward["level" + g]) grade = g;
-			int coin = (int)reward["normal" + grade];
+			string ad = (string)reward["ad_id"] ?? string.Empty;
+			bool watched = u.ad_pass.ContainsKey(ad) && u.ad_pass[ad] > 0;
+			if (watched) u.ad_pass[ad] = 0;
+			string kind = watched ? "advertisement" : "normal";
+			int coin = (int)reward[kind + grade];
 			u.coin += coin;
-			u.restaurant_time[area] = m_Now.AddSeconds((int)reward["normal_cooldown"]);
+			u.restaurant_time[area] = m_Now.AddSeconds((int)reward[kind + "_cooldown"]);
 			return new JObject { ["user"] = UserOut(u, "add_coin", coin) };
 		}
 
@@ -794,6 +804,33 @@ namespace GameServer
 			return new JObject { ["user"] = UserOut(u, "add_tiara", -price), ["costume"] = new JObject { [part] = new JArray(id) } };
 		}
 
+		/// <summary>
+		/// An event costume of the notice's event_costume (event_code its code, cus_id the key Event.code.id, part
+		/// one of its contents "part:id"), bought with its price in tiaras: it joins the user's event costumes until
+		/// expire_days from now.
+		/// </summary>
+		JObject EventCostumeBuy(User u, Req q)
+		{
+			string part = q.Int("part").ToString(), id = q.Str("cus_id").Split('.').Last();
+			JToken sale = (NoticeFile()["event_costume"] ?? Server.Notice(string.Empty)["event_costume"])
+				.FirstOrDefault(e => (string)e["code"] == q.Str("event_code") && e["contents"].Any(c => (string)c == part + ":" + id));
+			if (sale == null) throw new Fail(Codes.NOT_FOUND_PRODUCT);
+			int price = (int?)sale["price"] ?? 0;
+			Pay(u, Price(4, price));
+			if (!u.event_costumes.ContainsKey(part)) u.event_costumes[part] = new List<EventWear>();
+			var wear = new EventWear { id = id, event_code = q.Str("event_code"), expire_date = m_Now.AddDays((int)sale["expire_days"]) };
+			u.event_costumes[part].Add(wear);
+			var bought = new JObject { ["id"] = wear.id, ["event_code"] = wear.event_code, ["expire_date"] = Stamp(wear.expire_date) };
+			return new JObject { ["user"] = UserOut(u, "add_tiara", -price), ["event_costume"] = new JObject { [part] = new JArray(bought) } };
+		}
+
+		/// <summary>The keys the GAME_NOTICE file gives the notice in place of its own, or none.</summary>
+		static JObject NoticeFile()
+		{
+			string file = Environment.GetEnvironmentVariable("GAME_NOTICE");
+			return string.IsNullOrEmpty(file) ? new JObject() : JObject.Parse(System.IO.File.ReadAllText(file));
+		}
+
 		/// <summary>"equips" = "part:id,part:id…" (an event key stands for the id).</summary>
 		JObject Equip(User u, Req q)
 		{
@@ -892,13 +929,20 @@ namespace GameServer
 
 		// ------------------------------------------------------------------ login calendar, pets, rewarded ads
 
-		/// <summary>The first call of a UTC day claims the next day of the notice's calendar (new 1); later calls show it again (new 0). "master" is the day's master area.</summary>
+		/// <summary>
+		/// The first call of a UTC day claims the next day of the notice's calendar (new 1); later calls show it again (new 0). "master" is the day's master area.
+		/// A player who claims after ComebackAway days or more away starts the seven-day comeback card (comeback_info: day 1); each later day's claim stamps the next day, and the day after the seventh ends it.
+		/// </summary>
 		JObject Daily(User u, Req q)
 		{
 			var adds = new List<object>();
 			bool claim = u.daily_date < m_Now.Date;
 			if (claim)
 			{
+				if (u.daily_days > 0 && (m_Now.Date - u.daily_date).TotalDays >= ComebackAway)
+					u.comeback_day = 1;
+				else if (u.comeback_day > 0)
+					u.comeback_day = u.comeback_day < 7 ? u.comeback_day + 1 : 0;
 				JToken bonus = Server.Notice(string.Empty)["daily_bonus"][u.daily_days % 28];
 				int type = (int)bonus["money_type"], amount = (int)bonus["money_amount"];
 				Money(u, type, amount);
@@ -907,8 +951,13 @@ namespace GameServer
 				u.daily_days++;
 				u.daily_date = m_Now.Date;
 			}
-			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["bonus"] = new JObject { ["id"] = (u.daily_days - 1) % 28, ["new"] = claim ? 1 : 0, ["master"] = MasterArea(u) } };
+			var o = new JObject { ["user"] = UserOut(u, adds.ToArray()), ["bonus"] = new JObject { ["id"] = (u.daily_days - 1) % 28, ["new"] = claim ? 1 : 0, ["master"] = MasterArea(u) } };
+			if (u.comeback_day > 0)
+				o["comeback_info"] = new JObject { ["day"] = u.comeback_day, ["new"] = claim ? 1 : 0 };
+			return o;
 		}
+
+		const int ComebackAway = 7;
 
 		/// <summary>
 		/// Playing with a pet (PetPlayTypes): 1000, 5000 or 10000 coins, or a free play an ad earned, give a
@@ -975,7 +1024,7 @@ namespace GameServer
 			return new JObject { ["days"] = days, ["free"] = free };
 		}
 
-		/// <summary>An ad watched to the end (ad_id): a day ad pays its next reward, a free ad earns a free play.</summary>
+		/// <summary>An ad watched to the end (ad_id): a day ad pays its next reward, a free ad earns a free play, a restaurant's income ad (area.json reward.ad_id) its next income at the ad rate.</summary>
 		JObject AdView(User u, Req q)
 		{
 			string id = q.Str("ad_id");
@@ -994,6 +1043,8 @@ namespace GameServer
 				if (seen >= FreeAdLimit) throw new Fail(Codes.TRY_NEXT, Stamp(m_Now.Date.AddDays(1)));
 				u.ad_pass[id] = 1;
 			}
+			else if (id.Length > 0 && Doc("area").Properties().Any(a => (string)a.Value["reward"]?["ad_id"] == id))
+				u.ad_pass[id] = 1;
 			else throw new Fail(Codes.NOT_FOUND_PRODUCT);
 			u.ads[id] = seen + 1;
 			return new JObject { ["user"] = UserOut(u, adds.ToArray()), ["advertisement"] = Ads(u, id) };

@@ -296,8 +296,9 @@ namespace GameServer
 		/// platform, {2} asset folder) and the folders under AssetVersion.Android."40500"; neutral
 		/// notice parts: system_notice (SystemNotice), game_notice (GameNotice), ranking_event
 		/// (RankingEvent; {} here, notice.txt puts Game.RankingNotice there); and the GameSetting notice
-		/// keys: no update asked, no review or test server, ads on, no event or season shop, a daily
-		/// bonus of coins.
+		/// keys: no update asked, no review or test server, ads on, no event or season shop, a welcome
+		/// and a comeback package (CheerUpShopPopup), an event costume on sale (E1: the party dress worn
+		/// for 3 days, 5 tiaras; the price is read by the server alone), a daily bonus of coins.
 		/// </summary>
 		public static JObject Notice(string baseUrl)
 		{
@@ -324,7 +325,23 @@ namespace GameServer
 				["test_server"] = false,
 				["ads_module"] = true,
 				["event_shop"] = new JArray(),
+				["welcome_shop"] = ConditionShop("WELCOME_0001"),
+				["comeback_shop"] = ConditionShop("COMEBACK_0001"),
+				["event_costume"] = new JArray(new JObject { ["code"] = "E1", ["start_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(-1)), ["end_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(30)), ["expire_days"] = 3, ["price"] = 5, ["contents"] = new JArray("0:CUS_1001") }),
 				["daily_bonus"] = daily,
+			};
+		}
+
+		/// <summary>A conditional shop of the notice (ConditionInappShopV3): its one product in slot1, open from yesterday for 30 days.</summary>
+		public static JObject ConditionShop(string product)
+		{
+			var android = new JObject { ["product_id"] = product.ToLowerInvariant(), ["gemcount"] = 100, ["conycount"] = 10000, ["tiaracount"] = 20, ["energytime"] = 60, ["display_price"] = "4.99", ["usd_price"] = "4.99", ["paymentcode"] = "" };
+			return new JObject
+			{
+				["key"] = new JArray("slot1"),
+				["slot1"] = new JObject { ["product_id"] = product, ["area"] = "", ["icon"] = product, ["l_badge"] = 0, ["r_badge"] = 0, ["background"] = 0, ["Android"] = android },
+				["start_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(-1)),
+				["end_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(30)),
 			};
 		}
 

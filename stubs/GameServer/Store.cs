@@ -35,6 +35,8 @@ namespace GameServer
 		public DateTime ads_date, daily_date;
 		public Dictionary<string, int> ads = new Dictionary<string, int>(), ad_pass = new Dictionary<string, int>();
 		public int daily_days;
+		/// <summary>The day of the comeback stamp card (1-7) a player back after days away is on; 0 for none.</summary>
+		public int comeback_day;
 		/// <summary>Chef mission code → its count, -1 once its reward is claimed.</summary>
 		public Dictionary<string, int> missions = new Dictionary<string, int>();
 		public Ranking ranking = new Ranking();
