@@ -20,8 +20,7 @@ namespace Game.Tests
 			{
 				play.SignUp();
 				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
-					"touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
-					"touch Shop_A_0003/StarIcon", "wait 2", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+					"touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
 				Assert.Equal("GAME", Engine.CurrentScene);
 				Assert.Equal("2/2", Play.Text("MaxPlayer"));
 				GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);

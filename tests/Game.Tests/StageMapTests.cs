@@ -11,13 +11,12 @@ namespace Game.Tests
 	{
 		readonly Play play = new Play();
 
-		// A new guest signs up, skips the intro, collects the grill's income and enters its stage map.
+		// A new guest signs up, skips the intro and enters the grill's stage map (with no star yet it has no income).
 		public StageMapTests()
 		{
 			play.SignUp();
 			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
-				"touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
-				"touch Shop_A_0003/StarIcon", "wait 2");
+				"touch Shop_A_0003/StarIcon", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
 		}
 

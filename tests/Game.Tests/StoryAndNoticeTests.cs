@@ -125,7 +125,9 @@ namespace Game.Tests
 		public void AStoryThatOpensWhilePlayingIsToasted()
 		{
 			play.SignUp();
-			Record(u => u.scenario["ST_0001"] = 0);
+			// A star at the grill, so its income can be collected.
+			Record(u => { u.scenario["ST_0001"] = 0; u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = 1 } }; });
+			Relaunch();
 			EnterWorld();
 			Record(u => u.scenario["ST_0001"] = 2);
 			play.Do("touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1");
