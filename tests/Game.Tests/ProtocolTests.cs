@@ -32,7 +32,13 @@ namespace Game.Tests
 		public void CommandChangesTheUserModel()
 		{
 			play.SignUp();
-			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2");
+			// A star at the grill, which pays income from its first star; the day's login calendar closed.
+			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
+			u.stages["A_0003"] = new System.Collections.Generic.Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = 1 } };
+			play.Server.Store.Save(u);
+			play.Launch();
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), play.Out.ToString());
+			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2", "wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
 			int coin = ModelManager.Instance.GetUserData().Coin;
 			bool done = false;
 
