@@ -147,6 +147,11 @@ public abstract class GameManager : MonoBehaviour
 
 		m_bPause = false;
 		m_bPlayGame = true;
+
+		// The first play of a normal stage shows the shop's picture tutorial, on the stages its ShowImageShot picks.
+		GameExtern ext = GameExtern.Instance;
+		if (ext.m_GameMode == GameMode.NORMAL && m_Model.GetStageModel().GetNoramlStage(ext.NormalStage, ext.AreaItem).STAR == 0)
+			gameObject.SendMessage("ShowImageShot", null, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public virtual void PauseGame()

@@ -36,6 +36,8 @@ public class TutorialManager : MonoBehaviour
 	public GoodsItems m_Goods = GoodsItems.None;
 
 	List<TutorialStruct> m_Steps;
+	// The button of the step just done: pressed again, it hands out anew what a missed drop threw away.
+	string m_DoneButton = string.Empty;
 
 	/// <summary>
 	/// Starts the tutorial the data has for goods; false when there is none.
@@ -68,8 +70,9 @@ public class TutorialManager : MonoBehaviour
 			NextStep();
 			return;
 		}
+		// The step's text stays while the round waits for the step.
 		if (step.Text.Length > 0)
-			DefaultToast.Instance.Init(step.Text, 3.0f);
+			DefaultToast.Instance.Init(step.Text, float.MaxValue);
 	}
 
 	void NextStep()
@@ -79,17 +82,19 @@ public class TutorialManager : MonoBehaviour
 		{
 			m_IsTutorial = false;
 			m_Goods = GoodsItems.None;
+			DefaultToast.Instance.Release();
 			return;
 		}
 		ShowStep();
 	}
 
 	/// <summary>
-	/// May this object be pressed now? Pressing the one the step waits for ends the step.
+	/// May this object be pressed now? Pressing the one the step waits for ends the step; the one of
+	/// the step just done may be pressed again.
 	/// </summary>
 	public bool IsButtonDown(string name)
 	{
-		return IsStepButton(name);
+		return (m_IsTutorial && name.Equals(m_DoneButton)) || IsStepButton(name);
 	}
 
 	/// <summary>
@@ -110,6 +115,7 @@ public class TutorialManager : MonoBehaviour
 		if (step.Type != TutorialTypes.Action || !name.Equals(step.Button))
 			return false;
 
+		m_DoneButton = step.Button;
 		NextStep();
 		return true;
 	}

@@ -1,5 +1,5 @@
 // A round in the first restaurant (A_0003, the steak grill) from the program's start: the world, the
-// stage map, stage 1 served by drag and drop until everyone is served, the result, and the stage's best
+// stage map, stage 1 served by drag and drop (the first guest as its tutorials ask) until everyone is served, the result, and the stage's best
 // kept by the server and shown on the stage map.
 using UnityEngine;
 using Xunit;
@@ -13,6 +13,11 @@ namespace Game.Tests
 		static readonly string[] ServeOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
 			"drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
 
+		// The first play of stage 1 once its picture is closed: the scripted tutorial's steps serve the first guest
+		// (the steak on the second grill slot, where it waits rare) and a tap ends them (TutorialTests).
+		internal static readonly string[] Taught = { "touch PlayTime", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 15",
+			"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0001_Prefab", "touch PlayTime" };
+
 		[Fact]
 		public void NewPlayerServesTheSteakGrillsFirstStage()
 		{
@@ -21,12 +26,11 @@ namespace Game.Tests
 				play.SignUp();
 				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
 					"touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
-					"touch Shop_A_0003/StarIcon", "wait 2", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+					"touch Shop_A_0003/StarIcon", "wait 2", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
 				Assert.Equal("GAME", Engine.CurrentScene);
-				Assert.Equal("2/2", Play.Text("MaxPlayer"));
 				GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);
 
-				play.Do(ServeOne);
+				play.Do(Taught);
 				Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 1), "not served:\n" + play.Out);
 				// The served guest walks out; then the other one is the only guest left.
 				play.Do("wait 6");

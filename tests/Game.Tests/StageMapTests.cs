@@ -35,17 +35,24 @@ namespace Game.Tests
 			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 2000)));
 		}
 
-		// Plays the stage shown on the start popup (open, or opened by a tap on the stage) to its result:
-		// both guests get a rare steak, as in PlayTests.
+		// Plays the stage shown on the start popup (open, or opened by a tap on the stage) for the first time to
+		// its result: its picture closed, both guests get a rare steak, on stage 1 the first as its steps ask, as in
+		// PlayTests.
 		void ServeStage(string tap = null)
 		{
 			if (tap != null)
 				play.Do("touch " + tap, "wait 1");
-			play.Do("press StartBtn", "wait 17");
+			play.Do("press StartBtn", "wait 5", "press HintImage");
 			Assert.Equal("GAME", Engine.CurrentScene);
 			string[] serveOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
 				"drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
-			play.Do(serveOne);
+			if (tap == "Stage_1")
+				play.Do(PlayTests.Taught);
+			else
+			{
+				play.Do("wait 12");
+				play.Do(serveOne);
+			}
 			play.Do("wait 6");
 			play.Do(serveOne);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Out);
@@ -220,7 +227,9 @@ namespace Game.Tests
 		[Fact]
 		public void PauseTogglesTheSoundResumesAndQuitsToTheStageMap()
 		{
-			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17", "press PauseBtn", "wait 1");
+			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+			play.Do(PlayTests.Taught);
+			play.Do("press PauseBtn", "wait 1");
 			string time = Play.Text("PlayTime");
 			play.Do("wait 2");
 			Assert.Equal(time, Play.Text("PlayTime"));   // the clock stands while paused
