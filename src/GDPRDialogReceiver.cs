@@ -5,12 +5,16 @@ using UnityEngine;
 /// GlobalTitleManager.DoneLoadStaticFile in a country where the GDPR applies, sends its answer
 /// ("agreed" or "declined") there. Either way the game's own privacy popup follows (GDPRPopup, made
 /// for the title: agreeing goes on to the terms and has the consent sent at the title's touch,
-/// declining starts the title again).
+/// declining starts the title again), and the answer given there is handed back to the plug-in,
+/// which keeps it for the next start.
 /// </summary>
 public class GDPRDialogReceiver : MonoBehaviour
 {
 	void OnGDPRDialogResult(string result)
 	{
-		GDPRPopup.GetClass().initData();
+		GDPRPopup popup = GDPRPopup.GetClass();
+		popup.initData();
+		popup.transform.Find("PanelMain/btn_yes").GetComponent<UIButton>().onClick.Add(new EventDelegate(() => CMPGDPRUtils.Instance.setGDPRAgreedPolicyUpdates(true)));
+		popup.transform.Find("PanelMain/btn_no").GetComponent<UIButton>().onClick.Add(new EventDelegate(() => CMPGDPRUtils.Instance.setGDPRAgreedPolicyUpdates(false)));
 	}
 }

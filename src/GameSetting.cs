@@ -68,7 +68,8 @@ public class GameSetting : MonoBehaviour {
 	public bool NightPush { get; set; }
 	public int Music { get; set; }
 	public int Sound { get; set; }
-	private List<string> m_GameNoticeIDs = new List<string>();
+	// Game notices hidden, each with the day it was hidden on (yyyy-MM-dd).
+	private Dictionary<string, string> m_GameNoticeIDs = new Dictionary<string, string>();
 
 	//*-------------------------------------------------------------
 	// This run only
@@ -246,6 +247,8 @@ public class GameSetting : MonoBehaviour {
 	public void CancelUnLink()
 	{
 		UnLink = false;
+		// The sign-in the server refused is made again from the title.
+		Extern.GoTitleScene();
 	}
 
 	//*-------------------------------------------------------------
@@ -267,17 +270,17 @@ public class GameSetting : MonoBehaviour {
 	}
 
 	//*-------------------------------------------------------------
-	// Game notices the player chose not to see again
+	// Game notices the player chose not to see again that day
 
 	public bool IsGameNoticeID(string id)
 	{
-		return m_GameNoticeIDs.Contains(id);
+		string day;
+		return m_GameNoticeIDs.TryGetValue(id, out day) && day == Extern.GetCurTime().ToString("yyyy-MM-dd");
 	}
 
 	public void SaveGameNoticeID(string id)
 	{
-		if (!m_GameNoticeIDs.Contains(id))
-			m_GameNoticeIDs.Add(id);
+		m_GameNoticeIDs[id] = Extern.GetCurTime().ToString("yyyy-MM-dd");
 		SaveSetting();
 	}
 
@@ -337,10 +340,10 @@ public class GameSetting : MonoBehaviour {
 		Music = IsNew ? 1 : j["music"].AsInt;
 		Sound = IsNew ? 1 : j["sound"].AsInt;
 		m_GameNoticeIDs.Clear();
-		JSONArray ids = j["game_notice"] as JSONArray;
-		for (int i = 0; ids != null && i < ids.Count; i++)
+		JSONNode ids = j["game_notice"];
+		foreach (string id in ids.Keys)
 		{
-			m_GameNoticeIDs.Add(ids[i].Value);
+			m_GameNoticeIDs[id] = ids[id].Value;
 		}
 	}
 
@@ -368,10 +371,10 @@ public class GameSetting : MonoBehaviour {
 		json["night_push"] = NightPush.ToString();
 		json["music"] = Music.ToString();
 		json["sound"] = Sound.ToString();
-		JSONArray ids = new JSONArray();
-		foreach (string id in m_GameNoticeIDs)
+		JSONClass ids = new JSONClass();
+		foreach (string id in m_GameNoticeIDs.Keys)
 		{
-			ids.Add(id);
+			ids[id] = m_GameNoticeIDs[id];
 		}
 		json["game_notice"] = ids;
 

@@ -1,9 +1,10 @@
 using System;
 using UnityEngine;
+using WeChat;
 
 /// <summary>
-/// WeChat sign-in. No WeChat SDK is here, so WeChat counts as not installed and nobody is logged
-/// in: Login and GetUserInfo answer through their failure callback.
+/// WeChat sign-in through the WeChat SDK (here its stand-in, which the setting GAME_WECHAT_USER
+/// signs in): Login asks WeChat for the sign-in, GetUserInfo answers the user's info as JSON.
 /// </summary>
 public class WechatManager : SingletonObject<WechatManager>
 {
@@ -21,24 +22,22 @@ public class WechatManager : SingletonObject<WechatManager>
 
 	public bool IsWechatInstalled()
 	{
-		return false;
+		return WeChatSDK.IsInstalled();
 	}
 
 	public bool HasLogin()
 	{
-		return false;
+		return WeChatSDK.IsLoggedIn;
 	}
 
 	public void Login(Action<string> success, Action<string> fail)
 	{
-		if (fail != null)
-			fail("WeChat is not installed");
+		WeChatSDK.Login(success, fail);
 	}
 
 	public void GetUserInfo(Action<string> success, Action<string> fail)
 	{
-		if (fail != null)
-			fail("not logged in");
+		WeChatSDK.GetUserInfo(success, fail);
 	}
 
 	public void SetID(string id)
@@ -49,5 +48,6 @@ public class WechatManager : SingletonObject<WechatManager>
 	public void LogOut()
 	{
 		m_WeChatID = string.Empty;
+		WeChatSDK.LogOut();
 	}
 }

@@ -3,6 +3,7 @@
 // The consent dialog is answered at once with the setting GAME_GDPR_CONSENT ("agreed", the default, or
 // "declined"): the answer is kept in PlayerPrefs, as the plug-in keeps it on the device, and sent with
 // SendMessage("OnGDPRDialogResult", "agreed" | "declined") to the GameObject whose name the game passes.
+// The game hands back the answer its own popup got (setGDPRAgreedPolicyUpdates), which is kept the same way.
 using System;
 using UnityEngine;
 
@@ -41,6 +42,12 @@ public class CMPGDPRUtils
 	public bool checkIfGDPRAgreedPolicyUpdates()
 	{
 		return PlayerPrefs.GetInt(AgreedKey, 0) == 1;
+	}
+
+	public void setGDPRAgreedPolicyUpdates(bool agreed)
+	{
+		PlayerPrefs.SetInt(AgreedKey, agreed ? 1 : 0);
+		PlayerPrefs.Save();
 	}
 
 	public void showGDPRDialog(string gameObjectName)

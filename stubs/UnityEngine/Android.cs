@@ -1,12 +1,14 @@
 // Stands in for Unity's Android bridge (AndroidJavaClass, AndroidJavaObject, AndroidJNI): the
 // device. `com.unity3d.player.UnityPlayer` gives its `currentActivity`; any other class is the
 // game's own activity and answers its static calls as a phone that has given its permissions:
-//   CheckPermission true; CheckPermissionPrvious a JSON object of the permissions, each false
-//   (nothing left to ask for); GetCountryCode = GAME_COUNTRY (default US); CheckCountryChina 0;
-//   isHasGooglePlayServices 1; GetGoogleADID an id made once per save folder (kept in
-//   PlayerPrefs); GetGoogleAccount ""; MakeHash the SHA-1 (hex) of the joined arguments, or with
-//   none, of the game's own assembly file (the installed package). RequestPermission, GoInfo and
-//   OriginalVolume only log.
+//   CheckPermission true, false with GAME_PERMISSIONS=refused; CheckPermissionPrvious a JSON object
+//   of the permissions, each false (nothing left to ask for); GetCountryCode = GAME_COUNTRY (default
+//   US); CheckCountryChina 1 when that is CN, else 0; isHasGooglePlayServices 1; GetGoogleADID an id
+//   made once per save folder (kept in PlayerPrefs); GetGoogleAccount ""; MakeHash the SHA-1 (hex)
+//   of the joined arguments, or with none, of the game's own assembly file (the installed package).
+//   RequestPermission is the system's permission dialog, answered as CheckPermission is: the answer
+//   goes to the game object GlobalTitleManager (ResponsePermission "granted" or "refused"). GoInfo
+//   and OriginalVolume only log.
 using System;
 using System.IO;
 using System.Reflection;
@@ -45,7 +47,12 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Engine.Log?.Invoke("android: " + methodName);
+			GameObject title = methodName == "RequestPermission" ? GameObject.Find("GlobalTitleManager") : null;
+			if (title != null)
+				title.SendMessage("ResponsePermission", Granted ? "granted" : "refused");
 		}
+
+		static bool Granted { get { return Setting("GAME_PERMISSIONS", "granted") != "refused"; } }
 
 		public void Dispose() { }
 
@@ -53,10 +60,10 @@ namespace UnityEngine
 		{
 			switch (name)
 			{
-				case "CheckPermission": return true;
+				case "CheckPermission": return Granted;
 				case "CheckPermissionPrvious": return "{\"android.permission.WRITE_EXTERNAL_STORAGE\":false,\"android.permission.GET_ACCOUNTS\":false}";
 				case "GetCountryCode": return Setting("GAME_COUNTRY", "US");
-				case "CheckCountryChina": return 0;
+				case "CheckCountryChina": return Setting("GAME_COUNTRY", "US") == "CN" ? 1 : 0;
 				case "isHasGooglePlayServices": return 1;
 				case "GetGoogleAccount": return "";
 				case "GetGoogleADID": return AdId();
