@@ -1,0 +1,148 @@
+// The later stages of the first world's first four restaurants (A_0001-A_0004) and a master round of the
+// coffee shop: each plays the stage in which the restaurant's remaining machines make what its guests
+// order, to the result.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public partial class LaterStageTests
+	{
+		// Starts the stage on the stage map (the stages before it won); both guests are seated 17 s on.
+		void StartWorld1aStage(int area, int stage)
+		{
+			play.EnterStageMap(area, won: stage - 1);
+			play.Do("touch Stage_" + stage, "wait 1");
+			if (play.Shows("BoosterGuidePopup"))
+				play.Do("press BoosterGuidePopup/Alpha", "wait 1");
+			play.Do("press StartBtn", "wait 17");
+			Assert.True(Engine.CurrentScene == "GAME" && Play.Text("MaxPlayer") == "2/2", "not in the round:\n" + play.Tail());
+		}
+
+		// Waits for the result, takes its OK back to the stage map and checks the stage's record.
+		void EndWorld1aStage(string area, int stage)
+		{
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
+			Assert.False(CustomerManager.Instance.IsNotService(), "a guest left unserved:\n" + play.Tail());
+			play.Do("wait 5");
+			int total = int.Parse(Play.Text("TotalScore"));
+			play.Do("press OKBtn", "wait 3");
+			// The last normal stage's first clear opens master mode on the way back.
+			if (play.Shows("MasterModeOpen"))
+				play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
+			GameServer.Best best = play.Server.Store.Load(GameSetting.Instance.UserID).stages[area][stage.ToString()];
+			Assert.Equal(total, best.score);
+			Assert.True(best.star > 0, "no star for " + total);
+			Assert.DoesNotContain("Exception", play.Out.ToString());
+		}
+
+		// Coffee shop, stage 5: one guest orders a latte (a shot and milk from the steamer in a cup) and a
+		// cookie (dough baked in a toast oven, which a press opens), the other a smoothie (the mixer blends
+		// at a press and sets the drinks on its tables).
+		[Fact]
+		public void CoffeeShopStage5()
+		{
+			StartWorld1aStage(1, 5);
+			play.Do("touch UI_B_1001", "touch M_1001", "drag S_1004 M_1002", "drag UI_S_1009 M_1003", "touch M_1004", "wait 7",
+				"drag M_1001 B_1001", "drag M_1002/S_1005 B_1001", "drag B_1001 C_0001_Prefab",
+				"touch M_1003", "wait 2", "drag M_1003/B_0000 C_0001_Prefab", "drag B_0000 C_0002_Prefab");
+			EndWorld1aStage("A_0001", 5);
+		}
+
+		// Pasta shop, stage 4: one guest orders white wine (a bottle poured by a pourer) and a pizza (the
+		// oven bakes at a press and sets the pizzas on its tables), the other red wine.
+		[Fact]
+		public void PastaShopStage4()
+		{
+			StartWorld1aStage(2, 4);
+			play.Do("touch M_2003", "drag S_2010 M_2004_1", "drag S_2009 M_2004_0", "wait 6",
+				"drag M_2004_1/B_0000 C_0001_Prefab", "drag B_0000 C_0001_Prefab", "drag M_2004_0/B_0000 C_0002_Prefab");
+			EndWorld1aStage("A_0002", 4);
+		}
+
+		// Steak grill, stage 4: one guest orders a medium steak (left longer on the grill), the other a
+		// rare steak and fried onions (the fryer fries at a press and sets them on its table); the wine
+		// machines pour by themselves.
+		[Fact]
+		public void GrillStage4()
+		{
+			StartWorld1aStage(3, 4);
+			play.Do("touch M_3003", "drag UI_S_3001 M_3001_0", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 7",
+				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "touch UI_B_3001", "wait 5",
+				"drag M_3001_0/S_3003 B_3001", "drag B_3001 C_0001_Prefab");
+			EndWorld1aStage("A_0003", 4);
+		}
+
+		// Sushi bar, stage 7: one guest orders a steamed egg (the steamer steams at a press) and green tea
+		// (the urn pours by itself), the other fried shrimp (a press fries, a press when done takes them
+		// out); each goes onto the belt, which carries it to the guest.
+		[Fact]
+		public void SushiBarStage7()
+		{
+			StartWorld1aStage(4, 7);
+			play.Do("touch M_4004", "touch M_4005", "wait 7", "touch M_4005", "drag B_0000 M_4003", "wait 4",
+				"drag B_0000 M_4003", "wait 4", "drag B_0000 M_4003");
+			EndWorld1aStage("A_0004", 7);
+		}
+
+		// The grill's stage 3, untried: the booster guide opens over the start popup on the first booster,
+		// and its close leaves the start popup.
+		[Fact]
+		public void GrillStage3OpensTheBoosterGuide()
+		{
+			play.EnterStageMap(3, won: 2);
+			play.Do("touch Stage_3", "wait 1");
+			Assert.True(play.Shows("BoosterGuidePopup"), "no booster guide:\n" + play.Tail());
+			Assert.True(Player.Program.Find("BoosterGuidePopup/Sprite_Check_0").activeInHierarchy);
+			Assert.Equal(Extern.GetMsg("PLAY_ITEM_TUTO_1"), Play.Text("BoosterGuidePopup/Label_msg"));
+			play.Do("press BoosterGuidePopup/Alpha", "wait 1");
+			Assert.False(play.Shows("BoosterGuidePopup"));
+			Assert.Equal("Stage 3", Play.Text("StartPopup/Back/StageNumber"));
+		}
+
+		// The grill's kitchen upgrades as a new player first sees them: every cell names its item, and the
+		// cells of what stage 2 opens (the wine machines, the onion fryer, sauces and sides) say so.
+		[Fact]
+		public void GrillUpgradeCellsNameEachItemAndTheStageThatOpensIt()
+		{
+			play.SignUp();
+			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2", "touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn",
+				"wait 1", "touch Shop_A_0003/StarIcon", "wait 2", "press KitchenBtn", "wait 2");
+			string[] cells = play.Tail().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("cell_")).ToArray();
+			Assert.Equal(16, cells.Length);
+			foreach (string cell in cells)
+				Assert.False(string.IsNullOrEmpty(Play.Text(cell + "/Name")), cell + " has no name");
+			foreach (string cell in new[] { "cell_M_3002_Slot", "cell_M_3003_OperationTime", "cell_S_3006_Price", "cell_S_3011_Price", "cell_S_3013_Price" })
+				Assert.Equal(string.Format(Extern.GetMsg("OPEN_STAGE"), 2), Play.Text(cell + "/Explain"));
+			Assert.DoesNotContain(string.Format(Extern.GetMsg("OPEN_STAGE"), 0), play.Tail());
+		}
+
+		// A master round of the coffee shop, once its normal stages are won: two guests each get an
+		// espresso; three stars pay the stage's tiaras and its gift box.
+		[Fact]
+		public void CoffeeShopMasterRound()
+		{
+			play.EnterStageMap(1, won: 5);
+			play.Do("press ModeBtn", "wait 1");
+			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
+			int tiara = play.Server.Store.Load(GameSetting.Instance.UserID).tiara;
+			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			string[] serveOne = { "touch UI_B_1001", "touch M_1001", "wait 6", "drag M_1001 B_1001", "drag B_1001 C_0001_Prefab" };
+			play.Do(serveOne);
+			play.Do("wait 6");
+			play.Do(serveOne);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
+			play.Do("wait 5");
+			Assert.Equal("Master 1", Play.Text("ResultPopup/Back/title_name"));
+			Assert.Equal("3", Play.Text("TiaraScore"));
+			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+			Assert.Equal(3, user.mstages["A_0001"]["1"].star);
+			Assert.Equal(tiara + 3 + 2, user.tiara);
+			Assert.DoesNotContain("Exception", play.Out.ToString());
+		}
+	}
+}
