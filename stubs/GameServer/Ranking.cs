@@ -120,14 +120,14 @@ namespace GameServer
 		/// <summary>
 		/// A ranking stage (RankingStageInfo): a 40 s round whose five goals are 15 points apart, no miss
 		/// allowed to count; one phase where guests come every 3 s and order one of the goods the area's
-		/// normal stages order, the guests of those stages and the first ones of guest.json taking turns (two
+		/// first normal stage orders, the guests of that stage and the first ones of guest.json taking turns (two
 		/// at least: the client never draws the same guest twice in a row).
 		/// </summary>
 		JObject RankingStageData(string area)
 		{
 			var goods = new JObject();
 			var guests = new List<string>();
-			foreach (JProperty stage in ((JObject)Doc(area)["normal"] ?? new JObject()).Properties())
+			foreach (JProperty stage in ((JObject)Doc(area)["normal"] ?? new JObject()).Properties().Take(1))
 				foreach (JProperty order in ((JObject)stage.Value["orders"] ?? new JObject()).Properties())
 				{
 					if (!guests.Contains((string)order.Value["guest"])) guests.Add((string)order.Value["guest"]);

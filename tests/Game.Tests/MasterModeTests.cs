@@ -45,7 +45,7 @@ namespace Game.Tests
 		{
 			play.SignUp();
 			GameServer.User u = Saved;
-			u.stages["A_0003"] = Won(2);
+			u.stages["A_0003"] = Won(7);
 			if (masterWon)
 				u.mstages["A_0003"] = Won(2);
 			play.Server.Store.Save(u);

@@ -77,7 +77,7 @@ namespace Game.Tests
 			Assert.False(play.Shows("ScenarioPopup"));
 
 			play.Do("press InfoBtn", "wait 2");
-			Assert.Equal("0/6", Play.Text("LevelUpPopup/Bg/StarCount"));
+			Assert.Equal("0/21", Play.Text("LevelUpPopup/Bg/StarCount"));
 			AssertShows("\"Steak Grill\"");
 			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			Assert.False(play.Shows("LevelUpPopup"));
@@ -168,9 +168,8 @@ namespace Game.Tests
 			CloseQuests();
 			Assert.Equal("Stage 2", Play.Text("StartPopup/Back/StageNumber"));
 
-			// The last stage has no next one; Retry opens the upgrades, whose close opens the start popup.
+			// Retry opens the upgrades, whose close opens the start popup of the same stage.
 			ServeStage();
-			Assert.False(play.Shows("NextStageBtn"));
 			play.Do("press RetryBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
 			AssertShows("UpgradePopup");
@@ -186,7 +185,14 @@ namespace Game.Tests
 			ServeStage("Stage_1");
 			play.Do("press OKBtn", "wait 3", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			CloseQuests();
-			ServeStage("Stage_2");
+			// Stages 2 to 6 won too, as earlier play would leave them; the map entered again shows it.
+			GameServer.User u = Saved;
+			for (int i = 2; i <= 6; i++)
+				u.stages["A_0003"][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
+			play.Server.Store.Save(u);
+			play.Do("press ExitBtn", "wait 2", "touch Shop_A_0003/StarIcon", "wait 2", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
+			CloseQuests();
+			ServeStage("Stage_7");
 			play.Do("press OKBtn", "wait 2");
 			AssertShows("\"Master mode is open!\"");
 			play.Do("wait 3", "press MasterModeOpen/Back/OkBtn", "wait 2");
