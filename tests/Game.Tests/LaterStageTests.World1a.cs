@@ -63,15 +63,15 @@ namespace Game.Tests
 			EndWorld1aStage("A_0002", 4);
 		}
 
-		// Steak grill, stage 4: one guest orders a medium steak (left longer on the grill), the other a
-		// rare steak and fried onions (the fryer fries at a press and sets them on its table); the wine
-		// machines pour by themselves.
+		// Steak grill, stage 4: one guest orders a medium steak (left longer on the grill) and a glass of
+		// wine (the wine machines pour by themselves), the other a rare steak and fried onions (the fryer
+		// fries at a press and sets them on its table).
 		[Fact]
 		public void GrillStage4()
 		{
 			StartWorld1aStage(3, 4);
 			play.Do("touch M_3003", "drag UI_S_3001 M_3001_0", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 7",
-				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "touch UI_B_3001", "wait 5",
+				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "drag M_3002/B_0000 C_0001_Prefab", "touch UI_B_3001", "wait 5",
 				"drag M_3001_0/S_3003 B_3001", "drag B_3001 C_0001_Prefab");
 			EndWorld1aStage("A_0003", 4);
 		}
