@@ -1,7 +1,6 @@
 // The later stages of the first world's first four restaurants (A_0001-A_0004) and a master round of the
 // coffee shop: each plays the stage in which the restaurant's remaining machines make what its guests
 // order, to the result.
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -14,10 +13,7 @@ namespace Game.Tests
 		void StartWorld1aStage(int area, int stage)
 		{
 			play.EnterStageMap(area, won: stage - 1);
-			play.Do("touch Stage_" + stage, "wait 1");
-			if (play.Shows("BoosterGuidePopup"))
-				play.Do("press BoosterGuidePopup/Alpha", "wait 1");
-			play.Do("press StartBtn", "wait 17");
+			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
 			Assert.True(Engine.CurrentScene == "GAME" && Play.Text("MaxPlayer") == "2/2", "not in the round:\n" + play.Tail());
 		}
 
@@ -71,8 +67,8 @@ namespace Game.Tests
 		{
 			StartWorld1aStage(3, 4);
 			play.Do("touch M_3003", "drag UI_S_3001 M_3001_0", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 7",
-				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "drag M_3002/B_0000 C_0001_Prefab", "touch UI_B_3001", "wait 5",
-				"drag M_3001_0/S_3003 B_3001", "drag B_3001 C_0001_Prefab");
+				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "drag M_3002/B_0000 C_0001_Prefab",
+				"touch UI_B_3001", "wait 5", "drag M_3001_0/S_3003 B_3001", "drag B_3001 C_0001_Prefab");
 			EndWorld1aStage("A_0003", 4);
 		}
 
