@@ -383,6 +383,10 @@ namespace UnityEngine
 		{
 			MethodInfo one = FindMethod(type, name, 1), none = FindMethod(type, name, 0);
 			if (noArg) return none ?? one;
+			// Of overloads by that name (a shop's SetEmptyTable(int) and SetEmptyTable(Bowl)), the one taking the value.
+			if (one != null && value != null && !one.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+				one = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(mi => mi.Name == name
+					&& mi.GetParameters().Length == 1 && mi.GetParameters()[0].ParameterType.IsInstanceOfType(value)) ?? one;
 			if (one != null && (value == null || one.GetParameters()[0].ParameterType.IsInstanceOfType(value))) return one;
 			return none;
 		}
