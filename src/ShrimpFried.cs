@@ -3,9 +3,9 @@ using Spine.Unity;
 
 /// <summary>
 /// Pizza shop fryer (M_17002). Locked unless the stage opens it. A tap in WAIT fries for the
-/// operation time; the dishes are then set on the fryer's tables (PizzaShop's second tables),
-/// one per free table up to the slot count. With every table taken it keeps them until a tap
-/// finds room.
+/// operation time; the fries are then set in baskets (B_17003) on the fryer's tables (PizzaShop's
+/// second tables), one per free table up to the slot count. With every table taken it keeps them
+/// until a tap finds room.
 /// </summary>
 public class ShrimpFried : MonoBehaviour
 {
@@ -107,7 +107,7 @@ public class ShrimpFried : MonoBehaviour
 		PizzaShop shop = ThemeManager.Instance.m_PizzaShop;
 		StuffItems id = JsonParse.Instance.GetMachineFunc(m_MachineInfo.ID)[0].Output[0];
 		StuffInfo info = GameManager.Instance.m_Info.GetInfo(id);
-		GameObject prefab = MyAssetBundle.LoadPrefab(GameExtern.Instance.GetAreaString(), id.ToString());
+		GameObject prefab = MyAssetBundle.LoadPrefab(GameExtern.Instance.GetAreaString(), BowlItems.B_17003.ToString());
 
 		int count = 0;
 		for (int i = 0; i < m_MachineInfo.SlotCount; i++)
@@ -119,7 +119,8 @@ public class ShrimpFried : MonoBehaviour
 			GameObject obj = Instantiate(prefab) as GameObject;
 			MyAssetBundle.ChangeShader(obj);
 			Bowl bowl = obj.AddComponent<Bowl>();
-			bowl.InitBowl(info, TABLE_TYPE.SECOND, idx, shop.GetTablePos(TABLE_TYPE.SECOND, idx), shop.GetTableScale(TABLE_TYPE.SECOND, idx), string.Empty);
+			bowl.InitBowl(BowlItems.B_17003.ToString(), TABLE_TYPE.SECOND, idx, shop.GetTablePos(TABLE_TYPE.SECOND, idx), shop.GetTableScale(TABLE_TYPE.SECOND, idx), GoodsType.Combine);
+			bowl.AddStuff(info);
 			shop.AddBowlList(bowl);
 			count++;
 		}

@@ -3,8 +3,8 @@ using Spine.Unity;
 
 /// <summary>
 /// Pizza shop drink machine (M_17003), one per slot. A tap in WAIT pours for the operation time;
-/// a tap on the full glass hands it out, to be served to a guest as it is. A glass let go goes
-/// back into the machine; one that was served frees it.
+/// a tap on the full glass hands it out, to set in a basket of fries (B_17003). A glass let go goes
+/// back into the machine; one that was set frees it.
 /// </summary>
 public class SoftDrink : MonoBehaviour
 {
@@ -94,9 +94,7 @@ public class SoftDrink : MonoBehaviour
 		MyAssetBundle.ChangeShader(m_Drink);
 		m_Drink.transform.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-		// A finished glass is served like a dish.
-		Bowl bowl = m_Drink.AddComponent<Bowl>();
-		bowl.InitBowl(info, TABLE_TYPE.NONE, 0, m_Drink.transform.position, new Vector3(1, 1, 1), string.Empty);
+		m_Drink.AddComponent<Stuff>().InitStuff(info);
 		m_Drink.AddComponent<MyCallBack>().SetCallBack(ReturnDrink);
 
 		SetSoftDrinkMotion(SOFT_DRINK_MOTION.CATCH);

@@ -10,7 +10,8 @@
 // GetComponentInChildren add a blank component when there is none.
 // View format: one object per line, `<path>: <Component> <Component> ...`, the path relative to
 // the prefab root ('/'-separated, `.` for the root), components by class name (any loaded
-// assembly), a last word `inactive` makes the object inactive, a word `at=x,y[,z]` sets the object's local
+// assembly), a last word `inactive` makes the object inactive, a word `only` says the object has just the
+// components listed (asked for one it lacks, it gives none, as in Unity), a word `at=x,y[,z]` sets the object's local
 // position (where the prefab places it), a word `Component.field=value` sets a value the prefab sets in the
 // inspector (an enum member by name), `#` starts a comment.
 using System;
@@ -88,6 +89,7 @@ namespace UnityEngine
 					foreach (string w in words)
 					{
 						if (w == "inactive") { t.go.m_ActiveSelf = false; continue; }
+						if (w == "only") { t.go.placeholder = false; continue; }
 						if (w.StartsWith("at=")) { t.localPosition = ParsePosition(w.Substring(3)); continue; }
 						int eq = w.IndexOf('=');
 						if (eq > 0 && w.IndexOf('.') > 0 && w.IndexOf('.') < eq) { SetField(t.go, w.Substring(0, eq), w.Substring(eq + 1)); continue; }

@@ -1,0 +1,51 @@
+// The later stages of the second world's last five restaurants (A_0017 to A_0021): in each a stage whose
+// guests order what the machines of its later stages make, played by drag and drop to the result.
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public partial class LaterStageTests
+	{
+		// Plays the normal stage with the stages before it won: serveLast serves the guest who came last
+		// (the newest guest object), serveFirst then the other; the result's receipts, and the stage's
+		// three stars kept by the server, and back on the stage map.
+		void PlayWorld2bStage(int area, int stage, int receipts, string[] serveLast, string[] serveFirst)
+		{
+			string id = string.Format("A_{0:0000}", area);
+			play.EnterStageMap(area, won: stage - 1);
+			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			Assert.Equal("2/2", Play.Text("MaxPlayer"));
+
+			play.Do(serveLast);
+			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + Dbg() + play.Tail());
+			play.Do("wait 6");
+			play.Do(serveFirst);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
+			play.Do("wait 5");
+			Assert.Equal(receipts, int.Parse(Play.Text("ReceiptsScore")));
+
+			// The last normal stage won opens master mode.
+			play.Do("press OKBtn", "wait 3");
+			Assert.True(play.Shows("Master mode is open!"), "master mode not opened:\n" + play.Tail());
+			play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
+			Assert.Equal(3, play.Server.Store.Load(GameSetting.Instance.UserID).stages[id][stage.ToString()].star);
+			Assert.DoesNotContain("Exception", play.Out.ToString());
+		}
+
+		static string Dbg() { var sb = new System.Text.StringBuilder(); foreach (var o in Engine.Objects) foreach (var c in o.GetComponents<MonoBehaviour>()) if (c.GetType().Name == "Bowl" || c.GetType().Name == "Customer") foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Instance)) if (f.Name == "m_CompleteGoods" || f.Name == "m_OrderList" || f.Name == "m_State" || f.Name == "m_TableID") sb.AppendLine(o.name + "." + f.Name + "=" + f.GetValue(c)); foreach (var o in Engine.Objects) { var c = o.GetComponents<Collider2D>(); sb.AppendLine(o.name + " " + o.transform.position + (c.Length > 0 ? " col" + c[0].enabled : "") + " act" + o.activeInHierarchy); } return sb.ToString(); }
+
+		// Pizzeria stage 3: the fryer sets out two baskets of fries, one goes to a guest; a drink machine
+		// pours a glass into the other, which goes to the other guest.
+		[Fact]
+		public void PizzeriaFryerAndDrinks()
+		{
+			PlayWorld2bStage(17, 3, 20,
+				new[] { "touch M_17002", "wait 6", "drag B_17003 C_0001_Prefab" },
+				new[] { "touch M_17003_0", "wait 6", "drag M_17003_0 B_17003", "drag B_17003 C_0001_Prefab" });
+		}
+	}
+}
