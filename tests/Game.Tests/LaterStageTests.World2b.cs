@@ -17,7 +17,7 @@ namespace Game.Tests
 			play.EnterStageMap(area, won: stage - 1);
 			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
 			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
-			Assert.Equal("2/2", Play.Text("MaxPlayer"));
+			Assert.True(Play.Text("MaxPlayer") == "2/2", "the guests not seated:\n" + play.Tail());
 
 			play.Do(serveLast);
 			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + Dbg() + play.Tail());
@@ -46,6 +46,19 @@ namespace Game.Tests
 			PlayWorld2bStage(17, 3, 20,
 				new[] { "touch M_17002", "wait 6", "drag B_17003 C_0001_Prefab" },
 				new[] { "touch M_17003_0", "wait 6", "drag M_17003_0 B_17003", "drag B_17003 C_0001_Prefab" });
+		}
+
+		// Pancake house stage 4: ice cream and the coffee a coffee machine brews into an affogato glass for
+		// one guest; the other orders a pancake with sugar caramelised by the torch, and cookies baked in an
+		// oven.
+		[Fact]
+		public void PancakeHouseTorchOvenAndAffogato()
+		{
+			PlayWorld2bStage(18, 4, 55,
+				new[] { "drag UI_S_18023 B_18003", "touch M_18003_0", "wait 6", "drag M_18003_0 B_18003", "drag B_18003 C_0001_Prefab" },
+				new[] { "touch UI_B_18001", "drag PanCakeMixer M_18001_0", "drag UI_S_18015 M_18002", "wait 8", "drag M_18001_0 B_18001",
+					"drag UI_S_18013 B_18001", "drag TorchUI B_18001", "touch M_18002", "wait 2", "touch UI_B_18002", "drag M_18002 B_18002",
+					"drag B_18001 C_0001_Prefab", "drag B_18002 C_0001_Prefab" });
 		}
 	}
 }
