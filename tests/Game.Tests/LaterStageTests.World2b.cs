@@ -60,5 +60,18 @@ namespace Game.Tests
 					"drag UI_S_18013 B_18001", "drag TorchUI B_18001", "touch M_18002", "wait 2", "touch UI_B_18002", "drag M_18002 B_18002",
 					"drag B_18001 C_0001_Prefab", "drag B_18002 C_0001_Prefab" });
 		}
+
+		// Teppanyaki stage 4: the miso pot sets out a soup for one guest; the other orders meat cooked
+		// with oil from the oil bottle (ready in 3 s instead of 7) and topped with wasabi from its pot, and
+		// an egg roll from the egg roll maker.
+		[Fact]
+		public void TeppanyakiOilWasabiEggAndMiso()
+		{
+			PlayWorld2bStage(19, 4, 30,
+				new[] { "touch M_19002", "wait 3", "drag B_0000 C_0001_Prefab" },
+				new[] { "touch M_19003", "touch UI_B_19001", "drag UI_S_19001 M_19001_0", "drag UI_S_19032 M_19001_0", "wait 3",
+					"drag M_19001_0/S_19002 B_19001", "drag UI_S_19027 B_19001", "drag B_19001 C_0001_Prefab", "wait 5",
+					"drag B_0000 C_0001_Prefab" });
+		}
 	}
 }
