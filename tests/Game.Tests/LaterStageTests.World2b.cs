@@ -73,5 +73,17 @@ namespace Game.Tests
 					"drag M_19001_0/S_19002 B_19001", "drag UI_S_19027 B_19001", "drag B_19001 C_0001_Prefab", "wait 5",
 					"drag B_0000 C_0001_Prefab" });
 		}
+
+		// Dessert house stage 4: the milk machine has set out pudding cups, one goes to a guest; the other
+		// orders a shaved ice topped with chocolate from the fondue machine, and a pastry from a toaster
+		// on a dessert plate.
+		[Fact]
+		public void DessertHouseFondueMilkAndToaster()
+		{
+			PlayWorld2bStage(20, 4, 50,
+				new[] { "drag B_20005 C_0001_Prefab" },
+				new[] { "touch M_20004", "touch UI_B_20001", "drag Ice_0 B_20001", "drag S_20011 B_20001", "touch UI_B_20004", "wait 8",
+					"drag M_20004 B_20004", "drag B_20001 C_0001_Prefab", "drag B_20004 C_0001_Prefab" });
+		}
 	}
 }
