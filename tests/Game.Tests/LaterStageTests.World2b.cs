@@ -20,7 +20,7 @@ namespace Game.Tests
 			Assert.True(Play.Text("MaxPlayer") == "2/2", "the guests not seated:\n" + play.Tail());
 
 			play.Do(serveLast);
-			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + Dbg() + play.Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
 			play.Do("wait 6");
 			play.Do(serveFirst);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
@@ -35,8 +35,6 @@ namespace Game.Tests
 			Assert.Equal(3, play.Server.Store.Load(GameSetting.Instance.UserID).stages[id][stage.ToString()].star);
 			Assert.DoesNotContain("Exception", play.Out.ToString());
 		}
-
-		static string Dbg() { var sb = new System.Text.StringBuilder(); foreach (var o in Engine.Objects) foreach (var c in o.GetComponents<MonoBehaviour>()) if (c.GetType().Name == "Bowl" || c.GetType().Name == "Customer") foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Instance)) if (f.Name == "m_CompleteGoods" || f.Name == "m_OrderList" || f.Name == "m_State" || f.Name == "m_TableID") sb.AppendLine(o.name + "." + f.Name + "=" + f.GetValue(c)); foreach (var o in Engine.Objects) { var c = o.GetComponents<Collider2D>(); sb.AppendLine(o.name + " " + o.transform.position + (c.Length > 0 ? " col" + c[0].enabled : "") + " act" + o.activeInHierarchy); } return sb.ToString(); }
 
 		// Pizzeria stage 3: the fryer sets out two baskets of fries, one goes to a guest; a drink machine
 		// pours a glass into the other, which goes to the other guest.
@@ -84,6 +82,20 @@ namespace Game.Tests
 				new[] { "drag B_20005 C_0001_Prefab" },
 				new[] { "touch M_20004", "touch UI_B_20001", "drag Ice_0 B_20001", "drag S_20011 B_20001", "touch UI_B_20004", "wait 8",
 					"drag M_20004 B_20004", "drag B_20001 C_0001_Prefab", "drag B_20004 C_0001_Prefab" });
+		}
+
+		// Food truck stage 6: one guest orders fries from the fryer, a cup of sake the warmers have ready and
+		// a soda from the cooler; the other takoyaki on a boat, a skewer grilled on the brazier and kept on
+		// the shelf on another boat, and fish cake from the pot.
+		[Fact]
+		public void FoodTruckEveryStall()
+		{
+			PlayWorld2bStage(21, 6, 50,
+				new[] { "touch M_21006", "wait 7", "drag B_0000 C_0001_Prefab", "drag M_21007/B_0000 C_0001_Prefab", "drag RamuneSoda C_0001_Prefab" },
+				new[] { "drag FoodTruckUI M_21002_0", "drag UI_S_21007 M_21003_Machine/M_21003_0", "drag UI_S_21022 M_21005_Machine/M_21003_0", "wait 8",
+					"touch UI_B_21002", "drag M_21002_0/S_21005 B_21002", "drag B_21002 C_0001_Prefab",
+					"drag M_21003_0/S_21008 M_21004_0", "touch UI_B_21002", "drag M_21004_0/S_21008 B_21002", "drag B_21002 C_0001_Prefab",
+					"drag M_21005_Machine/M_21003_0 C_0001_Prefab" });
 		}
 	}
 }
