@@ -8,13 +8,16 @@ namespace Game.Tests
 {
 	public partial class LaterStageTests
 	{
-		// Plays the normal stage with the stages before it won: serveLast serves the guest who came last
-		// (the newest guest object), serveFirst then the other; the result's receipts, and the stage's
-		// three stars kept by the server, and back on the stage map.
-		void PlayWorld2bStage(int area, int stage, int receipts, string[] serveLast, string[] serveFirst)
+		// Plays the area's next normal stage with `won` stages won, or with them all won its master stage 1:
+		// serveLast serves the guest who came last (the newest guest object), serveFirst then the other; the
+		// result's receipts, the stage's three stars kept by the server, and back on the stage map.
+		void PlayWorld2bStage(int area, int won, bool master, int receipts, string[] serveLast, string[] serveFirst)
 		{
 			string id = string.Format("A_{0:0000}", area);
-			play.EnterStageMap(area, won: stage - 1);
+			int stage = master ? 1 : won + 1;
+			play.EnterStageMap(area, won);
+			if (master)
+				play.Do("press ModeBtn", "wait 1");
 			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
 			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
 			Assert.True(Play.Text("MaxPlayer") == "2/2", "the guests not seated:\n" + play.Tail());
@@ -29,11 +32,16 @@ namespace Game.Tests
 
 			// The last normal stage won opens master mode.
 			play.Do("press OKBtn", "wait 3");
-			Assert.True(play.Shows("Master mode is open!"), "master mode not opened:\n" + play.Tail());
-			play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
+			if (!master)
+			{
+				Assert.True(play.Shows("Master mode is open!"), "master mode not opened:\n" + play.Tail());
+				play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
+			}
 			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
-			Assert.Equal(3, play.Server.Store.Load(GameSetting.Instance.UserID).stages[id][stage.ToString()].star);
-			Assert.DoesNotContain("Exception", play.Out.ToString());
+			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+			Assert.Equal(3, (master ? user.mstages : user.stages)[id][stage.ToString()].star);
+			string all = play.Out.ToString();
+			Assert.True(!all.Contains("Exception"), all.Substring(Math.Max(0, all.IndexOf("Exception") - 200)));
 		}
 
 		// Pizzeria stage 3: the fryer sets out two baskets of fries, one goes to a guest; a drink machine
@@ -41,7 +49,7 @@ namespace Game.Tests
 		[Fact]
 		public void PizzeriaFryerAndDrinks()
 		{
-			PlayWorld2bStage(17, 3, 20,
+			PlayWorld2bStage(17, won: 2, master: false, receipts: 20,
 				new[] { "touch M_17002", "wait 6", "drag B_17003 C_0001_Prefab" },
 				new[] { "touch M_17003_0", "wait 6", "drag M_17003_0 B_17003", "drag B_17003 C_0001_Prefab" });
 		}
@@ -52,7 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void PancakeHouseTorchOvenAndAffogato()
 		{
-			PlayWorld2bStage(18, 4, 55,
+			PlayWorld2bStage(18, won: 3, master: false, receipts: 55,
 				new[] { "drag UI_S_18023 B_18003", "touch M_18003_0", "wait 6", "drag M_18003_0 B_18003", "drag B_18003 C_0001_Prefab" },
 				new[] { "touch UI_B_18001", "drag PanCakeMixer M_18001_0", "drag UI_S_18015 M_18002", "wait 8", "drag M_18001_0 B_18001",
 					"drag UI_S_18013 B_18001", "drag TorchUI B_18001", "touch M_18002", "wait 2", "touch UI_B_18002", "drag M_18002 B_18002",
@@ -65,7 +73,7 @@ namespace Game.Tests
 		[Fact]
 		public void TeppanyakiOilWasabiEggAndMiso()
 		{
-			PlayWorld2bStage(19, 4, 30,
+			PlayWorld2bStage(19, won: 3, master: false, receipts: 30,
 				new[] { "touch M_19002", "wait 3", "drag B_0000 C_0001_Prefab" },
 				new[] { "touch M_19003", "touch UI_B_19001", "drag UI_S_19001 M_19001_0", "drag UI_S_19032 M_19001_0", "wait 3",
 					"drag M_19001_0/S_19002 B_19001", "drag UI_S_19027 B_19001", "drag B_19001 C_0001_Prefab", "wait 5",
@@ -78,24 +86,36 @@ namespace Game.Tests
 		[Fact]
 		public void DessertHouseFondueMilkAndToaster()
 		{
-			PlayWorld2bStage(20, 4, 50,
+			PlayWorld2bStage(20, won: 3, master: false, receipts: 50,
 				new[] { "drag B_20005 C_0001_Prefab" },
 				new[] { "touch M_20004", "touch UI_B_20001", "drag Ice_0 B_20001", "drag S_20011 B_20001", "touch UI_B_20004", "wait 8",
 					"drag M_20004 B_20004", "drag B_20001 C_0001_Prefab", "drag B_20004 C_0001_Prefab" });
 		}
 
-		// Food truck stage 6: one guest orders fries from the fryer, a cup of sake the warmers have ready and
+		// The food truck's guests: one orders fries from the fryer, a cup of sake the warmers have ready and
 		// a soda from the cooler; the other takoyaki on a boat, a skewer grilled on the brazier and kept on
 		// the shelf on another boat, and fish cake from the pot.
+		static readonly string[] FoodTruckServeLast = { "touch M_21006", "wait 7", "drag B_0000 C_0001_Prefab",
+			"drag M_21007/B_0000 C_0001_Prefab", "drag RamuneSoda C_0001_Prefab" };
+		static readonly string[] FoodTruckServeFirst = { "drag FoodTruckUI M_21002_0", "drag UI_S_21007 M_21003_Machine/M_21003_0",
+			"drag UI_S_21022 M_21005_Machine/M_21003_0", "wait 8",
+			"touch UI_B_21002", "drag M_21002_0/S_21005 B_21002", "drag B_21002 C_0001_Prefab",
+			"drag M_21003_0/S_21008 M_21004_0", "touch UI_B_21002", "drag M_21004_0/S_21008 B_21002", "drag B_21002 C_0001_Prefab",
+			"drag M_21005_Machine/M_21003_0 C_0001_Prefab" };
+
+		// Food truck stage 6, where every stall of the truck serves.
 		[Fact]
 		public void FoodTruckEveryStall()
 		{
-			PlayWorld2bStage(21, 6, 50,
-				new[] { "touch M_21006", "wait 7", "drag B_0000 C_0001_Prefab", "drag M_21007/B_0000 C_0001_Prefab", "drag RamuneSoda C_0001_Prefab" },
-				new[] { "drag FoodTruckUI M_21002_0", "drag UI_S_21007 M_21003_Machine/M_21003_0", "drag UI_S_21022 M_21005_Machine/M_21003_0", "wait 8",
-					"touch UI_B_21002", "drag M_21002_0/S_21005 B_21002", "drag B_21002 C_0001_Prefab",
-					"drag M_21003_0/S_21008 M_21004_0", "touch UI_B_21002", "drag M_21004_0/S_21008 B_21002", "drag B_21002 C_0001_Prefab",
-					"drag M_21005_Machine/M_21003_0 C_0001_Prefab" });
+			PlayWorld2bStage(21, won: 5, master: false, receipts: 50, FoodTruckServeLast, FoodTruckServeFirst);
+		}
+
+		// The food truck's master stage 1 once its six normal stages are won: master mode sets up every
+		// stall, and the same orders are served to the result.
+		[Fact]
+		public void FoodTruckMasterRound()
+		{
+			PlayWorld2bStage(21, won: 6, master: true, receipts: 50, FoodTruckServeLast, FoodTruckServeFirst);
 		}
 	}
 }
