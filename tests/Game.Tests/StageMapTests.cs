@@ -196,7 +196,8 @@ namespace Game.Tests
 			for (int i = 2; i <= 6; i++)
 				u.stages["A_0003"][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
 			play.Server.Store.Save(u);
-			play.Do("press ExitBtn", "wait 2", "touch Shop_A_0003/StarIcon", "wait 2", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
+			play.Do("press ExitBtn", "wait 2", "touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
+				"touch Shop_A_0003/StarIcon", "wait 2", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			CloseQuests();
 			ServeStage("Stage_7");
 			play.Do("press OKBtn", "wait 2");

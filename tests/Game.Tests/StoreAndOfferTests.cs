@@ -157,8 +157,8 @@ namespace Game.Tests
 		public void TheGrillsFirstGradeOffersTheWelcomePackage()
 		{
 			NewPlayerInWorld();
-			play.Do("touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 17",
-				"drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7", "drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab");
+			play.Do("touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+			play.Do(PlayTests.Taught);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup"), 90f), "no result:\n" + play.Tail());
 			play.Do("wait 5", "press OKBtn", "wait 3");
 			Assert.Equal(1, Record().stages["A_0003"]["1"].star);

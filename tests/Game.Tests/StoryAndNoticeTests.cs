@@ -117,8 +117,8 @@ namespace Game.Tests
 			play.SignUp();
 			EnterWorld();
 			Assert.Equal(StoryStatus.CLOSE, Story(StoryTypes.ST_0001).STATUS);
-			play.Do("touch Shop_A_0003", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 17");
-			play.Do(serveOne);
+			play.Do("touch Shop_A_0003", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+			play.Do(PlayTests.Taught);
 			play.Do("wait 6");
 			play.Do(serveOne);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
