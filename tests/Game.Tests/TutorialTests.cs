@@ -1,6 +1,6 @@
 // The round's tutorials from the program's start: a new player's first round of the steak grill's stage 1
 // shows its picture tutorial once the round opens and its scripted tutorial's steps; a returning player's
-// round shows neither.
+// round shows neither; the sushi bar's and the seafood shack's later stages show their pictures.
 using System;
 using UnityEngine;
 using Xunit;
@@ -21,8 +21,7 @@ namespace Game.Tests
 			{
 				play.SignUp();
 				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
-					"touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
-					"touch Shop_A_0003/StarIcon", "wait 2", "touch Stage_1", "wait 1", "press StartBtn");
+					"touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn");
 				Assert.True(Play.RunUntil(() => play.Shows("HintImage")), "no picture:\n" + play.Tail());
 				Assert.True(play.Shows("Label_A_0003_1"));
 				Assert.Equal("Welcome to your steak grill! A guest wants a rare steak.", Step);
@@ -70,6 +69,28 @@ namespace Game.Tests
 				Assert.False(play.Shows("HintImage"));
 				Assert.False(play.Shows("DefaultToast"));
 				Assert.NotEqual("01:30", Play.Text("PlayTime"));
+			}
+		}
+
+		// The first play of the sushi bar's stage 12 and of the seafood shack's stage 7 (as its stage 12) opens the shop's
+		// picture for that stage once the round opens, and the clock stands under it.
+		[Theory]
+		[InlineData(4, 12)]
+		[InlineData(14, 7)]
+		public void ALaterStagesFirstPlayShowsItsPicture(int area, int stage)
+		{
+			using (Play play = new Play())
+			{
+				play.EnterStageMap(area, stage - 1);
+				play.Do("touch Stage_" + stage, "wait 1", "press StartBtn");
+				Assert.True(Play.RunUntil(() => play.Shows("HintImage")), "no picture:\n" + play.Tail());
+				Assert.True(play.Shows(string.Format("Label_A_{0:0000}_{1}", area, stage)));
+				string time = Play.Text("PlayTime");
+				play.Do("wait 3");
+				Assert.Equal(time, Play.Text("PlayTime"));
+				play.Do("press HintImage", "wait 2");
+				Assert.False(play.Shows("HintImage"));
+				Assert.NotEqual(time, Play.Text("PlayTime"));
 			}
 		}
 	}
