@@ -9,43 +9,17 @@ namespace Game.Tests
 {
 	public partial class LaterStageTests
 	{
-		// Starts the stage on the stage map (the stages before it won); both guests are seated 17 s on.
-		void StartWorld1aStage(int area, int stage)
-		{
-			play.EnterStageMap(area, won: stage - 1);
-			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME" && Play.Text("MaxPlayer") == "2/2", "not in the round:\n" + play.Tail());
-		}
-
-		// Waits for the result, takes its OK back to the stage map and checks the stage's record.
-		void EndWorld1aStage(string area, int stage)
-		{
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
-			Assert.False(CustomerManager.Instance.IsNotService(), "a guest left unserved:\n" + play.Tail());
-			play.Do("wait 5");
-			int total = int.Parse(Play.Text("TotalScore"));
-			play.Do("press OKBtn", "wait 3");
-			// The last normal stage's first clear opens master mode on the way back.
-			if (play.Shows("MasterModeOpen"))
-				play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
-			GameServer.Best best = play.Server.Store.Load(GameSetting.Instance.UserID).stages[area][stage.ToString()];
-			Assert.Equal(total, best.score);
-			Assert.True(best.star > 0, "no star for " + total);
-			Assert.DoesNotContain("Exception", play.Out.ToString());
-		}
-
 		// Coffee shop, stage 5: one guest orders a latte (a shot and milk from the steamer in a cup) and a
 		// cookie (dough baked in a toast oven, which a press opens), the other a smoothie (the mixer blends
 		// at a press and sets the drinks on its tables).
 		[Fact]
 		public void CoffeeShopStage5()
 		{
-			StartWorld1aStage(1, 5);
+			StartStage(1, 4, 5);
 			play.Do("touch UI_B_1001", "touch M_1001", "drag S_1004 M_1002", "drag UI_S_1009 M_1003", "touch M_1004", "wait 7",
 				"drag M_1001 B_1001", "drag M_1002/S_1005 B_1001", "drag B_1001 C_0001_Prefab",
 				"touch M_1003", "wait 2", "drag M_1003/B_0000 C_0001_Prefab", "drag B_0000 C_0002_Prefab");
-			EndWorld1aStage("A_0001", 5);
+			EndStage(1, 5);
 		}
 
 		// Pasta shop, stage 4: one guest orders white wine (a bottle poured by a pourer) and a pizza (the
@@ -53,10 +27,10 @@ namespace Game.Tests
 		[Fact]
 		public void PastaShopStage4()
 		{
-			StartWorld1aStage(2, 4);
+			StartStage(2, 3, 4);
 			play.Do("touch M_2003", "drag S_2010 M_2004_1", "drag S_2009 M_2004_0", "wait 6",
 				"drag M_2004_1/B_0000 C_0001_Prefab", "drag B_0000 C_0001_Prefab", "drag M_2004_0/B_0000 C_0002_Prefab");
-			EndWorld1aStage("A_0002", 4);
+			EndStage(2, 4);
 		}
 
 		// Steak grill, stage 4: one guest orders a medium steak (left longer on the grill) and a glass of
@@ -65,11 +39,11 @@ namespace Game.Tests
 		[Fact]
 		public void GrillStage4()
 		{
-			StartWorld1aStage(3, 4);
+			StartStage(3, 3, 4);
 			play.Do("touch M_3003", "drag UI_S_3001 M_3001_0", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 7",
 				"drag M_3001_1/S_3002 B_3001", "drag B_3001 C_0002_Prefab", "drag B_0000 C_0002_Prefab", "drag M_3002/B_0000 C_0001_Prefab",
 				"touch UI_B_3001", "wait 5", "drag M_3001_0/S_3003 B_3001", "drag B_3001 C_0001_Prefab");
-			EndWorld1aStage("A_0003", 4);
+			EndStage(3, 4);
 		}
 
 		// Sushi bar, stage 7: one guest orders a steamed egg (the steamer steams at a press) and green tea
@@ -78,10 +52,10 @@ namespace Game.Tests
 		[Fact]
 		public void SushiBarStage7()
 		{
-			StartWorld1aStage(4, 7);
+			StartStage(4, 6, 7);
 			play.Do("touch M_4004", "touch M_4005", "wait 7", "touch M_4005", "drag B_0000 M_4003", "wait 4",
 				"drag B_0000 M_4003", "wait 4", "drag B_0000 M_4003");
-			EndWorld1aStage("A_0004", 7);
+			EndStage(4, 7);
 		}
 
 		// The grill's stage 3, untried: the booster guide opens over the start popup on the first booster,
@@ -105,8 +79,8 @@ namespace Game.Tests
 		public void GrillUpgradeCellsNameEachItemAndTheStageThatOpensIt()
 		{
 			play.SignUp();
-			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2", "touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn",
-				"wait 1", "touch Shop_A_0003/StarIcon", "wait 2", "press KitchenBtn", "wait 2");
+			play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2", "touch Shop_A_0003/StarIcon", "wait 3",
+				"press KitchenBtn", "wait 2");
 			string[] cells = play.Tail().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("cell_")).ToArray();
 			Assert.Equal(16, cells.Length);
 			foreach (string cell in cells)
@@ -121,24 +95,13 @@ namespace Game.Tests
 		[Fact]
 		public void CoffeeShopMasterRound()
 		{
-			play.EnterStageMap(1, won: 5);
-			play.Do("press ModeBtn", "wait 1");
-			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
-			int tiara = play.Server.Store.Load(GameSetting.Instance.UserID).tiara;
-			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			StartStage(1, 5, 1, master: true);
+			int tiara = Tiara;
 			string[] serveOne = { "touch UI_B_1001", "touch M_1001", "wait 6", "drag M_1001 B_1001", "drag B_1001 C_0001_Prefab" };
 			play.Do(serveOne);
 			play.Do("wait 6");
 			play.Do(serveOne);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
-			play.Do("wait 5");
-			Assert.Equal("Master 1", Play.Text("ResultPopup/Back/title_name"));
-			Assert.Equal("3", Play.Text("TiaraScore"));
-			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
-			Assert.Equal(3, user.mstages["A_0001"]["1"].star);
-			Assert.Equal(tiara + 3 + 2, user.tiara);
-			Assert.DoesNotContain("Exception", play.Out.ToString());
+			EndMasterStage(1, tiara, 2);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // The later stages of the second world's last five restaurants (A_0017 to A_0021): in each a stage whose
 // guests order what the machines of its later stages make, played by drag and drop to the result.
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -8,40 +7,14 @@ namespace Game.Tests
 {
 	public partial class LaterStageTests
 	{
-		// Plays the area's next normal stage with `won` stages won, or with them all won its master stage 1:
-		// serveLast serves the guest who came last (the newest guest object), serveFirst then the other; the
-		// result's receipts, the stage's three stars kept by the server, and back on the stage map.
-		void PlayWorld2bStage(int area, int won, bool master, int receipts, string[] serveLast, string[] serveFirst)
+		// Plays the area's last normal stage, `won` + 1: serveLast serves the guest who came last (the newest
+		// guest object), serveFirst then the other; the result's receipts as given.
+		void PlayWorld2bStage(int area, int won, int receipts, string[] serveLast, string[] serveFirst)
 		{
-			string id = string.Format("A_{0:0000}", area);
-			int stage = master ? 1 : won + 1;
-			play.EnterStageMap(area, won);
-			if (master)
-				play.Do("press ModeBtn", "wait 1");
-			play.Do("touch Stage_" + stage, "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
+			StartStage(area, won, won + 1);
 			Assert.True(Play.Text("MaxPlayer") == "2/2", "the guests not seated:\n" + play.Tail());
-
-			play.Do(serveLast);
-			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
-			play.Do("wait 6");
-			play.Do(serveFirst);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
-			play.Do("wait 5");
-			Assert.Equal(receipts, int.Parse(Play.Text("ReceiptsScore")));
-
-			// The last normal stage won opens master mode.
-			play.Do("press OKBtn", "wait 3");
-			if (!master)
-			{
-				Assert.True(play.Shows("Master mode is open!"), "master mode not opened:\n" + play.Tail());
-				play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
-			}
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
-			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
-			Assert.Equal(3, (master ? user.mstages : user.stages)[id][stage.ToString()].star);
-			string all = play.Out.ToString();
-			Assert.True(!all.Contains("Exception"), all.Substring(Math.Max(0, all.IndexOf("Exception") - 200)));
+			ServeBoth(serveLast, serveFirst);
+			EndStage(area, won + 1, receipts);
 		}
 
 		// Pizzeria stage 3: the fryer sets out two baskets of fries, one goes to a guest; a drink machine
@@ -49,7 +22,7 @@ namespace Game.Tests
 		[Fact]
 		public void PizzeriaFryerAndDrinks()
 		{
-			PlayWorld2bStage(17, won: 2, master: false, receipts: 20,
+			PlayWorld2bStage(17, won: 2, 20,
 				new[] { "touch M_17002", "wait 6", "drag B_17003 C_0001_Prefab" },
 				new[] { "touch M_17003_0", "wait 6", "drag M_17003_0 B_17003", "drag B_17003 C_0001_Prefab" });
 		}
@@ -60,7 +33,7 @@ namespace Game.Tests
 		[Fact]
 		public void PancakeHouseTorchOvenAndAffogato()
 		{
-			PlayWorld2bStage(18, won: 3, master: false, receipts: 55,
+			PlayWorld2bStage(18, won: 3, 55,
 				new[] { "drag UI_S_18023 B_18003", "touch M_18003_0", "wait 6", "drag M_18003_0 B_18003", "drag B_18003 C_0001_Prefab" },
 				new[] { "touch UI_B_18001", "drag PanCakeMixer M_18001_0", "drag UI_S_18015 M_18002", "wait 8", "drag M_18001_0 B_18001",
 					"drag UI_S_18013 B_18001", "drag TorchUI B_18001", "touch M_18002", "wait 2", "touch UI_B_18002", "drag M_18002 B_18002",
@@ -73,7 +46,7 @@ namespace Game.Tests
 		[Fact]
 		public void TeppanyakiOilWasabiEggAndMiso()
 		{
-			PlayWorld2bStage(19, won: 3, master: false, receipts: 30,
+			PlayWorld2bStage(19, won: 3, 30,
 				new[] { "touch M_19002", "wait 3", "drag B_0000 C_0001_Prefab" },
 				new[] { "touch M_19003", "touch UI_B_19001", "drag UI_S_19001 M_19001_0", "drag UI_S_19032 M_19001_0", "wait 3",
 					"drag M_19001_0/S_19002 B_19001", "drag UI_S_19027 B_19001", "drag B_19001 C_0001_Prefab", "wait 5",
@@ -86,7 +59,7 @@ namespace Game.Tests
 		[Fact]
 		public void DessertHouseFondueMilkAndToaster()
 		{
-			PlayWorld2bStage(20, won: 3, master: false, receipts: 50,
+			PlayWorld2bStage(20, won: 3, 50,
 				new[] { "drag B_20005 C_0001_Prefab" },
 				new[] { "touch M_20004", "touch UI_B_20001", "drag Ice_0 B_20001", "drag S_20011 B_20001", "touch UI_B_20004", "wait 8",
 					"drag M_20004 B_20004", "drag B_20001 C_0001_Prefab", "drag B_20004 C_0001_Prefab" });
@@ -107,7 +80,7 @@ namespace Game.Tests
 		[Fact]
 		public void FoodTruckEveryStall()
 		{
-			PlayWorld2bStage(21, won: 5, master: false, receipts: 50, FoodTruckServeLast, FoodTruckServeFirst);
+			PlayWorld2bStage(21, won: 5, 50, FoodTruckServeLast, FoodTruckServeFirst);
 		}
 
 		// The food truck's master stage 1 once its six normal stages are won: master mode sets up every
@@ -115,7 +88,10 @@ namespace Game.Tests
 		[Fact]
 		public void FoodTruckMasterRound()
 		{
-			PlayWorld2bStage(21, won: 6, master: true, receipts: 50, FoodTruckServeLast, FoodTruckServeFirst);
+			StartStage(21, 6, 1, master: true);
+			int tiara = Tiara;
+			ServeBoth(FoodTruckServeLast, FoodTruckServeFirst);
+			EndMasterStage(21, tiara, 0);
 		}
 	}
 }

@@ -110,7 +110,10 @@ namespace Game.Tests
 			string shop = "Shop_" + id + "/StarIcon";
 			if (area >= 13)
 			{
-				Do("touch Limousine", "wait 2", "press BtnSkip", "wait 3");
+				Do("touch Limousine", "wait 2");
+				if (Shows("BtnSkip"))
+					Do("press BtnSkip");
+				Do("wait 3");
 				Assert.True(Engine.CurrentScene == "SECOND_WORLD", "not in world 2:\n" + Tail());
 				Do("touch " + shop, "wait 2");
 			}
