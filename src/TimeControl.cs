@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 
 /// <summary>
-/// Checks a start or end time every CHECK_TIME seconds and calls back once it has passed.
+/// Checks a start or end time every CHECK_TIME seconds, or the interval given, and calls back once it has passed.
 /// </summary>
 public class TimeControl : MonoBehaviour 
 {

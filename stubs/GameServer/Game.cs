@@ -405,20 +405,8 @@ namespace GameServer
 			if (u.energy_free > m_Now) cost = 0;
 			if (u.energy < cost) throw new Fail(Codes.NOT_ENOUGHT_ENERGY);
 
-			var prices = new Dictionary<int, int>();
 			var used = new JArray();
-			JToken slots = Doc("item_shop")[area];
-			foreach (string buy in q.List("item_id", '|'))
-				for (int i = 0; i < 3 && slots != null; i++)
-				{
-					JToken s = slots[(master ? "master" : "normal") + i];
-					if (s == null || (string)s["item_id"] + ":" + (string)s["version"] != buy) continue;
-					int type = (int)s["moneytype"];
-					prices[type] = (prices.ContainsKey(type) ? prices[type] : 0) + (int)s["price"];
-					used.Add((string)s["item_id"]);
-					break;
-				}
-			Pay(u, prices);
+			Dictionary<int, int> prices = BuyBoosters(u, q, area, master ? "master" : "normal", used);
 			if (u.energy >= Setting("max_energy")) u.energy_charge_time = m_Now;
 			u.energy -= cost;
 			int coins = prices.ContainsKey(1) ? prices[1] : 0, gems = prices.ContainsKey(0) ? prices[0] : 0;
@@ -428,6 +416,28 @@ namespace GameServer
 				["use_item"] = used,
 				["signed_key"] = Key(),
 			};
+		}
+
+		/// <summary>
+		/// Pays the boosters a round start buys ("item_id": their BuyIDs, item:version, from the area's item_shop
+		/// slots <kind>0..2) and lists the bought items in used; answers the price per money type.
+		/// </summary>
+		Dictionary<int, int> BuyBoosters(User u, Req q, string area, string kind, JArray used)
+		{
+			var prices = new Dictionary<int, int>();
+			JToken slots = Doc("item_shop")[area];
+			foreach (string buy in q.List("item_id", '|'))
+				for (int i = 0; i < 3 && slots != null; i++)
+				{
+					JToken s = slots[kind + i];
+					if (s == null || (string)s["item_id"] + ":" + (string)s["version"] != buy) continue;
+					int type = (int)s["moneytype"];
+					prices[type] = (prices.ContainsKey(type) ? prices[type] : 0) + (int)s["price"];
+					used.Add((string)s["item_id"]);
+					break;
+				}
+			Pay(u, prices);
+			return prices;
 		}
 
 		/// <summary>
@@ -817,7 +827,7 @@ namespace GameServer
 		JObject EventCostumeBuy(User u, Req q)
 		{
 			string part = q.Int("part").ToString(), id = q.Str("cus_id").Split('.').Last();
-			JToken sale = (NoticeFile()["event_costume"] ?? Server.Notice(string.Empty)["event_costume"])
+			JToken sale = Server.WithNoticeFile(Server.Notice(string.Empty))["event_costume"]
 				.FirstOrDefault(e => (string)e["code"] == q.Str("event_code") && e["contents"].Any(c => (string)c == part + ":" + id));
 			if (sale == null) throw new Fail(Codes.NOT_FOUND_PRODUCT);
 			int price = (int?)sale["price"] ?? 0;
@@ -827,13 +837,6 @@ namespace GameServer
 			u.event_costumes[part].Add(wear);
 			var bought = new JObject { ["id"] = wear.id, ["event_code"] = wear.event_code, ["expire_date"] = Stamp(wear.expire_date) };
 			return new JObject { ["user"] = UserOut(u, "add_tiara", -price), ["event_costume"] = new JObject { [part] = new JArray(bought) } };
-		}
-
-		/// <summary>The keys the GAME_NOTICE file gives the notice in place of its own, or none.</summary>
-		static JObject NoticeFile()
-		{
-			string file = Environment.GetEnvironmentVariable("GAME_NOTICE");
-			return string.IsNullOrEmpty(file) ? new JObject() : JObject.Parse(System.IO.File.ReadAllText(file));
 		}
 
 		/// <summary>"equips" = "part:id,part:id…" (an event key stands for the id).</summary>

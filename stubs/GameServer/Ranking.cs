@@ -330,20 +330,8 @@ namespace GameServer
 			if (stage != AreaOf(r, area).stages.Count + 1) throw new Fail(MISMATCH_TRY_STAGE);
 			if (u.participation_ticket < 1) throw new Fail(NOT_ENOUGHT_PARTICIPATION);
 
-			var prices = new Dictionary<int, int>();
 			var used = new JArray();
-			JToken slots = Doc("item_shop")[area];
-			foreach (string buy in q.List("item_id", '|'))
-				for (int i = 0; i < 3 && slots != null; i++)
-				{
-					JToken s = slots["ranking" + i];
-					if (s == null || (string)s["item_id"] + ":" + (string)s["version"] != buy) continue;
-					int type = (int)s["moneytype"];
-					prices[type] = (prices.ContainsKey(type) ? prices[type] : 0) + (int)s["price"];
-					used.Add((string)s["item_id"]);
-					break;
-				}
-			Pay(u, prices);
+			Dictionary<int, int> prices = BuyBoosters(u, q, area, "ranking", used);
 			u.participation_ticket--;
 			r.playing = area + ":" + stage;
 			r.signed_key = Key();

@@ -171,10 +171,7 @@ namespace GameServer
 				{
 					JObject notice = Notice(baseUrl);
 					notice["ranking_event"] = Game.RankingNotice();
-					string extra = Environment.GetEnvironmentVariable("GAME_NOTICE");
-					if (!string.IsNullOrEmpty(extra))
-						notice.Merge(JObject.Parse(File.ReadAllText(extra)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-					return notice;
+					return WithNoticeFile(notice);
 				}
 				case "accountv2/times":
 					type = "text/plain";
@@ -330,6 +327,15 @@ namespace GameServer
 				["event_costume"] = new JArray(new JObject { ["code"] = "E1", ["start_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(-1)), ["end_date"] = Game.Stamp(DateTime.UtcNow.Date.AddDays(30)), ["expire_days"] = 3, ["price"] = 5, ["contents"] = new JArray("0:CUS_1001") }),
 				["daily_bonus"] = daily,
 			};
+		}
+
+		/// <summary>The notice with the keys of the GAME_NOTICE file in place of its own.</summary>
+		public static JObject WithNoticeFile(JObject notice)
+		{
+			string extra = Environment.GetEnvironmentVariable("GAME_NOTICE");
+			if (!string.IsNullOrEmpty(extra))
+				notice.Merge(JObject.Parse(File.ReadAllText(extra)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+			return notice;
 		}
 
 		/// <summary>A conditional shop of the notice (ConditionInappShopV3): its one product in slot1, open from yesterday for 30 days.</summary>

@@ -53,7 +53,7 @@ namespace Game.Tests
 			if (play.Shows("MasterModeOpen"))
 				play.Do("press MasterModeOpen/Back/OkBtn", "wait 3");
 			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
-			GameServer.Best best = play.Server.Store.Load(GameSetting.Instance.UserID).stages[string.Format("A_{0:0000}", area)][stage.ToString()];
+			GameServer.Best best = play.Record().stages[string.Format("A_{0:0000}", area)][stage.ToString()];
 			Assert.Equal(total, best.score);
 			Assert.True(best.star > 0, "no star for " + total);
 			Assert.DoesNotContain("Exception", play.Out.ToString());
@@ -67,12 +67,12 @@ namespace Game.Tests
 			play.Do("wait 5");
 			Assert.Equal("Master 1", Play.Text("ResultPopup/Back/title_name"));
 			Assert.Equal("3", Play.Text("TiaraScore"));
-			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User user = play.Record();
 			Assert.Equal(3, user.mstages[string.Format("A_{0:0000}", area)]["1"].star);
 			Assert.Equal(tiara + 3 + gift, user.tiara);
 			Assert.DoesNotContain("Exception", play.Out.ToString());
 		}
 
-		int Tiara { get { return play.Server.Store.Load(GameSetting.Instance.UserID).tiara; } }
+		int Tiara { get { return play.Record().tiara; } }
 	}
 }

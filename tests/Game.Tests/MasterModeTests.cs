@@ -21,15 +21,9 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		GameServer.User Saved { get { return play.Server.Store.Load(GameSetting.Instance.UserID); } }
+		GameServer.User Saved { get { return play.Record(); } }
 
 		static float CheckBar { get { return Player.Program.Find("CheckBg").GetComponent<UIProgressBar>().value; } }
-
-		string Tail()
-		{
-			string all = play.Out.ToString();
-			return Player.Program.Look() + all.Substring(Math.Max(0, all.Length - 3000));
-		}
 
 		static Dictionary<string, GameServer.Best> Won(int stages)
 		{
@@ -43,41 +37,25 @@ namespace Game.Tests
 		// enters the grill's stage map and turns it to master mode.
 		void EnterMasterMode(bool masterWon)
 		{
-			play.SignUp();
-			GameServer.User u = Saved;
-			u.stages["A_0003"] = Won(7);
-			if (masterWon)
-				u.mstages["A_0003"] = Won(2);
-			play.Server.Store.Save(u);
-
-			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
-			play.Do("touch TouchScreenUI", "wait 3");
-			if (play.Shows("DailyRewardPopup"))
-				play.Do("wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
-			play.Do("touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1", "touch Shop_A_0003/StarIcon", "wait 2");
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
-			ClosePopups();
+			play.EnterStageMap(3, 7, u =>
+			{
+				u.stages["A_0003"] = Won(7);
+				if (masterWon)
+					u.mstages["A_0003"] = Won(2);
+			});
 			play.Do("press ModeBtn", "wait 1");
 			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
-		}
-
-		// The level-up and the quests that entering the stage map brings, each closed.
-		void ClosePopups()
-		{
-			for (int i = 0; i < 10 && (play.Shows("LevelUpPopup") || play.Shows("QuestPopup")); i++)
-				play.Do(play.Shows("LevelUpPopup") ? "press LevelUpPopup/Bg/CloseBtn" : "press QuestPopup/Bg/OkBtn", "wait 1");
 		}
 
 		// Starts the master stage, serves both guests a rare steak and waits for the result.
 		void PlayMasterStage(string stage)
 		{
 			play.Do("touch " + stage, "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + Tail());
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
 			play.Do(ServeOne);
 			play.Do("wait 6");
 			play.Do(ServeOne);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
 			play.Do("wait 5");
 		}
 
@@ -87,7 +65,7 @@ namespace Game.Tests
 			EnterMasterMode(false);
 			int tiara = Saved.tiara;
 			play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17");
-			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + Tail());
+			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
 			Assert.Equal("2/2", Play.Text("MaxPlayer"));   // both guests are seated
 			float check = CheckBar;
 			Assert.True(check < 1f);
@@ -98,7 +76,7 @@ namespace Game.Tests
 			Assert.True(CheckBar > check);   // and rises with a guest served in time
 			play.Do("wait 6");
 			play.Do(ServeOne);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
 			play.Do("wait 5");
 
 			// Three stars: the stage's third tiara reward, and the gift box of its first win.
@@ -117,7 +95,7 @@ namespace Game.Tests
 			// OK goes back to the master stage map, where the next master stage is open.
 			play.Do("press OKBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
-			ClosePopups();
+			play.ClosePopups();
 			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
 			play.Do("touch Stage_2", "wait 1");
 			Assert.Equal("Master 2", Play.Text("StartPopup/Back/StageNumber"));
@@ -133,7 +111,7 @@ namespace Game.Tests
 			Assert.False(play.Shows("NextStageBtn"));
 			play.Do("press OKBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
-			ClosePopups();
+			play.ClosePopups();
 
 			// Stage 1 is done for the day; the reset's price is the area's first (reset1).
 			play.Do("touch Stage_1", "wait 1");
@@ -162,17 +140,17 @@ namespace Game.Tests
 			u.mstages["A_0003"] = Won(1);
 			play.Server.Store.Save(u);
 			play.Do("press ExitBtn", "wait 3", "touch Shop_A_0003", "wait 3");
-			ClosePopups();
+			play.ClosePopups();
 			play.Do("press ModeBtn", "wait 1");
 			PlayMasterStage("Stage_2");
 			play.Do("press OKBtn", "wait 3");
-			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
+			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + play.Tail());
 			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
 		}
 
 		void AssertShowsConfirm()
 		{
-			Assert.True(play.Shows(Extern.GetMsg("MASTER_MODE_RESET")), "no confirm:\n" + Tail());
+			Assert.True(play.Shows(Extern.GetMsg("MASTER_MODE_RESET")), "no confirm:\n" + play.Tail());
 		}
 	}
 }

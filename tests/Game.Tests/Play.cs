@@ -83,23 +83,25 @@ namespace Game.Tests
 		// stages up to `won` won with three stars, every restaurant up to `area` open, in the server's record.
 		// The next start goes to the restaurant's world (world 2 by the limousine, its intro skipped) and
 		// enters the restaurant by its star (in world 1 the first touch collects its income); the level-ups
-		// and quests that the stage map brings are closed.
-		public void EnterStageMap(int area, int won = 0)
+		// and quests that the stage map brings are closed. `given` changes the record further.
+		public void EnterStageMap(int area, int won = 0, Action<GameServer.User> given = null)
 		{
 			string id = string.Format("A_{0:0000}", area);
 			SignUp();
-			GameServer.User u = Server.Store.Load(GameSetting.Instance.UserID);
-			u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } };
-			if (!u.stages.ContainsKey(id))
-				u.stages[id] = new Dictionary<string, GameServer.Best>();
-			for (int i = 1; i <= won; i++)
-				u.stages[id][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
-			for (int i = 1; i <= area; i++)
+			Record(u =>
 			{
-				if (!u.areas.Contains(string.Format("A_{0:0000}", i)))
-					u.areas.Add(string.Format("A_{0:0000}", i));
-			}
-			Server.Store.Save(u);
+				u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } };
+				if (!u.stages.ContainsKey(id))
+					u.stages[id] = new Dictionary<string, GameServer.Best>();
+				for (int i = 1; i <= won; i++)
+					u.stages[id][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
+				for (int i = 1; i <= area; i++)
+				{
+					if (!u.areas.Contains(string.Format("A_{0:0000}", i)))
+						u.areas.Add(string.Format("A_{0:0000}", i));
+				}
+				given?.Invoke(u);
+			});
 
 			Launch();
 			Assert.True(RunUntil(() => Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
@@ -120,6 +122,12 @@ namespace Game.Tests
 			else
 				Do("touch " + shop, "wait 1", "press Get/btn", "wait 1", "touch " + shop, "wait 2");
 			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not on the stage map:\n" + Tail());
+			ClosePopups();
+		}
+
+		// The level-ups and the quests that entering the stage map brings, each closed.
+		public void ClosePopups()
+		{
 			for (int i = 0; i < 10 && (Shows("LevelUpPopup") || Shows("QuestPopup")); i++)
 				Do(Shows("LevelUpPopup") ? "press LevelUpPopup/Bg/CloseBtn" : "press QuestPopup/Bg/OkBtn", "wait 1");
 		}
@@ -129,6 +137,23 @@ namespace Game.Tests
 		{
 			string all = Out.ToString();
 			return Player.Program.Look() + all.Substring(Math.Max(0, all.Length - 6000));
+		}
+
+		public void AssertShows(string text)
+		{
+			Assert.True(Shows(text), "not shown: " + text + "\n" + Tail());
+		}
+
+		// The server's record of a user (the player when id is null), changed and kept when a change is given.
+		public GameServer.User Record(Action<GameServer.User> change = null, string id = null)
+		{
+			GameServer.User u = Server.Store.Load(id ?? GameSetting.Instance.UserID);
+			if (change != null)
+			{
+				change(u);
+				Server.Store.Save(u);
+			}
+			return u;
 		}
 
 		public void Dispose()

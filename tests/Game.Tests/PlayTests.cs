@@ -13,6 +13,10 @@ namespace Game.Tests
 		static readonly string[] ServeOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
 			"drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
 
+		// From the world, a new player enters the grill and starts stage 1; its picture is closed.
+		internal static readonly string[] StartFirstRound = { "touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1",
+			"press StartBtn", "wait 5", "press HintImage" };
+
 		// The first play of stage 1 once its picture is closed: the scripted tutorial's steps serve the first guest
 		// (the steak on the second grill slot, where it waits rare) and a tap ends them (TutorialTests).
 		internal static readonly string[] Taught = { "touch PlayTime", "drag UI_S_3001 M_3001_1", "touch UI_B_3001", "wait 15",
@@ -24,10 +28,10 @@ namespace Game.Tests
 			using (Play play = new Play())
 			{
 				play.SignUp();
-				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2",
-					"touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+				play.Do("touch TouchScreenUI", "wait 1", "press BtnSkip", "wait 2");
+				play.Do(StartFirstRound);
 				Assert.Equal("GAME", Engine.CurrentScene);
-				GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);
+				GameServer.User before = play.Record();
 
 				play.Do(Taught);
 				Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 1), "not served:\n" + play.Out);
@@ -45,7 +49,7 @@ namespace Game.Tests
 
 				play.Do("press OKBtn", "wait 3");
 				Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
-				GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+				GameServer.User user = play.Record();
 				Assert.Equal(total, user.stages["A_0003"]["1"].score);
 				Assert.Equal(3, user.stages["A_0003"]["1"].star);
 				Assert.Equal(before.coin + total, user.coin);

@@ -33,7 +33,7 @@ namespace Game.Tests
 		{
 			play.SignUp();
 			// A star at the grill, which pays income from its first star; the day's login calendar closed.
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User u = play.Record();
 			u.stages["A_0003"] = new System.Collections.Generic.Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = 1 } };
 			play.Server.Store.Save(u);
 			play.Launch();

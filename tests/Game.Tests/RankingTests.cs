@@ -29,25 +29,8 @@ namespace Game.Tests
 			}
 		}
 
-		static void AssertShows(Play play, string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 2000)));
-		}
-
 		static string Me { get { return GameSetting.Instance.UserID; } }
 		static UserData User { get { return ModelManager.Instance.GetUserData(); } }
-
-		// Changes the server's record of a user (the player when id is null).
-		static GameServer.User Record(Play play, Action<GameServer.User> change = null, string id = null)
-		{
-			GameServer.User u = play.Server.Store.Load(id ?? Me);
-			if (change != null)
-			{
-				change(u);
-				play.Server.Store.Save(u);
-			}
-			return u;
-		}
 
 		// Registered for the event with that picture, each given area's stages won with those medals (score 20 a medal).
 		static void Join(GameServer.User u, int photo, string area = null, params int[] medals)
@@ -92,7 +75,7 @@ namespace Game.Tests
 				Assert.Equal("open", Player.Program.Find("RankingBoard").GetComponentInChildren<Spine.Unity.SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 
 				// RANKING_INFO on the way to the lobby: the cleared stages and the champions.
-				Record(play, u => { ClearGrill(u); Join(u, 1, "A_0003", 1, 1, 1, 1, 1); u.ranking.areas["A_0003"].champion = DateTime.UtcNow.AddHours(-1); });
+				play.Record(u => { ClearGrill(u); Join(u, 1, "A_0003", 1, 1, 1, 1, 1); u.ranking.areas["A_0003"].champion = DateTime.UtcNow.AddHours(-1); });
 				play.Do("touch RankingBoard", "wait 3");
 				Assert.Equal("RANKING_LOBBY", Engine.CurrentScene);
 				Assert.Equal(JsonParse.Instance.GetNormalStageCount(AreaItems.A_0003), ranking.GetRankingAreaStageClearInfo(AreaItems.A_0003));
@@ -102,7 +85,7 @@ namespace Game.Tests
 				// Another player wins the grill since; two minutes on, RANKING_POOL brings the news to the world.
 				play.Do("press ExitBtn", "wait 2");
 				GameServer.User other = play.Server.Store.NewUser();
-				Record(play, u => { Join(u, 3, "A_0003", 2, 2, 2, 2, 2); u.ranking.areas["A_0003"].champion = DateTime.UtcNow; }, other.user_id);
+				play.Record(u => { Join(u, 3, "A_0003", 2, 2, 2, 2, 2); u.ranking.areas["A_0003"].champion = DateTime.UtcNow; }, other.user_id);
 				// (The two minutes pass in half-second frames: the poll only counts the time.)
 				Engine.FrameTime = 0.5f;
 				try { Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("RANKING_FIELD_MENT2")), 130f), "no news of the champion:\n" + Player.Program.Look()); }
@@ -118,12 +101,12 @@ namespace Game.Tests
 			using (Play play = World())
 			{
 				// A cleared stage makes a returning player, who goes from the title to the world.
-				Record(play, ClearGrill);
+				play.Record(ClearGrill);
 				play.Launch();
 				Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Out);
 				play.Do("touch TouchScreenUI");
 				Assert.True(Play.RunUntil(() => play.Shows("RankingOpenPopup")), "no announcement:\n" + Player.Program.Look());
-				AssertShows(play, Extern.GetMsg("RANKING_ETCPOPUP_MENT5"));
+				play.AssertShows(Extern.GetMsg("RANKING_ETCPOPUP_MENT5"));
 				Assert.False(WorldObjectManager.IsCreatedInstance());
 				play.Do("press RankingOpenPopup/Bg/CloseBtn", "wait 3");
 				Assert.False(play.Shows("RankingOpenPopup"));
@@ -137,7 +120,7 @@ namespace Game.Tests
 		{
 			using (Play play = World())
 			{
-				Record(play, u => Join(u, 2));
+				play.Record(u => Join(u, 2));
 				play.Do("press BtnRanking", "wait 3");
 				Assert.Equal("RANKING_LOBBY", Engine.CurrentScene);
 				Assert.False(play.Shows("RankingSelectProfilePopup"));
@@ -146,7 +129,7 @@ namespace Game.Tests
 				Assert.Equal(AreaItems.A_0003, RankingEvent.Instance.m_nowSelectAreaItem);
 				Assert.Equal("stage_icon_0", Player.Program.Find("RankingStageSlot_1/Sprite_Icon").GetComponent<UISprite>().spriteName);
 				play.Do("touch Shop_A_0004", "wait 1");
-				AssertShows(play, Extern.GetMsg("RANKING_ETCPOPUP_MENT2"));
+				play.AssertShows(Extern.GetMsg("RANKING_ETCPOPUP_MENT2"));
 				play.Do("press BtnOk", "press ExitBtn", "wait 3");
 				Assert.Equal("FIRST_WORLD", Engine.CurrentScene);
 			}
@@ -158,20 +141,20 @@ namespace Game.Tests
 			using (Play play = World())
 			{
 				play.Do("touch RankingBoard", "wait 3");
-				AssertShows(play, Extern.GetMsg("RANKING_ETCPOPUP_MENT3"));
+				play.AssertShows(Extern.GetMsg("RANKING_ETCPOPUP_MENT3"));
 				Assert.False(play.Shows("RankingLobbyMenuLeft"));
 				play.Do("press btn_profile_Slot_7");
 				Assert.True(Player.Program.Find("btn_profile_Slot_7/Sprite_select").activeInHierarchy);
 				Assert.False(Player.Program.Find("btn_profile_Slot_0").transform.Find("Sprite_select").gameObject.activeSelf);
 				play.Do("press btn_ok", "wait 2");
-				GameServer.Ranking r = Record(play).ranking;
+				GameServer.Ranking r = play.Record().ranking;
 				Assert.True(r.registered);
 				Assert.Equal(7, r.photo);
 				Assert.Equal(Me, r.nickname);
 				Assert.True(RankingEvent.Instance.m_bRegistered);
 				Assert.Equal(7, RankingEvent.Instance.m_nPhotoIndex);
 				Assert.False(play.Shows("RankingSelectProfilePopup"));
-				AssertShows(play, "RankingLobbyMenuLeft");
+				play.AssertShows("RankingLobbyMenuLeft");
 			}
 		}
 
@@ -180,14 +163,14 @@ namespace Game.Tests
 		{
 			using (Play play = World())
 			{
-				Record(play, u => { ClearGrill(u); Join(u, 2); });
+				play.Record(u => { ClearGrill(u); Join(u, 2); });
 				play.Do("touch RankingBoard", "wait 3");
 				Assert.Equal("stage_icon_2", Player.Program.Find("RankingStageSlot_1/Sprite_Icon").GetComponent<UISprite>().spriteName);
 				play.Do("press RankingStageSlot_1", "wait 1");
 				Assert.Equal(Extern.GetMsg("STAGE_START_TEXT2") + " 1", Play.Text("RankingStartPopup/BasePanel/Label_Title_Front"));
 				// No ticket yet: the lobby offers the ticket shop.
 				play.Do("press btn_start", "wait 2");
-				AssertShows(play, Extern.GetMsg("RANKING_SALEPOPUP_MENT3"));
+				play.AssertShows(Extern.GetMsg("RANKING_SALEPOPUP_MENT3"));
 				play.Do("press BtnYes", "wait 1", "press BuySlot_1/btnBuy", "press BtnYes", "wait 2",
 					"press RankingBuyTicketPopup/BasePanel/btn_exit", "wait 1");
 				Assert.Equal(1, User.RankingTicket);
@@ -197,7 +180,7 @@ namespace Game.Tests
 				Assert.Equal(GameMode.RANKING, GameExtern.Instance.m_GameMode);
 				Assert.Equal(AreaItems.A_0003, GameExtern.Instance.AreaItem);
 				Assert.Equal(1, GameExtern.Instance.RankingStage);
-				GameServer.User rec = Record(play);
+				GameServer.User rec = play.Record();
 				Assert.Equal(0, rec.participation_ticket);
 				Assert.Equal(1000 - 300 - 100, rec.coin);   // the ticket, then the first booster
 				Assert.Equal("A_0003:1", rec.ranking.playing);
@@ -211,24 +194,24 @@ namespace Game.Tests
 		{
 			using (Play play = World())
 			{
-				Record(play, u => Join(u, 2));
+				play.Record(u => Join(u, 2));
 				play.Do("touch RankingBoard", "wait 3", "press RankingTicketBtn", "wait 1");
 				Assert.Equal("8", Play.Text("BuySlot_3/btnBuy/Label_Price"));
 				Assert.Equal("charge_icon_gem", Player.Program.Find("BuySlot_3/btnBuy/Sprite_icon").GetComponent<UISprite>().spriteName);
 				play.Do("press BuySlot_3/btnBuy", "press BtnYes", "wait 2");
-				AssertShows(play, Extern.GetMsg("PURCHASE_SUCCESS"));
-				Assert.Equal(10, Record(play).participation_ticket);
-				Assert.Equal(2, Record(play).gem);
+				play.AssertShows(Extern.GetMsg("PURCHASE_SUCCESS"));
+				Assert.Equal(10, play.Record().participation_ticket);
+				Assert.Equal(2, play.Record().gem);
 				Assert.Equal(10, User.RankingTicket);
 				Assert.Equal("10", Play.Text("LabelTicketNum"));
 				Assert.Equal(Color.red, Player.Program.Find("BuySlot_3/btnBuy/Label_Price").GetComponent<UILabel>().color);
 
 				// The next pack costs more gems than are left: the store is offered instead.
 				play.Do("press BuySlot_3/btnBuy", "press BtnYes", "wait 1");
-				AssertShows(play, Extern.GetMsg("NOT_ENOUGH_GEM"));
+				play.AssertShows(Extern.GetMsg("NOT_ENOUGH_GEM"));
 				play.Do("press YesBtn", "wait 2");
-				AssertShows(play, "StorePopup");
-				Assert.Equal(10, Record(play).participation_ticket);
+				play.AssertShows("StorePopup");
+				Assert.Equal(10, play.Record().participation_ticket);
 			}
 		}
 
@@ -238,8 +221,8 @@ namespace Game.Tests
 			using (Play play = World())
 			{
 				GameServer.User other = play.Server.Store.NewUser();
-				Record(play, u => Join(u, 3, "A_0003", 3, 3), other.user_id);
-				Record(play, u => Join(u, 2, "A_0003", 2));
+				play.Record(u => Join(u, 3, "A_0003", 3, 3), other.user_id);
+				play.Record(u => Join(u, 2, "A_0003", 2));
 				play.Do("touch RankingBoard", "wait 3", "press RankAngRewardBtn", "wait 1");
 				List<RankingTopInfoRankingSlot> rows = Player.Program.Find("RankingList").GetComponentsInChildren<RankingTopInfoRankingSlot>().ToList();
 				Assert.Equal(2, rows.Count);   // the server holds no other registered player
@@ -269,10 +252,10 @@ namespace Game.Tests
 		{
 			using (Play play = World())
 			{
-				Record(play, u => { Join(u, 2, "A_0003", 3, 3); u.ranking.steps.AddRange(new[] { 1, 2 }); });
+				play.Record(u => { Join(u, 2, "A_0003", 3, 3); u.ranking.steps.AddRange(new[] { 1, 2 }); });
 				play.Do("touch RankingBoard", "wait 3", "press InfoBtn", "wait 1");
 				foreach (string key in new[] { "RANKING_INFO_MENT1", "RANKING_INFO_MENT2", "RANKING_INFO_MENT5", "RANKING_INFO_MENT7" })
-					AssertShows(play, Extern.GetMsg(key));
+					play.AssertShows(Extern.GetMsg(key));
 				play.Do("press RankingInfoPopup/BasePanel/btn_exit", "wait 1", "press MedalMissionBtn", "wait 1");
 				Assert.Equal("6", Play.Text("Label_nowMedal"));
 				Assert.Equal("5", Play.Text("Sprite_Slot_1/Label_reward_0"));
@@ -291,10 +274,10 @@ namespace Game.Tests
 		{
 			using (Play play = World())
 			{
-				Record(play, u => { ClearGrill(u); Join(u, 4, "A_0003", 1, 1, 1, 1); u.participation_ticket = 1; });
+				play.Record(u => { ClearGrill(u); Join(u, 4, "A_0003", 1, 1, 1, 1); u.participation_ticket = 1; });
 				play.Do("touch RankingBoard", "wait 3", "press RankingStageSlot_5", "wait 1", "press btn_start", "wait 3");
 				Assert.Equal(5, GameExtern.Instance.RankingStage);
-				GameServer.User before = Record(play);
+				GameServer.User before = play.Record();
 				play.Do("wait 3");
 				ServeOne(play);
 				Assert.True(Play.RunUntil(() => play.Shows("RankingResultPopup"), 40f), "no result:\n" + Player.Program.Look());
@@ -302,7 +285,7 @@ namespace Game.Tests
 				Assert.Equal("17", Play.Text("TotalScore"));   // a steak of 15 and its tip: one medal
 
 				// RANKING_STAGE_END: the fifth stage won makes the player the grill's champion.
-				GameServer.User after = Record(play);
+				GameServer.User after = play.Record();
 				Assert.NotNull(after.ranking.areas["A_0003"].champion);
 				Assert.Equal(new[] { 1, 2 }, after.ranking.steps);   // 5 medals reach the first two missions
 				Assert.Equal(before.gem + 5 + 2, after.gem);        // the grill's prize and the second mission's
@@ -310,16 +293,16 @@ namespace Game.Tests
 				Assert.Equal(after.gem, User.Gem);
 
 				play.Do("press btn_ok_big", "wait 1");
-				AssertShows(play, Extern.GetMsg("RANKING_ETCPOPUP_MENT1"));
+				play.AssertShows(Extern.GetMsg("RANKING_ETCPOPUP_MENT1"));
 				Assert.Equal(Me, Play.Text("RankingKingFaceSlot_New/Label_Stage_Num"));
 				Assert.False(play.Shows("RankingKingFaceSlot_Old"));
 				play.Do("wait 2", "press btn_Get_Reward", "wait 2");
-				AssertShows(play, "RankingEndScorePopup");
+				play.AssertShows("RankingEndScorePopup");
 				Assert.Equal("17", Play.Text("Label_score_5"));
 				Assert.Equal("97", Play.Text("Label_now_total_n"));
 				Assert.Equal("97", Play.Text("Label_best_total_n"));
 				play.Do("press RankingEndScorePopup/BasePanel/btn_exit", "wait 2");
-				AssertShows(play, "RankingMedalMissionPopup");
+				play.AssertShows("RankingMedalMissionPopup");
 				play.Do("press RankingMedalMissionPopup/BasePanel/btn_exit", "wait 3");
 				Assert.Equal("RANKING_LOBBY", Engine.CurrentScene);
 				Assert.Equal("medal_1", Player.Program.Find("RankingStageSlot_5/Sprite_Medal").GetComponent<UISprite>().spriteName);
@@ -333,17 +316,17 @@ namespace Game.Tests
 			using (Play play = World("reward"))
 			{
 				Assert.Equal(RankingRunningState.REWARD, RankingEvent.Instance.State);
-				Record(play, u => Join(u, 2, "A_0003", 3, 2));
-				GameServer.User before = Record(play);
+				play.Record(u => Join(u, 2, "A_0003", 3, 2));
+				GameServer.User before = play.Record();
 				// The lobby opens the leaderboard by itself while prizes wait; each press collects one.
 				play.Do("touch RankingBoard", "wait 3");
-				AssertShows(play, "btn_reward");
+				play.AssertShows("btn_reward");
 				Assert.Equal("stage_icon_0", Player.Program.Find("RankingStageSlot_1/Sprite_Icon").GetComponent<UISprite>().spriteName);
 				play.Do("press btn_reward", "wait 1");
-				Assert.Equal(before.gem + 30, Record(play).gem);    // first by medals: 30 gems and 5 tiaras
-				Assert.Equal(before.tiara + 5, Record(play).tiara);
+				Assert.Equal(before.gem + 30, play.Record().gem);    // first by medals: 30 gems and 5 tiaras
+				Assert.Equal(before.tiara + 5, play.Record().tiara);
 				play.Do("press btn_reward", "wait 1", "press btn_reward", "wait 1", "press btn_reward", "wait 1");
-				GameServer.User after = Record(play);
+				GameServer.User after = play.Record();
 				Assert.Equal(before.gem + 30 + 10, after.gem);      // first by score on the grill; no score elsewhere
 				Assert.Equal(new[] { "medal", "A_0003", "A_0004", "A_0001" }, after.ranking.rewarded);
 				Assert.Equal(after.gem, User.Gem);

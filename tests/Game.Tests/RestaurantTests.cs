@@ -32,7 +32,7 @@ namespace Game.Tests
 			Assert.True(Engine.CurrentScene == "GAME", "not in the round:\n" + play.Tail());
 			Assert.Equal("2/2", Play.Text("MaxPlayer"));
 
-			GameServer.User before = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User before = play.Record();
 			play.Do(serveOne);
 			Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
 			play.Do("wait 6");
@@ -47,7 +47,7 @@ namespace Game.Tests
 
 			play.Do("press OKBtn", "wait 3");
 			Assert.True(Engine.CurrentScene == "CIRCLE_STAGE", "not back on the stage map:\n" + play.Tail());
-			GameServer.User user = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User user = play.Record();
 			Assert.Equal(total, user.stages[id]["1"].score);
 			Assert.Equal(3, user.stages[id]["1"].star);
 			Assert.Equal(before.coin + total, user.coin);

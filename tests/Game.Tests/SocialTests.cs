@@ -24,11 +24,6 @@ namespace Game.Tests
 
 		static UserData User { get { return ModelManager.Instance.GetUserData(); } }
 
-		void AssertShows(string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 2000)));
-		}
-
 		// A phone (its save folder) and who is signed in to Facebook on it, with their friends.
 		void Phone(string folder, string user, string friends)
 		{
@@ -88,12 +83,12 @@ namespace Game.Tests
 			SignIn();
 			ToWorld();
 			play.Do("press BtnFriends", "wait 2");
-			AssertShows("cell_200");
-			AssertShows("\"Cid\"");
+			play.AssertShows("cell_200");
+			play.AssertShows("\"Cid\"");
 			Assert.Equal("0/2", Play.Text("SendLimitCount"));
 
 			play.Do("press ReceiveBtn", "wait 2");
-			AssertShows("FriendsGiftReceivePopup");
+			play.AssertShows("FriendsGiftReceivePopup");
 			Assert.False(play.Shows("cell_0"));   // no gift waits
 
 			// Inviting goes through Facebook's own request dialog (to friends who don't play); the
@@ -104,7 +99,7 @@ namespace Game.Tests
 			Assert.False(play.Shows("FriendsInviteSendPopup"));
 
 			play.Do("press CompetitionFriendBtn", "wait 2");
-			AssertShows("FriendsCompetitionPopup");
+			play.AssertShows("FriendsCompetitionPopup");
 			Assert.Equal("2/50", Play.Text("LabelCount"));
 			play.Do("press FriendsPopupBase/Back/CloseBtn", "wait 2");
 			Assert.False(play.Shows("FriendsPopupBase"));
@@ -127,7 +122,7 @@ namespace Game.Tests
 			play.Do("press BtnFriends", "wait 2", "press AllCheckBtn");
 			Assert.Equal("2/2", Play.Text("SendLimitCount"));
 			play.Do("press OkBtn", "wait 2");
-			AssertShows(Extern.GetMsg("FRIEND_TICKET_OKMENT"));
+			play.AssertShows(Extern.GetMsg("FRIEND_TICKET_OKMENT"));
 			Assert.Equal(coin + 200, User.Coin);   // 100 coins a gift
 			Assert.False(Player.Program.Find("cell_200").GetComponent<BoxCollider>().enabled);
 			Assert.Equal(new[] { "200", "300" }, play.Server.Store.Load(ann).gift_sent);
@@ -140,7 +135,7 @@ namespace Game.Tests
 			Assert.True(Play.RunUntil(() => FacebookSDKManager.Instance.recvGiftFriendData.Count > 0, 5), "no gifts:\n" + play.Out);
 			Assert.True(Player.Program.Find("BtnFriends/NewMark").activeInHierarchy);
 			play.Do("press BtnFriends", "wait 2", "press ReceiveBtn", "wait 2");
-			AssertShows("\"Ann\"");
+			play.AssertShows("\"Ann\"");
 			Assert.Equal("1", Play.Text("count"));
 			int tickets = User.Ticket;
 			play.Do("press FriendsGiftReceivePopup/Back/OkBtn", "wait 2");
@@ -167,16 +162,16 @@ namespace Game.Tests
 			play.Do("press BtnFriends", "wait 2", "press CompetitionFriendBtn", "wait 2", "press cell_300");
 			Assert.Equal("1/50", Play.Text("LabelCount"));
 			play.Do("press FriendsCompetitionPopup/Back/Panel/OkBtn", "wait 1");
-			AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT3"));
+			play.AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT3"));
 			play.Do("press BtnOk", "press FriendsPopupBase/Back/CloseBtn", "wait 2");
 			Assert.DoesNotContain("300", PlayerPrefs.GetString("PREF_FRIENDS_SCORE_LIST").Split(','));
 
 			play.Do("touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1", "touch Shop_A_0003/StarIcon", "wait 2",
 				"touch Stage_1", "wait 2");
-			AssertShows("UserRankScrollView");
-			AssertShows("\"Bob\"");
-			AssertShows("\"5,000\"");
-			AssertShows("\"Ann\"");
+			play.AssertShows("UserRankScrollView");
+			play.AssertShows("\"Bob\"");
+			play.AssertShows("\"5,000\"");
+			play.AssertShows("\"Ann\"");
 			Assert.False(play.Shows("\"Cid\""));
 
 			string[] serveOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
@@ -187,7 +182,7 @@ namespace Game.Tests
 			play.Do(serveOne);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Out);
 			play.Do("wait 5");
-			AssertShows("UserRankScrollView");
+			play.AssertShows("UserRankScrollView");
 			Assert.Equal("Bob", Play.Text("cell_0/name"));
 			Assert.Equal("Ann", Play.Text("cell_1/name"));
 			Assert.False(play.Shows("\"Cid\""));

@@ -27,12 +27,7 @@ namespace Game.Tests
 
 		static UserData User { get { return ModelManager.Instance.GetUserData(); } }
 
-		GameServer.User Saved { get { return play.Server.Store.Load(GameSetting.Instance.UserID); } }
-
-		void AssertShows(string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 2000)));
-		}
+		GameServer.User Saved { get { return play.Record(); } }
 
 		// Plays the stage shown on the start popup (open, or opened by a tap on the stage) for the first time to
 		// its result: its picture closed, both guests get a rare steak, on stage 1 the first as its steps ask, as in
@@ -70,33 +65,33 @@ namespace Game.Tests
 		public void StageMenuOpensItsPopupsAndExitGoesBackToTheWorld()
 		{
 			play.Do("press RecipeBtn", "wait 2");
-			AssertShows("\"Rare steak\"");
+			play.AssertShows("\"Rare steak\"");
 			Assert.Equal(1f, Player.Program.Find("cell_1/Name").GetComponent<UILabel>().alpha);
 			Assert.Equal(0.2f, Player.Program.Find("cell_2/Name").GetComponent<UILabel>().alpha);   // opens at stage 2
 			play.Do("press RecipesPopup/Bg/CloseBtn", "wait 1");
 			Assert.False(play.Shows("RecipesPopup"));
 
 			play.Do("press VisitorBtn", "wait 2");
-			AssertShows("VisitorPopup");
-			AssertShows("cell_C_0001");
+			play.AssertShows("VisitorPopup");
+			play.AssertShows("cell_C_0001");
 			play.Do("press ScenarioPopup/Bg/CloseBtn", "wait 1");
 			Assert.False(play.Shows("ScenarioPopup"));
 
 			play.Do("press InfoBtn", "wait 2");
 			Assert.Equal("0/21", Play.Text("LevelUpPopup/Bg/StarCount"));
-			AssertShows("\"Steak Grill\"");
+			play.AssertShows("\"Steak Grill\"");
 			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			Assert.False(play.Shows("LevelUpPopup"));
 
 			// Master mode stays locked while a normal stage is untried.
 			play.Do("press ModeBtn", "wait 1");
-			AssertShows("\"to open master mode.\"");
+			play.AssertShows("\"to open master mode.\"");
 			play.Do("press MasterModeNotice/Back/CloseBtn", "wait 1");
 			Assert.False(play.Shows("MasterModeNotice"));
 			Assert.Equal(GameMode.NORMAL, GameExtern.Instance.m_GameMode);
 
 			play.Do("press SpecialBtn", "wait 2");
-			AssertShows("SpecialStorePopup");
+			play.AssertShows("SpecialStorePopup");
 			play.Do("press SpecialStorePopup/Back/CloseBtn", "wait 1");
 			Assert.False(play.Shows("SpecialStorePopup"));
 
@@ -141,13 +136,13 @@ namespace Game.Tests
 			Assert.False(Player.Program.Find("RetryBtn").GetComponent<UIButton>().isEnabled);
 			play.Do("press OKBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
-			AssertShows("LevelUpPopup");
+			play.AssertShows("LevelUpPopup");
 			Assert.Equal(3, GameExtern.Instance.GetThemeStar(AreaItems.A_0003));
 			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			CloseQuests();
 
 			Assert.True(UITutorialManager.Instance.m_IsTutorial);
-			AssertShows("open the upgrades.");
+			play.AssertShows("open the upgrades.");
 			int coin = Saved.coin;
 			play.Do("press KitchenBtn", "wait 2", "press cell_T_3001_Slot/UpgradeBtn_T_3001", "press BtnYes", "wait 3");
 			Assert.Equal(2, Saved.items["A_0003"][((int)UpgradeAttribute.Slot).ToString()]["T_3001"]);
@@ -178,7 +173,7 @@ namespace Game.Tests
 			ServeStage();
 			play.Do("press RetryBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
-			AssertShows("UpgradePopup");
+			play.AssertShows("UpgradePopup");
 			play.Do("wait 1", "press UpgradePopup/Bg/CloseBtn", "wait 2");
 			CloseQuests();
 			Assert.Equal("Stage 2", Play.Text("StartPopup/Back/StageNumber"));
@@ -201,7 +196,7 @@ namespace Game.Tests
 			CloseQuests();
 			ServeStage("Stage_7");
 			play.Do("press OKBtn", "wait 2");
-			AssertShows("\"Master mode is open!\"");
+			play.AssertShows("\"Master mode is open!\"");
 			play.Do("wait 3", "press MasterModeOpen/Back/OkBtn", "wait 2");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
 			Assert.Equal(GameMode.MASTER, GameExtern.Instance.m_GameMode);
@@ -209,7 +204,7 @@ namespace Game.Tests
 			Assert.True(Player.Program.Find("Stage_1").GetComponent<MasterStageObj>() != null);
 
 			play.Do("press InfoBtn", "wait 1");
-			AssertShows("\"Master stages change every day.\"");
+			play.AssertShows("\"Master stages change every day.\"");
 			play.Do("press MasterModeInfoPopup/Back/CloseBtn", "wait 1");
 			Assert.False(play.Shows("MasterModeInfoPopup"));
 
@@ -264,7 +259,7 @@ namespace Game.Tests
 			// A short time away: the round waits paused.
 			Engine.ApplicationPause(true);
 			Engine.Step();
-			AssertShows("PausePopup");
+			play.AssertShows("PausePopup");
 			Engine.ApplicationPause(false);
 			play.Do("wait 1");
 			Assert.Equal("GAME", Engine.CurrentScene);

@@ -40,22 +40,6 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		void AssertShows(string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + play.Tail());
-		}
-
-		GameServer.User Record(Action<GameServer.User> change = null)
-		{
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
-			if (change != null)
-			{
-				change(u);
-				play.Server.Store.Save(u);
-			}
-			return u;
-		}
-
 		// The notice the server serves from now on has these keys replaced.
 		void Notice(JObject keys)
 		{
@@ -97,7 +81,7 @@ namespace Game.Tests
 			int before = Requests("SHOP_INFO");
 			play.Do("press " + button, "wait 3");
 			Assert.Equal(before + 1, Requests("SHOP_INFO"));
-			AssertShows(Extern.GetMsg("PURCHASE_FAIL"));
+			play.AssertShows(Extern.GetMsg("PURCHASE_FAIL"));
 			Assert.True(IAP.Instance.IsClose());
 			play.Do("press BtnOk");
 		}
@@ -116,7 +100,7 @@ namespace Game.Tests
 			Notice(new JObject { ["event_shop"] = new JArray(new JObject { ["start_date"] = "2020-01-01 00:00:00", ["end_date"] = "2099-01-01 00:00:00", ["products"] = products }) });
 			NewPlayerInWorld();
 			play.Do("press BtnStore", "wait 3", "press EventTap", "wait 1");
-			AssertShows("slot_1");
+			play.AssertShows("slot_1");
 			UnityPurchasing.TestApprove("PACK_0001");
 			BuyUnpaid("EventGrid/slot_1");
 			Assert.Equal(1, Requests("SHOP_ANDROID"));
@@ -145,7 +129,7 @@ namespace Game.Tests
 			Notice(new JObject { ["season_shop"] = GameServer.Server.ConditionShop("SEASON_0001") });
 			NewPlayerInWorld();
 			play.Do("wait 5", "touch Santa", "wait 3");
-			AssertShows("Msg_title  \"Season package\"");
+			play.AssertShows("Msg_title  \"Season package\"");
 			BuyUnpaid("BuyBtn");
 			play.Do("press CloseBtn", "wait 1");
 			Assert.False(play.Shows("Season package"));
@@ -157,14 +141,14 @@ namespace Game.Tests
 		public void TheGrillsFirstGradeOffersTheWelcomePackage()
 		{
 			NewPlayerInWorld();
-			play.Do("touch Shop_A_0003/StarIcon", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+			play.Do(PlayTests.StartFirstRound);
 			play.Do(PlayTests.Taught);
 			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup"), 90f), "no result:\n" + play.Tail());
 			play.Do("wait 5", "press OKBtn", "wait 3");
-			Assert.Equal(1, Record().stages["A_0003"]["1"].star);
-			AssertShows("LevelUpPopup");
+			Assert.Equal(1, play.Record().stages["A_0003"]["1"].star);
+			play.AssertShows("LevelUpPopup");
 			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 3");
-			AssertShows("Msg_title  \"Welcome package\"");
+			play.AssertShows("Msg_title  \"Welcome package\"");
 			BuyUnpaid("BuyBtn");
 		}
 
@@ -174,15 +158,15 @@ namespace Game.Tests
 		public void AReturnAfterDaysAwayStampsTheComebackCardAndOffersItsPackage()
 		{
 			NewPlayerInWorld();
-			Record(u => { u.daily_days = 3; u.daily_date = DateTime.UtcNow.Date.AddDays(-10); });
+			play.Record(u => { u.daily_days = 3; u.daily_date = DateTime.UtcNow.Date.AddDays(-10); });
 			ReturnToWorld();
-			AssertShows("ComeBackRewardPopup");
-			Assert.Equal(1, Record().comeback_day);
+			play.AssertShows("ComeBackRewardPopup");
+			Assert.Equal(1, play.Record().comeback_day);
 			play.Do("wait 3");
 			Assert.True(Player.Program.Find("Day_0/Stamp").GetComponent<UISprite>().enabled);
 			Assert.False(Player.Program.Find("Day_1/Stamp").GetComponent<UISprite>().enabled);
 			play.Do("press ComeBackRewardPopup/Container/CloseBtn", "wait 3");
-			AssertShows("Msg_title  \"Welcome back package\"");
+			play.AssertShows("Msg_title  \"Welcome back package\"");
 			BuyUnpaid("BuyBtn");
 		}
 
@@ -194,12 +178,12 @@ namespace Game.Tests
 		public void IncomeWithTheAdPaysTheAdIncomeOnlyWhenWatched(ShowResult result, int income)
 		{
 			NewPlayerInWorld();
-			Record(u => u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } });
+			play.Record(u => u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { { "1", new GameServer.Best { score = 100, star = 3 } } });
 			ReturnToWorld();
-			int coin = Record().coin;
+			int coin = play.Record().coin;
 			Advertisement.TestResult = result;
 			play.Do("touch Shop_A_0003/StarIcon", "wait 1", "press GetwithAds/btn", "wait 6");
-			Assert.Equal(coin + income, Record().coin);
+			Assert.Equal(coin + income, play.Record().coin);
 			Assert.Equal(coin + income, ModelManager.Instance.GetUserData().Coin);
 			Assert.False(play.Shows("AdsBonusPopup"));
 		}
@@ -212,27 +196,27 @@ namespace Game.Tests
 			NewPlayerInWorld();
 			string[] buy = { "touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
 				"press cell_Event.E1.CUS_1001", "wait 1", "press BuyBtn", "wait 1", "press BtnYes", "wait 2" };
-			Record(u => u.tiara = 4);
+			play.Record(u => u.tiara = 4);
 			play.Do(buy);
-			AssertShows(Extern.GetMsg("NOT_ENOUGH_MONEY"));
-			Assert.Empty(Record().event_costumes);
+			play.AssertShows(Extern.GetMsg("NOT_ENOUGH_MONEY"));
+			Assert.Empty(play.Record().event_costumes);
 			play.Do("press BtnOk", "press BeautyShopPopup/CloseBtn", "wait 2");
 
-			Record(u => u.tiara = 20);
+			play.Record(u => u.tiara = 20);
 			play.Do(buy);
-			AssertShows(Extern.GetMsg("PURCHASE_SUCCESS"));
-			GameServer.EventWear bought = Record().event_costumes["0"].Single();
+			play.AssertShows(Extern.GetMsg("PURCHASE_SUCCESS"));
+			GameServer.EventWear bought = play.Record().event_costumes["0"].Single();
 			Assert.Equal("CUS_1001", bought.id);
 			Assert.InRange((bought.expire_date - DateTime.UtcNow).TotalDays, 2.9, 3);
-			Assert.Equal(15, Record().tiara);
+			Assert.Equal(15, play.Record().tiara);
 			play.Do("press BeautyShopPopup/CloseBtn", "wait 2");
-			Assert.Equal("Event.E1.CUS_1001", Record().equip["0"]);
+			Assert.Equal("Event.E1.CUS_1001", play.Record().equip["0"]);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1001_body(Clone)"));
 
 			// Three days on.
-			Record(u => u.event_costumes["0"][0].expire_date = DateTime.UtcNow.AddMinutes(-1));
+			play.Record(u => u.event_costumes["0"][0].expire_date = DateTime.UtcNow.AddMinutes(-1));
 			ReturnToWorld();
-			Assert.Empty(Record().event_costumes["0"]);
+			Assert.Empty(play.Record().event_costumes["0"]);
 			Assert.Equal("CUS_1000", ModelManager.Instance.GetCostumeData().GetWear(CostumeParts.DRESS).ID);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1000_body(Clone)"));
 		}

@@ -23,35 +23,13 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		string Tail()
-		{
-			string all = play.Out.ToString();
-			return Player.Program.Look() + all.Substring(Math.Max(0, all.Length - 3000));
-		}
-
-		void AssertShows(string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Tail());
-		}
-
-		GameServer.User Record(Action<GameServer.User> change = null)
-		{
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
-			if (change != null)
-			{
-				change(u);
-				play.Server.Store.Save(u);
-			}
-			return u;
-		}
-
 		// From the touch screen to the world map, closing the day's login calendar when it opens by itself.
 		void EnterWorld()
 		{
 			play.Do("touch TouchScreenUI", "wait 1");
 			if (Engine.CurrentScene == "FIRST_INTRO")
 				play.Do("press BtnSkip");
-			Assert.True(Play.RunUntil(() => Engine.CurrentScene == "FIRST_WORLD"), "not in the world:\n" + Tail());
+			Assert.True(Play.RunUntil(() => Engine.CurrentScene == "FIRST_WORLD"), "not in the world:\n" + play.Tail());
 			if (Play.RunUntil(() => play.Shows("DailyRewardPopup"), 5f))
 				play.Do("wait 4", "press DailyRewardPopup/Container/CloseBtn", "wait 2");
 		}
@@ -60,7 +38,7 @@ namespace Game.Tests
 		void Relaunch()
 		{
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Tail());
 		}
 
 		// The notice the server serves from now on has these keys replaced (a file beside holds its images).
@@ -82,26 +60,26 @@ namespace Game.Tests
 		public void AnOpenStoryPlaysItsScriptThenShowsItsPhotoAndMailsItsGift()
 		{
 			play.SignUp();
-			Record(u => { u.scenario["ST_0001"] = 2; u.scenario["ST_0002"] = 0; });
+			play.Record(u => { u.scenario["ST_0001"] = 2; u.scenario["ST_0002"] = 0; });
 			EnterWorld();
 			play.Do("press BtnAlbum", "wait 3");
-			AssertShows("\"The first guest\"");
+			play.AssertShows("\"The first guest\"");
 
 			// The third story waits for the second.
 			play.Do("press episode_story_ST_0003", "wait 1");
-			AssertShows(Extern.GetMsg("STORY_KEYWORD_0054") + "\\n" + Story(StoryTypes.ST_0002).Title);
+			play.AssertShows(Extern.GetMsg("STORY_KEYWORD_0054") + "\\n" + Story(StoryTypes.ST_0002).Title);
 
 			play.Do("press episode_story_ST_0001", "wait 5");
-			AssertShows("LabelStoryTitle  \"The first guest\"");
+			play.AssertShows("LabelStoryTitle  \"The first guest\"");
 			play.Do("press btnTouch", "wait 4");
-			AssertShows("\"Hello! Is the steak grill open yet?\"");
+			play.AssertShows("\"Hello! Is the steak grill open yet?\"");
 			play.Do("press TextBox_Friend_Right/btn_next", "wait 1");
-			AssertShows("\"It opens today!\\nCome in, you are our very first guest.\"");
+			play.AssertShows("\"It opens today!\\nCome in, you are our very first guest.\"");
 			play.Do("press btn_skip", "wait 5");
 
-			Assert.Equal(1, Record().scenario["ST_0001"]);
+			Assert.Equal(1, play.Record().scenario["ST_0001"]);
 			Assert.Equal(StoryStatus.OPEN, Story(StoryTypes.ST_0001).STATUS);
-			AssertShows("LabelTitle  \"Opening day\"");
+			play.AssertShows("LabelTitle  \"Opening day\"");
 			Assert.Contains(OperaterMailManager.Instance.m_OperaterMail, m => m.title == "Story gift");
 			play.Do("wait 3", "press btn_exit", "wait 1");
 			Assert.False(play.Shows("ScenarioPhotoPlayer"));
@@ -117,30 +95,30 @@ namespace Game.Tests
 			play.SignUp();
 			EnterWorld();
 			Assert.Equal(StoryStatus.CLOSE, Story(StoryTypes.ST_0001).STATUS);
-			play.Do("touch Shop_A_0003", "wait 3", "touch Stage_1", "wait 1", "press StartBtn", "wait 5", "press HintImage");
+			play.Do(PlayTests.StartFirstRound);
 			play.Do(PlayTests.Taught);
 			play.Do("wait 6");
 			play.Do(serveOne);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
 			play.Do("wait 5", "press OKBtn", "wait 3");
-			AssertShows(Extern.GetMsg("STORY_KEYWORD_0053"));
+			play.AssertShows(Extern.GetMsg("STORY_KEYWORD_0053"));
 			Assert.Equal(StoryStatus.NEW, Story(StoryTypes.ST_0001).STATUS);
 
 			play.Do("press ExitBtn", "wait 3", "press BtnAlbum", "wait 3", "press episode_story_ST_0001", "wait 5",
 				"press btnTouch", "wait 4", "press btn_skip", "wait 5");
-			Assert.Equal(1, Record().scenario["ST_0001"]);
-			AssertShows("LabelTitle  \"Opening day\"");
+			Assert.Equal(1, play.Record().scenario["ST_0001"]);
+			play.AssertShows("LabelTitle  \"Opening day\"");
 		}
 
 		[Fact]
 		public void TheAlbumsPhotosShowAWatchedStorysPhoto()
 		{
 			play.SignUp();
-			Record(u => u.scenario["ST_0001"] = 1);
+			play.Record(u => u.scenario["ST_0001"] = 1);
 			EnterWorld();
 			play.Do("press BtnAlbum", "wait 3", "press PhotoTap", "wait 2", "press Photo_0", "wait 4");
-			AssertShows("LabelTitle  \"Opening day\"");
-			AssertShows("LabelInfo  \"The grill's very first guest.\"");
+			play.AssertShows("LabelTitle  \"Opening day\"");
+			play.AssertShows("LabelInfo  \"The grill's very first guest.\"");
 			play.Do("press btn_exit", "wait 1");
 			Assert.False(play.Shows("ScenarioPhotoPlayer"));
 		}
@@ -150,31 +128,31 @@ namespace Game.Tests
 		{
 			play.SignUp();
 			// A star at the grill, so its income can be collected.
-			Record(u => { u.scenario["ST_0001"] = 0; u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = 1 } }; });
+			play.Record(u => { u.scenario["ST_0001"] = 0; u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = 1 } }; });
 			Relaunch();
 			EnterWorld();
-			Record(u => u.scenario["ST_0001"] = 2);
+			play.Record(u => u.scenario["ST_0001"] = 2);
 			play.Do("touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1");
-			AssertShows(Extern.GetMsg("STORY_KEYWORD_0053"));
+			play.AssertShows(Extern.GetMsg("STORY_KEYWORD_0053"));
 			Assert.Equal(StoryStatus.NEW, Story(StoryTypes.ST_0001).STATUS);
-			AssertShows("BtnAlbum  [button]\n      NewMark");
+			play.AssertShows("BtnAlbum  [button]\n      NewMark");
 		}
 
 		[Fact]
 		public void WearingADressPutsItOnTheChefOnTheMapAndTakingItOffPutsTheDefaultBack()
 		{
 			play.SignUp();
-			Record(u => u.costumes["0"].Add("CUS_1001"));
+			play.Record(u => u.costumes["0"].Add("CUS_1001"));
 			Relaunch();
 			EnterWorld();
 			play.Do("touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
 				"press cell_CUS_1001", "wait 1", "press BeautyShopPopup/CloseBtn", "wait 2");
-			Assert.Equal("CUS_1001", Record().equip["0"]);
+			Assert.Equal("CUS_1001", play.Record().equip["0"]);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1001_body(Clone)"));
 
 			play.Do("touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
 				"press cell_CUS_1000", "wait 1", "press BeautyShopPopup/CloseBtn", "wait 2");
-			Assert.Equal("CUS_1000", Record().equip["0"]);
+			Assert.Equal("CUS_1000", play.Record().equip["0"]);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1000_body(Clone)"));
 		}
 
@@ -183,7 +161,7 @@ namespace Game.Tests
 		{
 			play.SignUp();
 			DateTime expire = DateTime.UtcNow.AddSeconds(10);
-			Record(u =>
+			play.Record(u =>
 			{
 				u.event_costumes["0"] = new List<GameServer.EventWear> { new GameServer.EventWear { id = "CUS_1001", event_code = "E1", expire_date = expire } };
 				u.equip["0"] = "Event.E1.CUS_1001";
@@ -204,7 +182,7 @@ namespace Game.Tests
 			play.Do("wait 1");
 			Assert.Equal("CUS_1000", costumes.GetWear(CostumeParts.DRESS).ID);
 			Assert.Empty(costumes.GetEventPossess(CostumeParts.DRESS));
-			Assert.Equal("CUS_1000", Record().equip["0"]);
+			Assert.Equal("CUS_1000", play.Record().equip["0"]);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1000_body(Clone)"));
 		}
 
@@ -214,11 +192,11 @@ namespace Game.Tests
 			play.SignUp();
 			EnterWorld();
 			play.Do("press BtnMail", "wait 1", "press cell_1/MoreBtn", "wait 1");
-			AssertShows("TitleLabel  \"Welcome!\"");
-			AssertShows("MsgLabel  \"A gift to start your restaurants.\"");
+			play.AssertShows("TitleLabel  \"Welcome!\"");
+			play.AssertShows("MsgLabel  \"A gift to start your restaurants.\"");
 			play.Do("press MailDetailPopup/Back/CloseBtn", "wait 1");
 			Assert.False(play.Shows("MailDetailPopup"));
-			AssertShows("MailPopup");
+			play.AssertShows("MailPopup");
 		}
 
 		[Fact]
@@ -232,15 +210,15 @@ namespace Game.Tests
 				["store_url"] = "https://store.example/cook",
 			});
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("The kitchen is cleaned")), "no system notice:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("The kitchen is cleaned")), "no system notice:\n" + play.Tail());
 			play.Do("press YesBtn", "wait 1");
-			AssertShows(Extern.GetMsg("UPDATE_VERSION"));
+			play.AssertShows(Extern.GetMsg("UPDATE_VERSION"));
 			play.Do("press BtnNo");
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Tail());
 
 			Notice(new JObject { ["required_version"] = GameSetting.GetVersion() + 1, ["store_url"] = "https://store.example/cook" });
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("REQUIRED_UPDATE"))), "no update box:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("REQUIRED_UPDATE"))), "no update box:\n" + play.Tail());
 			play.Do("press BtnOk", "wait 2");
 			Assert.Contains("open url https://store.example/cook", play.Out.ToString());
 			Assert.False(play.Shows("TouchScreenUI"));
@@ -262,19 +240,19 @@ namespace Game.Tests
 				},
 			});
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("GameNoticePopup_Image")), "no image notice:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("GameNoticePopup_Image")), "no image notice:\n" + play.Tail());
 			Assert.False(play.Shows("TodayBtn"));
 			play.Do("press CloseBtn", "wait 1");
-			AssertShows("TitleLabel  \"Steak day\"");
-			AssertShows("MsgLabel  \"Steaks cost half today.\"");
+			play.AssertShows("TitleLabel  \"Steak day\"");
+			play.AssertShows("MsgLabel  \"Steaks cost half today.\"");
 			play.Do("press TodayBtn");
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Tail());
 
 			// Started again the same day, only the image comes back.
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("GameNoticePopup_Image")), "no image notice:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("GameNoticePopup_Image")), "no image notice:\n" + play.Tail());
 			play.Do("press CloseBtn");
-			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Tail());
 			Assert.DoesNotContain("Steak day", play.Out.ToString().Substring(play.Out.ToString().LastIndexOf("scene: TITLE")));
 		}
 
@@ -282,17 +260,17 @@ namespace Game.Tests
 		public void AnAccountBeingDeletedCanCancelItAndABlockedOneCannotPlay()
 		{
 			play.SignUp();
-			Record(u => u.unlink_time = DateTime.UtcNow.AddDays(3));
+			play.Record(u => u.unlink_time = DateTime.UtcNow.AddDays(3));
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows("DefaultBigPopup")), "no deletion notice:\n" + Tail());
-			AssertShows("2일");
+			Assert.True(Play.RunUntil(() => play.Shows("DefaultBigPopup")), "no deletion notice:\n" + play.Tail());
+			play.AssertShows("2일");
 			play.Do("press BtnYes", "wait 1");
-			Assert.Null(Record().unlink_time);
+			Assert.Null(play.Record().unlink_time);
 			Relaunch();
 
-			Record(u => u.blacklisted = true);
+			play.Record(u => u.blacklisted = true);
 			play.Launch();
-			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("USER_BLOCK_MENT2"))), "no block notice:\n" + Tail());
+			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("USER_BLOCK_MENT2"))), "no block notice:\n" + play.Tail());
 			play.Do("press BtnOk");
 			Assert.True(Engine.QuitRequested);
 			Assert.False(play.Shows("TouchScreenUI"));
@@ -306,17 +284,17 @@ namespace Game.Tests
 			try
 			{
 				play.Launch();
-				Assert.True(Play.RunUntil(() => play.Shows("GDPRPopup")), "no consent:\n" + Tail());
-				AssertShows(JsonParse.Instance.GetPrivacyPolicyPolicy());
+				Assert.True(Play.RunUntil(() => play.Shows("GDPRPopup")), "no consent:\n" + play.Tail());
+				play.AssertShows(JsonParse.Instance.GetPrivacyPolicyPolicy());
 				Assert.False(GlobalTermsManager.IsCreatedInstance());
 				play.Do("press btn_yes");
-				Assert.True(Play.RunUntil(() => GlobalTermsManager.IsCreatedInstance()), "no terms:\n" + Tail());
+				Assert.True(Play.RunUntil(() => GlobalTermsManager.IsCreatedInstance()), "no terms:\n" + play.Tail());
 				Assert.False(play.Shows("GDPRPopup"));
 				play.Do("press BtnAgree", "press BtnGuestLogin", "type PanelSignUp/text_input_id eu@example.com",
 					"type PanelSignUp/text_input_password secret12", "press btn_sign_up", "press BtnYes", "wait 1", "press BtnOk");
-				Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + Tail());
+				Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Tail());
 				play.Do("touch TouchScreenUI", "wait 2");
-				Assert.Equal(JsonParse.Instance.GetPrivacyPolicyVersion(), Record().privacy_policy);
+				Assert.Equal(JsonParse.Instance.GetPrivacyPolicyVersion(), play.Record().privacy_policy);
 
 				// Agreed once, the next start goes on without asking.
 				Relaunch();

@@ -122,7 +122,7 @@ namespace Game.Tests
 		public void CancellingTheAccountsDeletionGoesOnToTheTouchScreen()
 		{
 			play.SignUp();
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User u = play.Record();
 			u.unlink_time = DateTime.UtcNow.AddDays(3);
 			play.Server.Store.Save(u);
 			play.Launch();

@@ -31,7 +31,7 @@ namespace Game.Tests
 		// goes to the map, closing the day's login calendar when it opens by itself.
 		void Restart(Action<GameServer.User> change)
 		{
-			GameServer.User u = play.Server.Store.Load(GameSetting.Instance.UserID);
+			GameServer.User u = play.Record();
 			change(u);
 			play.Server.Store.Save(u);
 			play.Launch();
@@ -49,11 +49,6 @@ namespace Game.Tests
 			u.stages["A_0003"] = new Dictionary<string, GameServer.Best> { ["1"] = new GameServer.Best { score = 100, star = stars } };
 		}
 
-		void AssertShows(string text)
-		{
-			Assert.True(play.Shows(text), "not shown: " + text + "\n" + Player.Program.Look() + "\n" + play.Out.ToString().Substring(Math.Max(0, play.Out.ToString().Length - 1500)));
-		}
-
 		// The mailbox counts its posts and shows each post's reward icon; a claim adds the post's gift.
 		[Fact]
 		public void MailClaimAddsThePostsGift()
@@ -61,7 +56,7 @@ namespace Game.Tests
 			Restart(u => u.posts.Add(new GameServer.Post { post_id = "2", title = "Coins", content = "Spend them well.",
 				expire_date = DateTime.UtcNow.AddDays(30), reward = { [1] = 100 } }));
 			play.Do("press BtnMail", "wait 1");
-			AssertShows("Welcome!");
+			play.AssertShows("Welcome!");
 			Assert.Equal("2", Play.Text("Label_mail_count"));
 			Assert.Equal("icon_0", Player.Program.Find("cell_1/ReceiveIcon").GetComponent<UISprite>().spriteName);   // gems
 			Assert.Equal("icon_1", Player.Program.Find("cell_2/ReceiveIcon").GetComponent<UISprite>().spriteName);   // coins
@@ -84,7 +79,7 @@ namespace Game.Tests
 			Assert.True(Play.RunUntil(() => play.Shows("DailyRewardPopup"), 10f), "no daily reward:\n" + play.Out);
 			play.Do("wait 4");
 			Assert.Equal(1100, User.Coin);
-			AssertShows("\"1,100\"");
+			play.AssertShows("\"1,100\"");
 			play.Do("press DailyRewardPopup/Container/CloseBtn", "wait 2");
 			Assert.False(play.Shows("DailyRewardPopup"));
 			Assert.True(WorldManager.Instance.m_bEnableClick);
@@ -96,25 +91,25 @@ namespace Game.Tests
 			play.Do("touch Dog", "wait 2", "press NormalBoneBtn", "wait 6");
 			Assert.Equal(0, User.Coin);
 			Assert.Equal(100, User.Heart);
-			AssertShows("\"100/1000\"");
+			play.AssertShows("\"100/1000\"");
 			play.Do("press btn_View", "wait 8");
 			Assert.Equal(200, User.Heart);
 			play.Do("press DogPopup/Panel/ExitBtn", "wait 1");
 
 			// Two pet plays finish the week's chef mission; its reward comes by mail.
 			play.Do("press BtnChefMission", "wait 3");
-			AssertShows("\"2/2\"");
+			play.AssertShows("\"2/2\"");
 			play.Do("press RewardBtn", "wait 3");
-			AssertShows(Extern.GetMsg("CME_REWARD_MENT"));
+			play.AssertShows(Extern.GetMsg("CME_REWARD_MENT"));
 			play.Do("press ChefMissionPopup/CloseBtn", "wait 2", "press BtnMail", "wait 2");
-			AssertShows("Chef mission");
+			play.AssertShows("Chef mission");
 		}
 
 		[Fact]
 		public void DailyAdsPayTheNextRewardOfTheList()
 		{
 			play.Do("press BtnAds", "wait 2");
-			AssertShows("DailyAdsPopup");
+			play.AssertShows("DailyAdsPopup");
 			play.Do("press playBtn", "wait 8");
 			Assert.Equal(1100, User.Coin);
 			Assert.Equal(1, ModelManager.Instance.GetAdvertisementInfo().GetAdvertisementDataForDay(CompensationAdsType.AD_2003).m_nNowStep);
@@ -130,20 +125,20 @@ namespace Game.Tests
 			play.Do("press BackGround/ExitBtn", "wait 2");
 
 			// The spin brought a guest with a request: spin once with an ad.
-			AssertShows("Spin the power ball once with an ad.");
+			play.AssertShows("Spin the power ball once with an ad.");
 			play.Do("press OkBtn", "wait 2");
 			GameObject icon = Player.Program.Find("QuestIcon");
 
 			play.Do("touch LuckMan", "wait 3", "press Paper", "wait 1", "press No_1", "press No_2", "press No_3", "press No_4", "wait 1",
 				"press StoreItemSlotAds_powerball", "wait 20", "press BackGround/ExitBtn", "wait 2");
 			Assert.Equal(GuestQuestStatus.Complete, ModelManager.Instance.GetGuestQuestManager().GetQuest(GuestQuestItems.GQ_1022).Status);
-			AssertShows("BtnQuest");
+			play.AssertShows("BtnQuest");
 
 			// A tap on the walking guest's mark (while the guest stands still) gives the reward.
 			Assert.True(Play.RunUntil(() => { Vector3 at = icon.transform.position; Engine.Step(); return at == icon.transform.position; }));
 			int coin = User.Coin, gem = User.Gem;
 			play.Do("touch QuestIcon", "wait 2");
-			AssertShows("\"1/1\"");
+			play.AssertShows("\"1/1\"");
 			play.Do("press OkBtn", "wait 3");
 			Assert.Equal(coin + 100, User.Coin);
 			Assert.Equal(gem + 1, User.Gem);
@@ -171,8 +166,8 @@ namespace Game.Tests
 		{
 			play.Do("touch BeautySalon", "wait 3", "press BeautyShopInfoPopup/Back/CloseBtn", "wait 1",
 				"press cell_CUS_1001", "wait 1", "press NameHelpBtn", "wait 1");
-			AssertShows("CostumeName  \"Party dress\"");
-			AssertShows("CostumeExplain  \"A festive outfit.\"");
+			play.AssertShows("CostumeName  \"Party dress\"");
+			play.AssertShows("CostumeExplain  \"A festive outfit.\"");
 			play.Do("press CostumeInfoPopup/Back/CloseBtn", "wait 1", "press BeautyShopPopup/CloseBtn", "wait 2");
 			Assert.False(play.Shows("CostumeInfoPopup"));
 			Assert.False(PopupUIManager.Instance.IsShowPopup());
@@ -186,7 +181,7 @@ namespace Game.Tests
 				"press cell_CUS_1001", "wait 1", "press BuyBtn", "wait 1", "press BtnYes", "wait 2");
 			Assert.Equal(10, User.Tiara);
 			Assert.Contains(ModelManager.Instance.GetCostumeData().GetPossess(CostumeParts.DRESS), c => c.ID == "CUS_1001");
-			AssertShows(Extern.GetMsg("PURCHASE_SUCCESS"));
+			play.AssertShows(Extern.GetMsg("PURCHASE_SUCCESS"));
 			play.Do("press BeautyShopPopup/CloseBtn", "wait 2");
 			Assert.False(play.Shows("BeautyShopPopup"));
 		}
@@ -195,10 +190,10 @@ namespace Game.Tests
 		public void StoreShowsItsTabsAndAPurchaseEndsUnpaid()
 		{
 			play.Do("press BtnStore", "wait 3");
-			AssertShows("PACK_0001");
-			AssertShows("\"$ 2.99\"");
+			play.AssertShows("PACK_0001");
+			play.AssertShows("\"$ 2.99\"");
 			play.Do("press PackageGrid/slot_0", "wait 3");
-			AssertShows(Extern.GetMsg("PURCHASE_FAIL"));
+			play.AssertShows(Extern.GetMsg("PURCHASE_FAIL"));
 			Assert.True(IAP.Instance.IsClose());
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PurchasingPopup)));
 			Assert.Equal(10, User.Gem);
@@ -231,7 +226,7 @@ namespace Game.Tests
 		{
 			Restart(u => { WinGrillStage(u, 1); u.gem = 0; });
 			play.Do("touch Shop_A_0004", "wait 2", "press OpenBtn_1", "wait 1");
-			AssertShows(Extern.GetMsg("NOT_ENOUGH_GEM"));
+			play.AssertShows(Extern.GetMsg("NOT_ENOUGH_GEM"));
 			foreach (int stars in new[] { 1, 2, 3 })
 			{
 				Restart(u => { WinGrillStage(u, stars); u.areas.Remove("A_0004"); u.gem = 10; u.coin = 1000; });
@@ -251,13 +246,13 @@ namespace Game.Tests
 		public void FriendsWindowForAGuestWithoutFacebook()
 		{
 			play.Do("press BtnFriends", "wait 2");
-			AssertShows("FriendsGiftSendPopup");
+			play.AssertShows("FriendsGiftSendPopup");
 			play.Do("press ReceiveBtn", "wait 2");
-			AssertShows("FriendsGiftReceivePopup");
+			play.AssertShows("FriendsGiftReceivePopup");
 			play.Do("press InviteBtn", "wait 2", "press CompetitionFriendBtn", "wait 2");
-			AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT2"));
+			play.AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT2"));
 			play.Do("press FriendsCompetitionPopup/Back/Panel/OkBtn", "wait 1");
-			AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT3"));
+			play.AssertShows(Extern.GetMsg("FRIEND_COMPETITION_MENT3"));
 			play.Do("press BtnOk", "press FriendsPopupBase/Back/CloseBtn", "wait 2");
 			Assert.False(play.Shows("FriendsPopupBase"));
 		}
@@ -266,13 +261,13 @@ namespace Game.Tests
 		public void AlbumShowsEpisodesPhotosAndVisitors()
 		{
 			play.Do("press BtnAlbum", "wait 3");
-			AssertShows("A day at the restaurant");
+			play.AssertShows("A day at the restaurant");
 			play.Do("press PhotoTap", "wait 2");
-			AssertShows("PhotoPopup");
+			play.AssertShows("PhotoPopup");
 			play.Do("press VisitorTap", "wait 2");
-			AssertShows("cell_C_0001");
-			AssertShows("\"" + JsonParse.Instance.GetItemInfo(GuestItems.C_0001).Name + "\"");
-			AssertShows("Explain  \"A neighbour who drops in for a good meal.\"");
+			play.AssertShows("cell_C_0001");
+			play.AssertShows("\"" + JsonParse.Instance.GetItemInfo(GuestItems.C_0001).Name + "\"");
+			play.AssertShows("Explain  \"A neighbour who drops in for a good meal.\"");
 			play.Do("press ScenarioPopup/Bg/CloseBtn", "wait 2");
 			Assert.False(play.Shows("ScenarioPopup"));
 		}
@@ -281,9 +276,9 @@ namespace Game.Tests
 		public void RankingBoardAndButtonSayNoEventRuns()
 		{
 			play.Do("touch RankingBoard", "wait 1");
-			AssertShows(Extern.GetMsg("RANKING_CLOSE"));
+			play.AssertShows(Extern.GetMsg("RANKING_CLOSE"));
 			play.Do("press BtnOk", "wait 1", "press BtnRanking", "wait 1");
-			AssertShows(Extern.GetMsg("RANKING_CLOSE"));
+			play.AssertShows(Extern.GetMsg("RANKING_CLOSE"));
 			play.Do("press BtnOk");
 			Assert.Equal("FIRST_WORLD", Engine.CurrentScene);
 		}
