@@ -666,6 +666,7 @@ public class ModelManager : MonoBehaviour
                     m_Costume.AddOnInventory(resJson["output"]["costume"]);
                     break;
                 case Cmds.EVENT_COSTUME_BUY:
+                    m_UserData.Update(resJson["output"]["user"]);
                     m_Costume.AddOnEventInventory(resJson["output"]["event_costume"]);
                     break;
                 case Cmds.SOCIAL:

@@ -141,6 +141,7 @@ namespace GameServer
 			Regen(u);
 			foreach (List<EventWear> worn in u.event_costumes.Values)
 				worn.RemoveAll(e => e.expire_date <= m_Now);
+			u.posts.RemoveAll(p => p.expire_date <= m_Now);
 			try
 			{
 				JObject output = cmd.Value(u, new Req(request));

@@ -10,7 +10,7 @@ namespace Game.Tests
 	{
 		// One guest: a raw steak from its dispenser onto the grill, a plate, the steak (rare from 6 s to 12 s)
 		// onto the plate and the plate to the newest guest.
-		static readonly string[] ServeOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
+		internal static readonly string[] ServeOne = { "drag UI_S_3001 M_3001_0", "touch UI_B_3001", "wait 7",
 			"drag M_3001_0/S_3002 B_3001", "drag B_3001 C_0001_Prefab" };
 
 		// From the world, a new player enters the grill and starts stage 1; its picture is closed.

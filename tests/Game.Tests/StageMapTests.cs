@@ -138,7 +138,7 @@ namespace Game.Tests
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
 			play.AssertShows("LevelUpPopup");
 			Assert.Equal(3, GameExtern.Instance.GetThemeStar(AreaItems.A_0003));
-			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1");
+			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1", "press CloseBtn", "wait 1");
 			CloseQuests();
 
 			Assert.True(UITutorialManager.Instance.m_IsTutorial);
@@ -165,7 +165,7 @@ namespace Game.Tests
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
 			play.Do("wait 1");
 			if (play.Shows("LevelUpPopup"))
-				play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1");
+				play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 1", "press CloseBtn", "wait 1");
 			CloseQuests();
 			Assert.Equal("Stage 2", Play.Text("StartPopup/Back/StageNumber"));
 
@@ -173,6 +173,7 @@ namespace Game.Tests
 			ServeStage();
 			play.Do("press RetryBtn", "wait 3");
 			Assert.Equal("CIRCLE_STAGE", Engine.CurrentScene);
+			play.ClosePopups();
 			play.AssertShows("UpgradePopup");
 			play.Do("wait 1", "press UpgradePopup/Bg/CloseBtn", "wait 2");
 			CloseQuests();
@@ -184,15 +185,16 @@ namespace Game.Tests
 		public void ClearingTheLastStageOpensMasterModeWhoseStageStarts()
 		{
 			ServeStage("Stage_1");
-			play.Do("press OKBtn", "wait 3", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
+			play.Do("press OKBtn", "wait 3", "press LevelUpPopup/Bg/CloseBtn", "wait 1", "press CloseBtn", "wait 1");
 			CloseQuests();
 			// Stages 2 to 6 won too, as earlier play would leave them; the map entered again shows it.
 			GameServer.User u = Saved;
 			for (int i = 2; i <= 6; i++)
 				u.stages["A_0003"][i.ToString()] = new GameServer.Best { score = 100, star = 3 };
 			play.Server.Store.Save(u);
-			play.Do("press ExitBtn", "wait 2", "touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1",
-				"touch Shop_A_0003/StarIcon", "wait 2", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
+			play.Do("press ExitBtn", "wait 2", "touch Shop_A_0003/StarIcon", "wait 1", "press Get/btn", "wait 1");
+			CloseQuests();
+			play.Do("touch Shop_A_0003/StarIcon", "wait 2", "press LevelUpPopup/Bg/CloseBtn", "wait 1");
 			CloseQuests();
 			ServeStage("Stage_7");
 			play.Do("press OKBtn", "wait 2");

@@ -135,7 +135,7 @@ namespace Game.Tests
 			Assert.False(play.Shows("Season package"));
 		}
 
-		// The grill's first win (one guest served, one star) raises it to grade 1; the level-up's close
+		// The grill's first win, both guests served for three stars, raises it to grade 1; the level-up's close
 		// offers the welcome package.
 		[Fact]
 		public void TheGrillsFirstGradeOffersTheWelcomePackage()
@@ -143,9 +143,11 @@ namespace Game.Tests
 			NewPlayerInWorld();
 			play.Do(PlayTests.StartFirstRound);
 			play.Do(PlayTests.Taught);
-			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup"), 90f), "no result:\n" + play.Tail());
+			play.Do("wait 6");
+			play.Do(PlayTests.ServeOne);
+			Assert.True(Play.RunUntil(() => play.Shows("ResultPopup")), "no result:\n" + play.Tail());
 			play.Do("wait 5", "press OKBtn", "wait 3");
-			Assert.Equal(1, play.Record().stages["A_0003"]["1"].star);
+			Assert.Equal(3, play.Record().stages["A_0003"]["1"].star);
 			play.AssertShows("LevelUpPopup");
 			play.Do("press LevelUpPopup/Bg/CloseBtn", "wait 3");
 			play.AssertShows("Msg_title  \"Welcome package\"");
@@ -170,11 +172,11 @@ namespace Game.Tests
 			BuyUnpaid("BuyBtn");
 		}
 
-		// The grill's income with its ad: watched to the end it pays the ad income (grade 2: 40 coins), skipped the
-		// normal income (20).
+		// The grill's income with its ad: watched to the end it pays the ad income (grade 1: 20 coins), skipped the
+		// normal income (10).
 		[Theory]
-		[InlineData(ShowResult.Finished, 40)]
-		[InlineData(ShowResult.Skipped, 20)]
+		[InlineData(ShowResult.Finished, 20)]
+		[InlineData(ShowResult.Skipped, 10)]
 		public void IncomeWithTheAdPaysTheAdIncomeOnlyWhenWatched(ShowResult result, int income)
 		{
 			NewPlayerInWorld();
@@ -210,6 +212,7 @@ namespace Game.Tests
 			Assert.InRange((bought.expire_date - DateTime.UtcNow).TotalDays, 2.9, 3);
 			Assert.Equal(15, play.Record().tiara);
 			play.Do("press BeautyShopPopup/CloseBtn", "wait 2");
+			Assert.Equal(15, ModelManager.Instance.GetUserData().Tiara);
 			Assert.Equal("Event.E1.CUS_1001", play.Record().equip["0"]);
 			Assert.NotNull(GameObject.Find("WorldManager/NormaSkin/CUS_1001_body(Clone)"));
 

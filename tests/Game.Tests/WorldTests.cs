@@ -68,6 +68,21 @@ namespace Game.Tests
 			Assert.False(play.Shows("MailPopup"));
 		}
 
+		// A post past its date is not listed, and one that passes it while the mailbox is open pays nothing.
+		[Fact]
+		public void AnExpiredPostIsNotListedAndPaysNothing()
+		{
+			Restart(u => u.posts.Add(new GameServer.Post { post_id = "2", title = "Old coins", content = "Spend them well.",
+				expire_date = DateTime.UtcNow.AddMinutes(-1), reward = { [1] = 100 } }));
+			play.Do("press BtnMail", "wait 1");
+			Assert.Equal("1", Play.Text("Label_mail_count"));
+			Assert.False(play.Shows("Old coins"));
+			play.Record(u => u.posts[0].expire_date = DateTime.UtcNow.AddMinutes(-1));
+			play.Do("press cell_1/RecvBtn", "wait 2");
+			Assert.Equal(10, User.Gem);
+			Assert.Equal(10, play.Record().gem);
+		}
+
 		[Fact]
 		public void DailyRewardOpensByItselfForAReturningPlayerAndPaysTheDay()
 		{
@@ -240,6 +255,18 @@ namespace Game.Tests
 				Assert.True(Play.RunUntil(() => Engine.CurrentScene == "CIRCLE_STAGE", 5));
 				Assert.Equal(AreaItems.A_0004, GameExtern.Instance.AreaItem);
 			}
+		}
+
+		// Option 0 opens a locked restaurant for its gems at any star count: short of them, the not-enough-gems box.
+		[Fact]
+		public void OptionZeroAsksItsGemsWhateverTheStars()
+		{
+			Restart(u => { WinGrillStage(u, 2); u.gem = 29; });
+			play.Do("touch Shop_A_0004", "wait 2");
+			Assert.Equal("30", Play.Text("OpenBtn_0/GemCount"));
+			play.Do("press OpenBtn_0", "wait 1");
+			play.AssertShows(Extern.GetMsg("NOT_ENOUGH_GEM"));
+			Assert.DoesNotContain("A_0004", play.Record().areas);
 		}
 
 		[Fact]
