@@ -10,7 +10,8 @@
 //   wait <seconds>            run that many seconds of frames
 //   look                      print the live UI: popups, label texts, buttons, sprites
 //   quit
-// Objects are named by name or by the end of their path ("PanelLogin/btn_login").
+// Objects are named by name or by the end of their path ("PanelLogin/btn_login"); of live objects with one
+// name the newest is taken, or the n-th made with "#n" after the name ("PanCakeMixer#1" the oldest).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -172,10 +173,17 @@ namespace Player
 			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 
-		// The live object with that name or path ending; the most recently made one wins.
+		// The live object with that name or path ending; the most recently made one wins, or with "#n" after
+		// the name the n-th made of them (the engine keeps live objects in the order they were made).
 		public static GameObject Find(string name, Func<GameObject, bool> fits = null)
 		{
-			GameObject found = null;
+			int nth;
+			int hash = name.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth) && nth > 0)
+				name = name.Substring(0, hash);
+			else
+				nth = 0;
+			List<GameObject> found = new List<GameObject>();
 			foreach (GameObject obj in Engine.Objects)
 			{
 				if (obj == null || !obj.activeInHierarchy)
@@ -184,11 +192,11 @@ namespace Player
 				if (path != name && !path.EndsWith("/" + name))
 					continue;
 				if (fits == null || fits(obj))
-					found = obj;
+					found.Add(obj);
 			}
-			if (found == null)
-				throw new ArgumentException("no active object " + name);
-			return found;
+			if (found.Count < Math.Max(nth, 1))
+				throw new ArgumentException("no active object " + name + (nth > 0 ? " #" + nth : ""));
+			return found[nth > 0 ? nth - 1 : found.Count - 1];
 		}
 
 		static void Press(string name)

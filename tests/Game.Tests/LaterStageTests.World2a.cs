@@ -36,6 +36,18 @@ namespace Game.Tests
 			EndStage(14, 8);
 		}
 
+		// Seafood shack stage 13: the white wine bottle, the older of the two shelves named SeaFoodSpineUI
+		// (#1), fills a glass for the first guest; the blue one (#2) fills the other glass for the second.
+		[Fact]
+		public void SeafoodShackStage13ServesWhiteAndBlueWine()
+		{
+			StartStage(14, 12, 13, wait: 3);
+			play.Do("drag SeaFoodSpineUI#1 M_14005_0", "drag SeaFoodSpineUI#2 M_14005_1", "wait 14");
+			Assert.Equal("2/2", Play.Text("MaxPlayer"));
+			play.Do("drag M_14005_0/B_0000 C_0001_Prefab", "drag M_14005_1/B_0000 C_0002_Prefab");
+			EndStage(14, 13);
+		}
+
 		// Vietnamese kitchen stage 4: a pork grilled on the grill goes on a rice plate and the chagio fryer
 		// sets out its rolls for the first guest, the sugar cane press squeezes a juice for the second.
 		[Fact]

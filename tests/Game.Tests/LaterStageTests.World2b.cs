@@ -7,8 +7,9 @@ namespace Game.Tests
 {
 	public partial class LaterStageTests
 	{
-		// Plays the area's last normal stage, `won` + 1: serveLast serves the guest who came last (the newest
-		// guest object), serveFirst then the other; the result's receipts as given.
+		// Plays normal stage `won` + 1 (the area's last, but for the pancake house's stage 4): serveLast serves
+		// the guest who came last (the newest guest object), serveFirst then the other; the result's receipts
+		// as given.
 		void PlayWorld2bStage(int area, int won, int receipts, string[] serveLast, string[] serveFirst)
 		{
 			StartStage(area, won, won + 1);
@@ -38,6 +39,16 @@ namespace Game.Tests
 				new[] { "touch UI_B_18001", "drag PanCakeMixer M_18001_0", "drag UI_S_18015 M_18002", "wait 8", "drag M_18001_0 B_18001",
 					"drag UI_S_18013 B_18001", "drag TorchUI B_18001", "touch M_18002", "wait 2", "touch UI_B_18002", "drag M_18002 B_18002",
 					"drag B_18001 C_0001_Prefab", "drag B_18002 C_0001_Prefab" });
+		}
+
+		// Pancake house stage 5: of the two batter bowls named PanCakeMixer, the first (#1) gives the batter of
+		// the plain pancake for the guest who came last, the second (#2) the chocolate batter for the other.
+		[Fact]
+		public void PancakeHouseSecondBatter()
+		{
+			PlayWorld2bStage(18, won: 4, 30,
+				new[] { "touch UI_B_18001", "drag PanCakeMixer#1 M_18001_0", "wait 8", "drag M_18001_0 B_18001", "drag B_18001 C_0001_Prefab" },
+				new[] { "touch UI_B_18001", "drag PanCakeMixer#2 M_18001_0", "wait 8", "drag M_18001_0 B_18001", "drag B_18001 C_0001_Prefab" });
 		}
 
 		// Teppanyaki stage 4: the miso pot sets out a soup for one guest; the other orders meat cooked
