@@ -34,11 +34,13 @@ namespace Game.Tests
 		}
 
 		// Signs up with the grill's normal stages won (and master stages won, when asked), starts again,
-		// enters the grill's stage map and turns it to master mode.
+		// enters the grill's stage map and turns it to master mode. The grill is the only open area, as for a
+		// new player, so it is the day's master area on any day (the server's turn goes round the open areas).
 		void EnterMasterMode(bool masterWon)
 		{
 			play.EnterStageMap(3, 7, u =>
 			{
+				u.areas.RemoveAll(a => a != "A_0003");
 				u.stages["A_0003"] = Won(7);
 				if (masterWon)
 					u.mstages["A_0003"] = Won(2);

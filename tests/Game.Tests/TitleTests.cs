@@ -152,14 +152,14 @@ namespace Game.Tests
 			Assert.False(play.Shows("Steak day"));
 			try
 			{
-				Extern.SetServerTime(DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss"));
+				Extern.SetServerTime(GameServer.Game.Stamp(DateTime.UtcNow.AddDays(1)));
 				play.Launch();
 				Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI") || play.Shows("Steak day")), "no start:\n" + play.Tail());
 				Assert.True(play.Shows("Steak day"));
 			}
 			finally
 			{
-				Extern.SetServerTime(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+				Extern.SetServerTime(GameServer.Game.Stamp(DateTime.UtcNow));
 			}
 		}
 	}
