@@ -480,7 +480,8 @@ public class CircleManager : MonoBehaviour
 		StageModel model = ModelManager.Instance.GetStageModel();
 		foreach (NormalStageObj stage in m_NormalStageObjList)
 		{
-			if (stage.gameObject != obj)
+			// A stage's new guest stands on its icon as a child, with its own collider.
+			if (stage.gameObject != obj && stage.transform != obj.transform.parent)
 				continue;
 			if (stage.m_StageID > model.GetNormalTryStage())
 				return;

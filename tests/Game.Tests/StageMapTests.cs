@@ -225,6 +225,20 @@ namespace Game.Tests
 			Assert.Equal(energy - 1, Saved.energy);
 		}
 
+		// The coffee shop's stage 3 opens its second guest, whose figure (with its collider) stands on the stage's
+		// icon: a tap there opens the stage's start popup, which shows the new visitor.
+		[Fact]
+		public void ATapOnAStagesNewGuestOpensItsStartPopupWithTheVisitor()
+		{
+			using (Play coffee = new Play())
+			{
+				coffee.EnterStageMap(1, won: 2);
+				coffee.Do("touch Stage_3", "wait 1");
+				Assert.Equal("Stage 3", Play.Text("StartPopup/Back/StageNumber"));
+				Assert.Equal("Guest 0002", Play.Text("StartVisitorInfo/Name"));
+			}
+		}
+
 		[Fact]
 		public void PauseTogglesTheSoundResumesAndQuitsToTheStageMap()
 		{
