@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LocalSaveAdsData
@@ -25,7 +26,7 @@ public class LocalSaveAdsData
     {
         dateTime = Extern.GetCurTime().AddSeconds(COOL_TIME_BETWEEN_FREE_ADS);
 
-        PlayerPrefs.SetString(string.Format(PREF_DEFAULT_REMAINING_TO_WATCH_ADS, compensationAdsType.ToString()), dateTime.ToString());
+        PlayerPrefs.SetString(string.Format(PREF_DEFAULT_REMAINING_TO_WATCH_ADS, compensationAdsType.ToString()), dateTime.ToString("o"));
     }
 
     public bool IsReady()
@@ -60,9 +61,16 @@ public class AdsLocalTimeManager : SingletonObject<AdsLocalTimeManager>
 
                     string key = string.Format(LocalSaveAdsData.PREF_DEFAULT_REMAINING_TO_WATCH_ADS, type.ToString());
 
-                    DateTime dtTime = (PlayerPrefs.HasKey(key) == true)
-                                      ? DateTime.Parse(PlayerPrefs.GetString(key))
-                                      : Extern.GetCurTime();
+                    // Saved in the round-trip form; older saves hold the text of the device's culture, and
+                    // one that no longer reads counts as ready.
+                    string saved = PlayerPrefs.GetString(key);
+                    DateTime dtTime;
+                    if (PlayerPrefs.HasKey(key) == false
+                        || (DateTime.TryParseExact(saved, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out dtTime) == false
+                            && DateTime.TryParse(saved, out dtTime) == false))
+                    {
+                        dtTime = Extern.GetCurTime();
+                    }
 
                     LocalSaveAdsData data = new LocalSaveAdsData()
                     {

@@ -2,6 +2,7 @@
 // callback through the server's ADVERTISEMENT_VIEW answer only when the ad was watched. (The store purchase
 // that billing answers unpaid is in WorldTests.)
 using System;
+using System.Globalization;
 using System.Threading;
 using SimpleJSON;
 using UnityEngine;
@@ -56,6 +57,26 @@ namespace Game.Tests
 			Assert.False(ads.m_bPlayingAds);
 			Assert.Equal(rewarded, gotReward);
 			Assert.False(UnityAdsManager.Instance.IsPlay());
+		}
+
+		// An ad's waiting time saved while the phone wrote German dates still loads once the phone writes US ones.
+		[Fact]
+		public void AWaitSavedInAnotherRegionStillLoads()
+		{
+			PlayerPrefs.SetString(string.Format(LocalSaveAdsData.PREF_DEFAULT_REMAINING_TO_WATCH_ADS, CompensationAdsType.AD_1001),
+				new DateTime(2020, 12, 31, 10, 0, 0).ToString(new CultureInfo("de-DE")));
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+			try
+			{
+				play.Launch();
+				Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Out);
+				Assert.Contains(AdsLocalTimeManager.Instance.localAdsDatas, a => a.compensationAdsType == CompensationAdsType.AD_1001);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 	}
 }
