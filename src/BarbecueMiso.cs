@@ -99,9 +99,9 @@ public class BarbecueMiso : MonoBehaviour
 		} 
 		
 		Spine.Animation animation = m_Ani.Skeleton.Data.FindAnimation("3_play_lv" + m_MachineInfo.SlotLv);
-		// Ratio of the configured making time to the clip length. For example, 10 s over a 5 s
-		// clip gives 2.
-		m_TimeScale = info.OperationTime / animation.duration;
+		// Ratio of the clip length to the configured making time. For example, a 5 s clip over
+		// 10 s gives 0.5.
+		m_TimeScale = animation.duration / info.OperationTime;
 
 		MyAssetBundle.ChangeShader(gameObject);
 
@@ -143,9 +143,9 @@ public class BarbecueMiso : MonoBehaviour
 			case BARVECUE_MISO_MOTION.PLAY:
 				{
 					Sound.Play(SND.TEPAN_MISO_MACHINE_SND, false, false);
-					// PLAY does not loop, so the length of the clip sets the cooking time. The
+					// PLAY does not loop and is scaled so it lasts the configured making time. The
 					// Complete event then moves to END.
-					m_Ani.state.SetAnimation(0, "3_play_lv" + lv, false);
+					m_Ani.state.SetAnimation(0, "3_play_lv" + lv, false).TimeScale = m_TimeScale;
 				}
 				break;
 			case BARVECUE_MISO_MOTION.END:

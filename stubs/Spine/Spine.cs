@@ -75,6 +75,9 @@ namespace Spine
 		internal double time;
 
 		public Animation Animation { get; internal set; }
+
+		/// <summary>How fast this entry plays: the state's delta is multiplied by it (1 = normal speed).</summary>
+		public float TimeScale { get; set; } = 1f;
 	}
 
 	public class AnimationState
@@ -132,7 +135,7 @@ namespace Spine
 			tracks.Clear();
 		}
 
-		/// <summary>Advances every track by `delta` seconds times TimeScale.</summary>
+		/// <summary>Advances every track by `delta` seconds times TimeScale and the track entry's TimeScale.</summary>
 		internal void Update(float delta)
 		{
 			delta *= TimeScale;
@@ -141,7 +144,7 @@ namespace Spine
 				TrackEntry current = tracks[i];
 				if (current == null) continue;
 				double before = current.time;
-				double after = before + delta;
+				double after = before + delta * current.TimeScale;
 				float end = current.Animation.duration;
 				current.time = after;
 

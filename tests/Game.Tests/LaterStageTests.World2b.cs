@@ -58,7 +58,7 @@ namespace Game.Tests
 		public void TeppanyakiOilWasabiEggAndMiso()
 		{
 			PlayWorld2bStage(19, won: 3, 30,
-				new[] { "touch M_19002", "wait 3", "drag B_0000 C_0001_Prefab" },
+				new[] { "touch M_19002", "wait 6", "drag B_0000 C_0001_Prefab" },
 				new[] { "touch M_19003", "touch UI_B_19001", "drag UI_S_19001 M_19001_0", "drag UI_S_19032 M_19001_0", "wait 3",
 					"drag M_19001_0/S_19002 B_19001", "drag UI_S_19027 B_19001", "drag B_19001 C_0001_Prefab", "wait 5",
 					"drag B_0000 C_0001_Prefab" });
