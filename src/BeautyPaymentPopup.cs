@@ -409,7 +409,7 @@ public class BeautyPaymentPopup : MonoBehaviour {
 		
 		isSending = true;
 		
-		// The format is "ID:partIndex:Version," for each part that is selected and not owned, and
+		// The format is "ID:partIndex:Version," for each part that is selected, not owned and has display data, and
 		// it keeps a trailing comma.
 		string costume_data = string.Empty;
 		
@@ -436,8 +436,13 @@ public class BeautyPaymentPopup : MonoBehaviour {
 				continue;
 			}
 			
-			// This has no null check, unlike SetInfo, so missing display data throws here.
+			// Like SetInfo, a part with no display data is skipped.
 			CostumeDisplay costumeTempDisplay = JsonParse.GetInstance().GetCostumeDisplay(parts, CostumeTempData.ID);
+			
+			if(costumeTempDisplay == null)
+			{
+				continue;
+			}
 			
 			costume_data += string.Format("{0}:{1}:{2},",
 			                              CostumeTempData.ID,
