@@ -233,7 +233,7 @@ public class BurgerGrillSlot : MonoBehaviour
         else
         {
             m_bCatch = false;
-            PlaySound();
+            ResumeSound();
         }
 
         if (str.Equals("success") == true)
