@@ -135,9 +135,8 @@ public class ChineseTea : MonoBehaviour {
         fire.transform.position = new Vector3(pos.x, pos.y, -150);
         MyAssetBundle.ChangeShader(fire);
 
-        // This searches this object's children, not the instantiated fire object, so m_BodyAni may
-        // be the same skeleton as m_Ani.
-        m_BodyAni = gameObject.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
+        // This searches the instantiated fire object's children, so m_BodyAni is the body skeleton.
+        m_BodyAni = fire.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
     }
 
     void DelayWaitMotion()
