@@ -186,12 +186,10 @@ public class CostumeData
             {
                 m_Event[part].Remove(key);
                 m_Expire.Remove(key);
-                // This clears event wear for the part even when a different event costume is worn
-                // on it, so the check below always passes.
-                m_EventWear[part] = string.Empty;
-
-                if (string.IsNullOrEmpty(m_EventWear[part]))
+                // Only a part that is wearing this event costume reverts to its default.
+                if (m_EventWear[part] == key)
                 {
+                    m_EventWear[part] = string.Empty;
                     sendPut = true;
                     switch (part)
                     {
