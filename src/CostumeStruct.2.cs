@@ -701,9 +701,26 @@ public class GoodsRecipe
 		return true;
 	}
 	/// <summary>
-	/// Keeps only bowl pictures whose groups are all covered by the ingredients added so far. A
-	/// picture is dropped for good once one of its ingredients is missing, and ingredients are only
-	/// ever added, so the list shrinks with each call. The first picture whose groups use up the
+	/// True while every ingredient added so far is among the picture's own ingredients, counting
+	/// duplicates.
+	/// </summary>
+	private bool CanStillMatch( ProductStruct item )
+	{
+		List<StuffItems> needed = new List<StuffItems>(item.Group1);
+		needed.AddRange(item.Group2);
+		needed.AddRange(item.Group3);
+		needed.AddRange(item.Group4);
+		needed.AddRange(item.Group5);
+		foreach( StuffItems stuff in m_AddedItem )
+		{
+			if( !needed.Remove(stuff) ) return false;
+		}
+		return true;
+	}
+	/// <summary>
+	/// Drops bowl pictures that the ingredients added so far rule out. A picture is dropped for
+	/// good once it lacks one of its ingredients and an added ingredient is not among its own, and
+	/// ingredients are only ever added, so the list shrinks with each call. The first picture whose groups use up the
 	/// added ingredients exactly becomes the current image and effect. Example: with A and B added,
 	/// a picture needing A, B takes over, one needing A, C is removed, and one needing only A stays
 	/// but is not chosen, because B is left over.
@@ -786,7 +803,7 @@ public class GoodsRecipe
 
 			// A picture that matches only part of the ingredients is neither removed nor chosen,
 			// so it can still match after later additions.
-			if( !add_bowl )
+			if( !add_bowl && !CanStillMatch(item) )
 			{
 				findbowlman.Add( item );
 			}
