@@ -1954,6 +1954,11 @@ public class Customer : MonoBehaviour
 		case CUSTOMER_FEATURE.JOBLESS:
 			CustomerManager.Instance.SetService(m_bService);
 			break;
+		case CUSTOMER_FEATURE.ARIA_DEBUFF:
+			if(!(m_bService && m_MoneyType == MONEY_EFFECT.TIP_100))
+				ChairManager.Instance.SetMoneyToChair(m_MoneyType,m_ChairID,m_GoodsPrice + m_GoodsTip,m_GoodsTip,gameObject.transform.position);
+			CustomerManager.Instance.SetService(m_bService);
+			break;
 		case CUSTOMER_FEATURE.SLEEPYHEAD:
 			if(m_bService)
 			{
@@ -2000,7 +2005,8 @@ public class Customer : MonoBehaviour
 						CustomerManager.Instance.WaitTimeDeBuff(m_FeatureValue, m_Data.ID);
 						Vector3 tippos = gameObject.transform.position;
 						tippos.x -= 120;
-						ChairManager.Instance.SetMoneyToChair(m_MoneyType,m_ChairID,m_GoodsPrice + m_GoodsTip,m_GoodsTip, tippos);
+						if(i == 0)
+							ChairManager.Instance.SetMoneyToChair(m_MoneyType,m_ChairID,m_GoodsPrice + m_GoodsTip,m_GoodsTip, tippos);
 						Sound.Play(SND.GUEST_EVENT_8_SND, false);
 						break;
 					case CUSTOMER_FEATURE.TIP_2X:

@@ -18,8 +18,9 @@ namespace Game.Tests
 		public readonly string Dir;
 		public readonly StringWriter Out = new StringWriter();
 
-		// rankingEvent: the server stand-in's GAME_RANKING_EVENT ("on", "reward"; null: no event).
-		public Play(string rankingEvent = null)
+		// rankingEvent: the server stand-in's GAME_RANKING_EVENT ("on", "reward"; null: no event); data, when
+		// given, changes a copy of the static data folder that the server stand-in then serves.
+		public Play(string rankingEvent = null, Action<string> data = null)
 		{
 			Environment.SetEnvironmentVariable("GAME_RANKING_EVENT", rankingEvent);
 			Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -28,7 +29,20 @@ namespace Game.Tests
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 			probe.Stop();
-			Server = GameServer.Server.Start(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Dir, "server"));
+			string dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+			if (data != null)
+			{
+				string copy = Path.Combine(Dir, "data");
+				foreach (string file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
+				{
+					string to = Path.Combine(copy, file.Substring(dataDir.Length + 1));
+					Directory.CreateDirectory(Path.GetDirectoryName(to));
+					File.Copy(file, to);
+				}
+				data(copy);
+				dataDir = copy;
+			}
+			Server = GameServer.Server.Start(port, dataDir, Path.Combine(Dir, "server"));
 			Environment.SetEnvironmentVariable("GAME_SERVER", Server.Url);
 			Player.Program.Out = Out;
 		}

@@ -1,6 +1,7 @@
 // A round in the first restaurant (A_0003, the steak grill) from the program's start: the world, the
 // stage map, stage 1 served by drag and drop (the first guest as its tutorials ask) until everyone is served, the result, and the stage's best
 // kept by the server and shown on the stage map.
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,33 @@ namespace Game.Tests
 				Assert.Equal(before.gem + 3, user.gem);   // a gem for each new star
 				Assert.Equal(3, ModelManager.Instance.GetStageModel().GetNoramlStage(1, AreaItems.A_0003).STAR);
 				Assert.True(play.Shows("sprite star_3"));
+			}
+		}
+
+		// Guests with the aria (guest.json "hurdle" 9) served in time to tip in full sing and pay once each: the
+		// coffee shop's stage 1 (RestaurantTests.CoffeeShop) brings its usual receipts and tips.
+		[Fact]
+		public void AriaGuestsPayOnce()
+		{
+			using (Play play = new Play(data: dir =>
+			{
+				string guests = Path.Combine(dir, "guest.json");
+				File.WriteAllText(guests, File.ReadAllText(guests).Replace("\"C_0001\",\"gender\":0,\"hurdle\":0", "\"C_0001\",\"gender\":0,\"hurdle\":9"));
+			}))
+			{
+				play.EnterStageMap(1);
+				play.Do("touch Stage_1", "wait 1", "press StartBtn", "wait 17");
+				Assert.Equal((int)CUSTOMER_FEATURE.ARIA_DEBUFF, JsonParse.Instance.GetItemInfo(GuestItems.C_0001).Feature);
+				string[] latte = { "touch UI_B_1001", "touch M_1001", "wait 6", "drag M_1001 B_1001" };
+				play.Do(latte);
+				play.Do("drag B_1001 C_0001_Prefab");
+				Assert.True(Play.RunUntil(() => play.Shows("Thank you!"), 10), "not served:\n" + play.Tail());
+				play.Do(latte);
+				play.Do("drag B_1001 C_0001_Prefab#1");
+				Assert.True(Play.RunUntil(() => play.Shows("ResultPopup"), 60), "no result:\n" + play.Tail());
+				play.Do("wait 5");
+				Assert.Equal(30, int.Parse(Play.Text("ReceiptsScore")));
+				Assert.Equal(4, int.Parse(Play.Text("TipScore")));
 			}
 		}
 	}
