@@ -297,10 +297,13 @@ public class DailyAdsPopup : MonoBehaviour
 				{
 					int maxEnergy = JsonParse.Instance.GetSettingValue (SettingType.MaxEnergy);
 					// When energy is full or free, a confirmation comes first; in every other
-					// energy case nothing is shown and no ad plays.
+					// energy case the ad plays directly.
 					if(ModelManager.Instance.GetUserData().Energy == maxEnergy || ModelManager.Instance.GetUserData().IsFreeTime)
 					{
 						GameExtern.ConfirmBox(Extern.GetMsg("AD_VITAMIN_MENT1"), new PopupCallBackFunc(ShowAds), null);
+					}
+					else {
+						ShowAds();
 					}
 				}
 				else {

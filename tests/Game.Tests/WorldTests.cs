@@ -131,6 +131,16 @@ namespace Game.Tests
 			Assert.False(play.Shows("DailyAdsPopup"));
 		}
 
+		// The fourth ad of the list pays energy; below the maximum it plays at once.
+		[Fact]
+		public void DailyAdsPayEnergyBelowTheMaximum()
+		{
+			Restart(u => { u.energy = 1; u.energy_charge_time = DateTime.UtcNow; u.ads_date = DateTime.UtcNow.Date; u.ads["AD_2003"] = 3; });
+			play.Do("press BtnAds", "wait 2", "press playBtn", "wait 8");
+			Assert.Equal(2, User.Energy);
+			Assert.Equal(4, ModelManager.Instance.GetAdvertisementInfo().GetAdvertisementDataForDay(CompensationAdsType.AD_2003).m_nNowStep);
+		}
+
 		[Fact]
 		public void PowerBallSpinBringsAGuestWhoseQuestAnAdSpinCompletes()
 		{
