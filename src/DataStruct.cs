@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Kernys.Bson;
 using SimpleJSON;
@@ -318,9 +319,8 @@ public class InappShopV2
 		m_GemCount = MemEnc.SetInt (node ["gemcount"].int32Value);
 		m_ConyCount = MemEnc.SetInt (node ["conycount"].int32Value);
 		m_TiaraCount = MemEnc.SetInt (node ["tiaracount"].int32Value);
-		// The price arrives as a string and is parsed with Convert.ToSingle, which follows the
-		// current culture's decimal separator.
-		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].stringValue));
+		// The price arrives as a dot-decimal string and is parsed the same in every culture.
+		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].stringValue, CultureInfo.InvariantCulture));
 		_UsdPrice = node ["usd"].stringValue;
 		m_EnergyFreeTime = MemEnc.SetInt (node ["energytime"].int32Value);
 		m_SalesType = MemEnc.SetInt (node ["saletype"].int32Value);
@@ -351,7 +351,7 @@ public class InappShopV2
 		m_GemCount = MemEnc.SetInt (node ["gemcount"].AsInt);
 		m_ConyCount = MemEnc.SetInt (node ["conycount"].AsInt);
 		m_TiaraCount = MemEnc.SetInt (node ["tiaracount"].AsInt);
-		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].Value));
+		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].Value, CultureInfo.InvariantCulture));
 		_UsdPrice = node ["usd"].Value;
 		m_EnergyFreeTime = MemEnc.SetInt (node ["energytime"].AsInt);
 		m_SalesType = MemEnc.SetInt (node ["saletype"].AsInt);
@@ -382,7 +382,7 @@ public class InappShopV2
 		m_GemCount = MemEnc.SetInt (node ["gemcount"].AsInt);
 		m_ConyCount = MemEnc.SetInt (node ["conycount"].AsInt);
 		m_TiaraCount = MemEnc.SetInt (node ["tiaracount"].AsInt);
-		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].Value));
+		m_Price = MemEnc.SetFloat (Convert.ToSingle (node ["price"].Value, CultureInfo.InvariantCulture));
 		_UsdPrice = node ["usd"].Value;
 		m_EnergyFreeTime = MemEnc.SetInt (node ["energytime"].AsInt);
 		m_SalesType = MemEnc.SetInt (node ["saletype"].AsInt);
@@ -418,7 +418,7 @@ public class InappShopV2
 	{
 		// UsdPrice always shows two decimals. For example, "1.5" becomes "1.50". float.Parse
 		// throws if the usd field was empty or missing.
-		string s = string.Format ("{0:F2}", float.Parse (_UsdPrice));
+		string s = string.Format ("{0:F2}", float.Parse (_UsdPrice, CultureInfo.InvariantCulture));
 		return s;
 	}
 
@@ -584,9 +584,9 @@ public class InappShopV3_Product
 		string display_price = node ["display_price"].stringValue;
 		// The display price drops trailing zeros, up to two decimals. For example, 1.50 shows as
 		// "1.5" and 2.00 as "2".
-		DisplayPrice = string.Format ("{0:0.##}", float.Parse (display_price));
-		Price = Convert.ToSingle (node ["usd_price"].stringValue);
-		PayPrice = Convert.ToSingle (node ["display_price"].stringValue);
+		DisplayPrice = string.Format ("{0:0.##}", float.Parse (display_price, CultureInfo.InvariantCulture));
+		Price = Convert.ToSingle (node ["usd_price"].stringValue, CultureInfo.InvariantCulture);
+		PayPrice = Convert.ToSingle (node ["display_price"].stringValue, CultureInfo.InvariantCulture);
 		PaymentCode = node ["paymentcode"].stringValue;
 	}
 
@@ -598,7 +598,7 @@ public class InappShopV3_Product
 		TiaraCount = node["tiaracount"].AsInt;
 		EnergyTime = node["energytime"].AsInt;
 		string display_price = node ["display_price"].Value;
-		double price = Convert.ToDouble (display_price);
+		double price = Convert.ToDouble (display_price, CultureInfo.InvariantCulture);
 		DisplayPrice = string.Format ("{0:0.##}", price);
 		PayPrice = Convert.ToSingle(node["display_price"].AsDouble);
 		Price = Convert.ToSingle(node["usd_price"].AsDouble);

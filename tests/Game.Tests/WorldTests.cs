@@ -230,6 +230,24 @@ namespace Game.Tests
 			Assert.Equal("shop_tab_select", Player.Program.Find("TiaraTap").GetComponent<UISprite>().spriteName);
 		}
 
+		// On a phone that writes decimals with a comma the store still reads the data's prices right.
+		[Fact]
+		public void StorePricesReadRightWhereDecimalsTakeAComma()
+		{
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Restart(u => { });
+				play.Do("press BtnStore", "wait 3");
+				play.AssertShows("\"$ 2,99\"");
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
+
 		// A tap on a restaurant's building enters that restaurant: the sushi bar's, then back on the map the grill's.
 		[Fact]
 		public void TapOnABuildingEntersThatRestaurant()
