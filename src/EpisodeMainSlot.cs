@@ -105,7 +105,8 @@ public class EpisodeMainSlot : MonoBehaviour
         if (m_bSelect != bSelect)
         {
             m_bSelect = bSelect;
-            EpisodePopup.Instance.SetNowEpisodeMainSlotIndex(m_nIndex);
+            if (bSelect)
+                EpisodePopup.Instance.SetNowEpisodeMainSlotIndex(m_nIndex);
         }
     }
 
