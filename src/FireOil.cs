@@ -167,7 +167,7 @@ public class FireOil : MonoBehaviour
         }
     }
 
-	private void EndFireOilMotion(AnimationState state, int trackIndex, int loopcnt)
+	private void EndFireOilMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
 	{
 		switch (m_CurMotion)
 		{
