@@ -55,6 +55,11 @@ public class FoodShelfManager : MonoBehaviour {
 		}
 		catch
 		{
+			if (m_MachineObj != null)
+			{
+				GameObject.Destroy(m_MachineObj);
+			}
+			m_SlotList.Clear();
             CreateMachine();
 		}
 	}
