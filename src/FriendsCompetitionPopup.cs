@@ -96,11 +96,14 @@ public class FriendsCompetitionPopup : MonoBehaviour {
 
 			// Only friends with ALLOWED_MSG get a toggle state; the rest show the "icon_no" sprite
 			// and their button image is never switched here.
+			UISprite mark = btn.transform.Find ("bg/icon").GetComponent<UISprite>();
+			mark.spriteName = objInviteSendCell.GetComponentInChildren<UIButton> ().transform.Find ("bg/icon").GetComponent<UISprite>().spriteName;
 			ChangeButtonImage (btn, friendsAllowScoreList.Contains (friend.FacebookID));
 		}else{
 			// 対象外なので、バツ印だす
 			UISprite no = btn.transform.Find ("bg/icon").GetComponent<UISprite>();
 			no.spriteName = "icon_no";
+			no.gameObject.SetActive (true);
 		}
 	}
 
@@ -247,7 +250,7 @@ public class FriendsCompetitionPopup : MonoBehaviour {
 				// MAX_COMPETITION_COUNT; with 80 friends only the first 50 are chosen.
 				friendsAllowScoreList.Clear ();
 				friendsList.ForEach ((pair) => {
-					if (friendsAllowScoreList.Count < MAX_COMPETITION_COUNT && pair.FacebookID != GameSetting.Instance.PlatformID) {
+					if (friendsAllowScoreList.Count < MAX_COMPETITION_COUNT && pair.ALLOWED_MSG && pair.FacebookID != GameSetting.Instance.PlatformID) {
 						friendsAllowScoreList.Add (pair.FacebookID);
 					}
 				});
@@ -287,7 +290,7 @@ public class FriendsCompetitionPopup : MonoBehaviour {
 			ChangeButtonImage(objCell.GetComponent<UIButton>(), !isAlloewd );
 		} else {
 			// フレンド大会に参加する
-			if (friendsAllowScoreList.Count < MAX_COMPETITION_COUNT) {
+			if (friendsAllowScoreList.Count < MAX_COMPETITION_COUNT && friendsList.Exists (a => a.FacebookID == id && a.ALLOWED_MSG)) {
 				friendsAllowScoreList.Add (id);
 				ChangeButtonImage(objCell.GetComponent<UIButton>(), !isAlloewd );
 			}
