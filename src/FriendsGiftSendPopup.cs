@@ -119,10 +119,9 @@ public class FriendsGiftSendPopup : MonoBehaviour
 				cell_info.sprIcon = sprTemp;
 		} // : end (sprList
 
-		// Only the first CELL_INFO stored for an ID is kept. Later refreshes of the same friend do
-		// not replace it.
-		if (!dicCellList.ContainsKey(user_info.FacebookID))
-			dicCellList.Add(user_info.FacebookID, cell_info);
+		// The latest CELL_INFO stored for an ID is kept. Later refreshes of the same friend
+		// replace it.
+		dicCellList[user_info.FacebookID] = cell_info;
 
 		UITexture picture = cell.GetComponentInChildren<UITexture>();
 
