@@ -109,18 +109,17 @@ public class FriendsInvitePopup : MonoBehaviour
 			Destroy(obj);
         }
 
+        StopCoroutine("CreateScroll");
         curCellCount = 0;
         maxCellCount = inviteFriendsDic[curPage].Count;
         if( maxCellCount > 0 ) {
             StartCoroutine ("CreateScroll");
         }
 		
-		// The right button appears only when a next-page link exists and at least 50 friends came
-		// back; a shorter page is taken as the last one.
-		if( FacebookSDKManager.Instance.NextPage.Length > 0 
-		&& FacebookSDKManager.Instance.invitableFriendsList.Count >= 50) {
-			btnRight.gameObject.SetActive(true);
-		}
+		// The right button shows when the next page is stored, or when a next-page link exists and
+		// at least 50 friends came back; a shorter page is taken as the last one.
+		btnRight.gameObject.SetActive( inviteFriendsDic.ContainsKey(curPage + 1) || (FacebookSDKManager.Instance.NextPage.Length > 0 
+		&& FacebookSDKManager.Instance.invitableFriendsList.Count >= 50));
 		
 		// The left button is never re-enabled on page 1; ClickRight hides both buttons while a new
 		// page loads, and this restores them once it arrives.
@@ -393,12 +392,12 @@ public class FriendsInvitePopup : MonoBehaviour
     void ClickOk()
     {
 		if (isOpenShowing) { return; }
-		// Pages are numbered from 1 with no gaps, so looping from 1 to curPage collects ticks from
-		// every page visited so far; later pages reached before going back are not included.
+		// Pages are numbered from 1 with no gaps, so looping from 1 to the number of stored pages
+		// collects ticks from every page visited so far.
 		if( !checkedFriendsDic.ContainsKey(curPage)) { return; }
 		
 		List<string> sendFriendsFbId = new List<string>();
-		for( int k=1; k<=curPage; ++k) {
+		for( int k=1; k<=checkedFriendsDic.Count; ++k) {
 			if( !checkedFriendsDic.ContainsKey(k)) { continue; }
 			for (int i = 0; i < checkedFriendsDic[k].Count; i++) {
 				sendFriendsFbId.Add(checkedFriendsDic[k][i]);
