@@ -126,9 +126,7 @@ public class FriendsInviteSendPopup : MonoBehaviour
         }
         else
         {
-            // Every refresh resets INVITE, so a recycled cell always shows the invite button
-            // again.
-            user_info.INVITE     = false;
+            // The button follows the friend's INVITE state, so a recycled cell keeps showing it.
             ChangeButtonImage(btn, user_info.INVITE);
         }
 	}
@@ -366,6 +364,12 @@ public class FriendsInviteSendPopup : MonoBehaviour
 
         UIButton btn = objCurrentInviteCell.GetComponentInChildren<UIButton>();
         ChangeButtonImage(btn, true);
+
+        foreach (FacebookFriend friend in invitableFriendsList)
+        {
+            if (friend.FacebookID.ToString() == curUserID)
+                friend.INVITE = true;
+        }
         SetCurrentInvitedCount();
 
 		if(type != MoneyTypes.None)
