@@ -116,6 +116,7 @@ public class GameNoticePopup : MonoBehaviour
 	{
 		_CallBackFunc = CallBack;
 		isShowTodayButton = TodayShow;
+		isShowLinkButton = (0 < Link.Length);
 		strLink = Link;
 		strID = Id;
 
