@@ -146,9 +146,10 @@ public class GreenTea : MonoBehaviour
                 break;
             case GREENTEA_MOTION.END:
                 // If no FOURTH table is free, no cup is placed and no callback is set, so the
-                // machine stays in COMPLETE.
+                // machine goes back to WAIT and tries again after the make time.
+                m_CompleteGoods = null;
                 CreateGoods(m_MachineInfo.Output[0]);
-                SetGreenTeaMotion(GREENTEA_MOTION.COMPLETE);
+                SetGreenTeaMotion(m_CompleteGoods == null ? GREENTEA_MOTION.WAIT : GREENTEA_MOTION.COMPLETE);
                 break;
         }
     }
