@@ -317,7 +317,7 @@ public class GrillSlot : MonoBehaviour
 		else
 		{
 			m_bCatch = false;
-			PlaySound();
+			ResumeSound();
 		}
 		if (str.Equals("success"))
 		{
