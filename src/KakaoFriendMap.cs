@@ -34,6 +34,7 @@ public class KakaoFriendMap
 	public void Clear(){
 		m_Scores.Clear();
 		m_Map.Clear();
+		Init ();
 	}
 
 	/// <summary>
