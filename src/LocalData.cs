@@ -56,6 +56,11 @@ public class LocalData : MonoBehaviour {
     public void SetDefaultHash(HashItems item) { m_Hash[item] = Crypt.SHA1_HASH("null"); }
 
     public void SetDefaultHash(AreaItems area, HashItems item) {
+        if (!m_AreaData.ContainsKey(area)) {
+            m_AreaData[area] = new Dictionary<HashItems, string>();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            DataLoad(area);
+        }
         m_AreaHash[area][item] = Crypt.SHA1_HASH("null");
         m_AreaHash[area][item] = Crypt.SHA1_HASH("null");
     }
@@ -128,6 +133,11 @@ public class LocalData : MonoBehaviour {
     /// </summary>
     public bool CompareHash(AreaItems area, HashItems item)
     {
+        if (!m_AreaData.ContainsKey(area)) {
+            m_AreaData[area] = new Dictionary<HashItems, string>();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            DataLoad(area);
+        }
         if (m_AreaHashFromServer[area].ContainsKey(item) == false)
         {
 	       if (m_AreaData[area][item].Equals("[]"))
@@ -142,6 +152,11 @@ public class LocalData : MonoBehaviour {
 
     public bool CompareMasterModeDate(AreaItems area, String date)
     {
+        if (!m_AreaData.ContainsKey(area)) {
+            m_AreaData[area] = new Dictionary<HashItems, string>();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            DataLoad(area);
+        }
         if (m_AreaData[area][HashItems.MASTERMODEPLAYDATE].Equals(date))
             return true;
         return false;
@@ -152,6 +167,11 @@ public class LocalData : MonoBehaviour {
     /// </summary>
     public void SetMasterModePlayDate(AreaItems area, String date)
     {
+        if (!m_AreaData.ContainsKey(area)) {
+            m_AreaData[area] = new Dictionary<HashItems, string>();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            DataLoad(area);
+        }
         if (m_AreaData[area][HashItems.MASTERMODEPLAYDATE].Equals(date))
             return; //데이터 수정 불필요 
         m_AreaData[area][HashItems.MASTERMODEPLAYDATE] = date;
@@ -159,6 +179,11 @@ public class LocalData : MonoBehaviour {
     }
     //---------------------------------------
 	public void Save(AreaItems area, HashItems key, String val) {
+		if( !m_AreaData.ContainsKey( area ) )  {
+			m_AreaData[area] = new Dictionary<HashItems, string> ();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            DataLoad( area );
+		}
         //현재 서버 저장된 해쉬값 로컬에 저장
 	    String Hash = Crypt.SHA1_HASH( val );
 	    m_AreaHashFromServer[area][key] = Hash;
