@@ -88,6 +88,12 @@ public class Machine2Goods
 	public void RemoveStuff( StuffInfo stuff )
 	{
 		m_input1.Remove( stuff );
+
+		m_machines = new List<MachineTable>(m_Parser.GetMachineFunc( m_ID ));
+		foreach( StuffInfo s in m_input1 )
+		{
+			m_machines.RemoveAll( t => !t.Input1.Contains( s.ID ) );
+		}
 	}
 
 	/// <summary>
@@ -199,11 +205,11 @@ public class Machine2Goods
 			{
 				price += m.Price;
 				if( m.Lv > 0 ){
-					ingrediants.Add( m.ID, m.Lv );
+					ingrediants[ m.ID ] = m.Lv;
 				}else{
 					foreach(KeyValuePair<StuffItems, int> data in m.SubLevel)
 					{
-						ingrediants.Add( data.Key, data.Value );
+						ingrediants[ data.Key ] = data.Value;
 					}
 				}
 			}
