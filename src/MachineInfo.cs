@@ -334,7 +334,7 @@ public class MachineInfo
 		if ( ret != null )
 		{
 			int price			= 0;
-			// Dictionary.Add throws if two ingredients contribute the same sub-item ID.
+			// If two ingredients contribute the same sub-item ID, the later one replaces the earlier entry.
 			var subLv			= new Dictionary<StuffItems,int>();
 			foreach ( var material in m_input1 )
 			{
@@ -343,13 +343,13 @@ public class MachineInfo
 				// (level -1) passes on its sub-levels instead.
 				if ( material.Lv > 0 )
 				{
-					subLv.Add(material.ID, material.Lv);
+					subLv[material.ID] = material.Lv;
 				}
 				else
 				{
 					foreach ( var kv in material.SubLevel )
 					{
-						subLv.Add(kv.Key, kv.Value);
+						subLv[kv.Key] = kv.Value;
 					}
 				}
 			}
