@@ -39,11 +39,17 @@ public class MailDetailPopup : MonoBehaviour {
 	public void Init (string ID)
 	{
 		isOpenCompleted = false;
-		PopupUIManager.Instance.AddPopup (gameObject);
 
-		// Lookup by post_id; a missing ID leaves _OperaterMail null, and CreatePopup reads it
-		// without a check.
+		// Lookup by post_id; a missing ID removes this popup before anything is created.
 		_OperaterMail			=	OperaterMailManager.Instance.m_OperaterMail.Find(item => item.post_id.Equals(ID));
+
+		if (_OperaterMail == null)
+		{
+			Destroy (gameObject);
+			return;
+		}
+
+		PopupUIManager.Instance.AddPopup (gameObject);
 
 		if (_OperaterMail != null)
 		{
