@@ -23,7 +23,7 @@ public class MailManager {
     
 
         SimpleJSON.JSONArray mailbox = this.m_LocalData.Load(HashItems.MAILBOX) as SimpleJSON.JSONArray;
-        for (int i = 0; i < mailbox.Count; i++) {
+        for (int i = 0; mailbox != null && i < mailbox.Count; i++) {
             this.LoadLocalMail(mailbox[i] as SimpleJSON.JSONArray);
         }
         // Sorting must come first, because FindNewLocalMail scans the sorted list, not the
@@ -160,7 +160,7 @@ public class MailManager {
     private void FindNewLocalMail() {
         // The flag is set when any non-removed mail is still unchecked.
         MailData mail = this.m_SortedLocalMail.Find(m => !m.IsChecked);
-        if (mail != null) this.m_IsNewMail = true;
+        if (mail != null || this.m_SortedPostMail.Exists(m => !m.IsChecked)) this.m_IsNewMail = true;
         else this.m_IsNewMail = false;
     }
     
@@ -182,7 +182,7 @@ public class MailManager {
 
     private void FindNewPostMail() {
         PostData mail = this.m_SortedPostMail.Find(m => !m.IsChecked);
-        if (mail != null) this.m_IsNewMail = true;
+        if (mail != null || this.m_SortedLocalMail.Exists(m => !m.IsChecked)) this.m_IsNewMail = true;
         else this.m_IsNewMail = false;
     }
 
@@ -193,7 +193,7 @@ public class MailManager {
 
     private void ExportAllPostMail() {
         SimpleJSON.JSONArray postbox = new SimpleJSON.JSONArray();
-        foreach (PostData post in this.m_SortedPostMail) {
+        foreach (PostData post in this.m_PostMail.Values) {
             postbox.Add(post.Export());
         }
         this.m_LocalData.Save(HashItems.POSTBOX, postbox.ToString());
