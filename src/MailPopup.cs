@@ -154,15 +154,13 @@ public class MailPopup : MonoBehaviour
         if (!dicTotalMail.ContainsKey(PostId))
             dicTotalMail.Add(PostId, cell);
 
-        // The NewMark sprite is only ever disabled here, never re-enabled. A reused cell keeps a
-        // hidden mark from earlier mail.
+        // The NewMark sprite is shown or hidden here from the bound mail's isNew flag.
         UISprite[] sprites = cell.GetComponentsInChildren<UISprite>();
         for (int i = 0; i < sprites.Length; i++)
         {
             if (sprites[i].name.Equals("NewMark"))
             {
-                if (!operaterMail.isNew)
-                    sprites[i].enabled = false;
+                sprites[i].enabled = operaterMail.isNew;
             }
             else if (sprites[i].name.Equals("ReceiveIcon"))
             {
@@ -221,8 +219,8 @@ public class MailPopup : MonoBehaviour
         {
             if (buttons[i].name.Equals("RecvBtn"))
             {
-                // Every refresh adds another handler to the same button. A reused cell may run its
-                // click handlers more than once.
+                // Add skips a handler equal to one already on the button (same target and method),
+                // so a reused cell keeps a single handler.
                 EventDelegate OnClickRecv = new EventDelegate(this, "ClickReceive");
                 OnClickRecv.parameters[0] = new EventDelegate.Parameter();
                 OnClickRecv.parameters[0].obj = cell;
