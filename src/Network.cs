@@ -306,12 +306,12 @@ public class Network : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called every frame. Only the head of the main queue is processed. The friend queue runs only
-	/// while the main queue is empty.
+	/// Called every frame. Only the head of the main queue is processed. The friend queue runs while
+	/// the main queue is empty, and a friend request already in flight is finished first.
 	/// </summary>
 	void CheckSendList()
 	{
-		if( m_SendList.Count <= 0 ) {
+		if( m_SendList.Count <= 0 || ( m_Req != null && m_FriendSendList.Contains( m_Req ) ) ) {
 			CheckFriendSendList();
 			return;
 		}
@@ -360,8 +360,8 @@ public class Network : MonoBehaviour
 		if( m_FriendSendList.Count <= 0 ) {
 			return;
 		}
-		// Friend requests reuse m_Req. This is only reached while the main queue is empty, so the
-		// two queues never share it at the same time.
+		// Friend requests reuse m_Req. This is only reached while the main queue is empty or a
+		// friend request holds m_Req, so the two queues never share it at the same time.
 		m_Req = m_FriendSendList[0];
 		switch( (NETWORK_STATE)m_Req.GetState() )
 		{
@@ -409,6 +409,7 @@ public class Network : MonoBehaviour
 				if (www.text.Length <= 0) {
 					m_Req.SetState((int)NETWORK_STATE.ERROR);
 				}else {
+					m_ErrorCnt = 0;
 					try
 					{
 						// Exceptions thrown while parsing or handling the reply are swallowed. The
