@@ -77,9 +77,10 @@ public class NormaSkinManager : MonoBehaviour
         }
         m_UIRoot = GameObject.Find("UI Root");
 
-        // Only the root takes the UI Root layer here; SettingObj has already given each part that
-        // layer.
+        // The root and every part take the UI Root layer here, as ShowWorldNorma may have moved
+        // them to the Default layer.
         m_NormaObj.layer = m_UIRoot.layer;
+        ChangeLayer(m_NormaObj.layer);
         m_NormaObj.transform.parent = parent;
         m_NormaObj.transform.localScale = new Vector3(1f, 1f, 1f);
 
