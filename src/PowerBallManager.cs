@@ -520,7 +520,7 @@ public class PowerBallManager : MonoBehaviour
 	public void DeleteBallMachine()
 	{
 		m_bPlayLuckBall = false;
-		Destroy(m_Machine);
+		Destroy(m_Machine.gameObject);
 	}
 	
 	public void SetBgMotion(MC_MOTION motion)
