@@ -167,7 +167,7 @@ public class PurchaseStorePopup : MonoBehaviour
 			}
 			
 			//Sprite
-			UISprite[] sprites = sprite.GetComponentsInChildren<UISprite> ();
+			UISprite[] sprites = sprite.GetComponentsInChildren<UISprite> (true);
 			foreach (UISprite spr in sprites) {
 				if (spr.name.Equals ("Icon")) {
 					if (isGemTap) {
@@ -176,11 +176,9 @@ public class PurchaseStorePopup : MonoBehaviour
 						spr.spriteName = ("money_" + info.Icon);
 					}
 				} else if (spr.name.Equals ("Bonus")) {
-					// The bonus badge is only ever hidden here, never shown again, so after a tab
-					// switch it stays hidden on a cell whose offer has a bonus.
-					if (info.BonusCount == 0) {
-						spr.gameObject.SetActive (false);
-					} 
+					// The bonus badge is shown only when the offer has a bonus. Inactive sprites are
+					// included above so a hidden badge can be shown again.
+					spr.gameObject.SetActive (info.BonusCount != 0);
 				} 
 			}
 		}
