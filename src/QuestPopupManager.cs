@@ -54,14 +54,14 @@ public class QuestPopupManager : MonoBehaviour
             m_QuestList.Add(ModelManager.Instance.GetGuestQuestManager().GetQuest(new_quest[idx]));
         }
 
-        // Only the first quest is shown now; the rest wait for CheckNextQuest.
-        NextQuest();
-        for (int idx = 0; idx < m_QuestList.Count; ++idx)
+        for (int idx = m_QuestList.Count - new_quest.Count; idx < m_QuestList.Count; ++idx)
         {
             logParams.Clear();
             logParams.Add("Quest ID", m_QuestList[idx].ID.ToString());
             GameLog.Instance.LogEvent("Quest Start", logParams);
         }
+        // Only the first quest is shown now; the rest wait for CheckNextQuest.
+        NextQuest();
     }
 
     public void NextQuest()
