@@ -124,6 +124,7 @@ public class Rail : MonoBehaviour
     private Spine.Unity.SkeletonAnimation m_StartRail;
     private float m_RotationRailTimeScale;
     private float m_OldStartRailTimeScale;
+    private float m_PausedStartRailTimeScale;
 
     private const int MAX_START_RAIL_SLOT = 2;
     List<RAIL_DISH> m_RailDish = new List<RAIL_DISH>();
@@ -150,7 +151,7 @@ public class Rail : MonoBehaviour
     public void Pause()
     {
         m_RotationRailTimeScale = m_RotationRail.timeScale;
-        m_OldStartRailTimeScale = m_StartRail.timeScale;
+        m_PausedStartRailTimeScale = m_StartRail.timeScale;
         m_RotationRail.timeScale = 0;
         m_StartRail.timeScale = 0;
 
@@ -166,7 +167,7 @@ public class Rail : MonoBehaviour
     public void Resume()
     {
         m_RotationRail.timeScale = m_RotationRailTimeScale;
-        m_StartRail.timeScale = m_OldStartRailTimeScale;
+        m_StartRail.timeScale = m_PausedStartRailTimeScale;
 
         for (int i = 0; i < MAX_START_RAIL_SLOT; i++)
         {
@@ -451,9 +452,9 @@ public class Rail : MonoBehaviour
             }
             else
             {
-                // Slot 1 moves up only when slot 0 is neither full nor taken; while slot 0 is
+                // Slot 1 moves up only when slot 0 is neither full nor moving; while slot 0 is
                 // moving m_Moving[0] still blocks reuse through EmptyStartRailSlot.
-                if (!m_FullSlot[i - 1] && m_FullSlot[i] && !m_Moving[i])
+                if (!m_FullSlot[i - 1] && !m_Moving[i - 1] && m_FullSlot[i] && !m_Moving[i])
                 {
                     Hashtable hash = new Hashtable();
                     hash.Add("x", move_pos[i]);
@@ -478,8 +479,12 @@ public class Rail : MonoBehaviour
         m_StartRail.timeScale = 0;
         m_Moving[0] = false;
         // The plate picked when the move began may have turned past the handover point since then;
-        // the goods are still put on it.
-        m_RailDish[rail_idx].Collision(m_StartRailObj[0]);
+        // the goods are still put on it if it is empty, else they wait in slot 0 for the next free plate.
+        if (!m_RailDish[rail_idx].Collision(m_StartRailObj[0]))
+        {
+            m_FullSlot[0] = true;
+            return;
+        }
         m_StartRailObj[0] = null;
     }
     
