@@ -441,17 +441,17 @@ public class RankingEvent : MonoBehaviour
 				else
 					m_dicRankingRewardComplete[AreaItems.None] = true;
 			}
-			else if(itemKeys[i].CompareTo("reward_" + OpenAreaID[0].ToString() + "_complete") == 0)
+			else if(OpenAreaID.Count > 0 && itemKeys[i].CompareTo("reward_" + OpenAreaID[0].ToString() + "_complete") == 0)
 			{
 				// The per-area flag is set true by the key's presence alone; its value is not
 				// read.
 				m_dicRankingRewardComplete[OpenAreaID[0]] = true;
 			}
-			else if(itemKeys[i].CompareTo("reward_" + OpenAreaID[1].ToString() + "_complete") == 0)
+			else if(OpenAreaID.Count > 1 && itemKeys[i].CompareTo("reward_" + OpenAreaID[1].ToString() + "_complete") == 0)
 			{
 				m_dicRankingRewardComplete[OpenAreaID[1]] = true;
 			}
-			else if(itemKeys[i].CompareTo("reward_" + OpenAreaID[2].ToString() + "_complete") == 0)
+			else if(OpenAreaID.Count > 2 && itemKeys[i].CompareTo("reward_" + OpenAreaID[2].ToString() + "_complete") == 0)
 			{
 				m_dicRankingRewardComplete[OpenAreaID[2]] = true;
 			}			
