@@ -167,7 +167,7 @@ public class RankingStageInfo
     {
         get
         {
-            // The previous guest is passed so the same guest never appears twice in a row.
+            // The previous guest is passed so the same guest does not appear twice in a row when another is available.
             OrderStruct tempOrder = CurrentPhaseInfo.NextOrder(_LastGuest);
             _LastGuest = tempOrder.Guest;
 
@@ -390,8 +390,8 @@ public class RankingPhaseInfo
     }
 
     /// <summary>
-    /// Repeats shuffling until the guest differs from the last one, so a pool holding only that
-    /// guest never ends.
+    /// Repeats shuffling until the guest differs from the last one, unless the pool holds no other
+    /// guest.
     /// </summary>
     public OrderStruct NextOrder(GuestItems _LastGuest)
     {
@@ -402,7 +402,7 @@ public class RankingPhaseInfo
             // The pool must be non-empty, or indexing at 0 throws.
             tempOrder = _GuestPool[0].Order(_Seq);
         }
-        while (_LastGuest == tempOrder.Guest);
+        while (_LastGuest == tempOrder.Guest && _GuestOrder.Any(kv => kv.Key != _LastGuest && kv.Value.Any(c => c > 0)));
 
         _Seq++;
 
