@@ -205,9 +205,11 @@ public class RankingResultPopup : MonoBehaviour
 		Sound.Play (SND.SELECT_BT_SND);
 
 		GameExtern.Instance.m_IsStartPopup = true;
+		bool bWasReleased = m_bDestory;
 		Release ();
 			
-		GameExtern.Instance.RankingStage++;
+		if (!bWasReleased && m_bDestory)
+			GameExtern.Instance.RankingStage++;
 	}
 
 	public void ClickRetry ()
