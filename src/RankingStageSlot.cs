@@ -46,9 +46,24 @@ public class RankingStageSlot : MonoBehaviour
 			m_labelStageNum = transform.Find ("Label_Stage_Num").gameObject.GetComponent<UILabel>();
 		}
 		
+		if(null == m_sprScoreBg)
+		{
+			m_sprScoreBg = transform.Find ("Sprite_Score_Bg").gameObject.GetComponent<UISprite>();
+		}
+
+		if(null == m_labelScore)
+		{
+			m_labelScore = transform.Find ("Sprite_Score_Bg/Label_Score").gameObject.GetComponent<UILabel>();
+		}
+
 		if(null == m_btnSelect)
 		{
 			m_btnSelect = gameObject.GetComponent<UIButton>();
+		}
+
+		if(null == m_giftBoxPrefab)
+		{
+			m_giftBoxPrefab = Resources.Load("Prefabs/CircleStage/GB_0001") as GameObject;
 		}
 
 		// Clears the handler Awake added, so each call leaves exactly one click handler, chosen by
