@@ -110,13 +110,13 @@ public class Request : MonoBehaviour, System.ICloneable
 	
 	public void JsonInsertFloat( float fValue, string key )
 	{
-		m_DataDic.Add( key, fValue.ToString() );
+		m_DataDic.Add( key, fValue.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
 		m_Keys.Add(key);
 	}
 
 	public void JsonInsertDouble( double dValue, string key )
 	{
-		m_DataDic.Add( key, dValue.ToString() );
+		m_DataDic.Add( key, dValue.ToString( System.Globalization.CultureInfo.InvariantCulture ) );
 		m_Keys.Add(key);
 	}
 	
