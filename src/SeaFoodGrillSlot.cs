@@ -348,6 +348,7 @@ public class SeaFoodGrillSlot : MonoBehaviour
             int time;
             if (m_MachineInfo.Making(out time) == false)
             {
+                m_MachineInfo.Clear();
                 return false;
             }
             m_BurnTime = time;
