@@ -540,7 +540,7 @@ public class SpanishShop : GameManager
 
             // An ingredient spawner's name after "UI_" must be a StuffItems member name, or
             // Enum.Parse throws.
-            if (s.Contains("S_"))
+            if (s.Contains("S_") && (m_Sangria == null || obj != m_Sangria.gameObject))
             {
                 StuffItems item = (StuffItems)Enum.Parse(typeof(StuffItems), s);
                 StuffInfo stuffInfo = GameExtern.InputSutff(item);
