@@ -122,14 +122,14 @@ public class StageModel
     }
 
     /// <summary>
-    /// Expects every area to be already in m_NormalStages/m_MasterStages; an area never loaded
-    /// throws KeyNotFoundException.
+    /// Resets only areas already in m_NormalStages/m_MasterStages; an area never loaded is
+    /// skipped.
     /// </summary>
     public void Clear()
     {
         foreach (AreaItems item in Enum.GetValues(typeof(AreaItems)))
         {
-            if (item == AreaItems.None)
+            if (item == AreaItems.None || !m_NormalStages.ContainsKey(item) || !m_MasterStages.ContainsKey(item))
             {
                 continue;
             }
