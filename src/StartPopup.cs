@@ -721,9 +721,10 @@ public class StartPopup : MonoBehaviour
         for( int i = 0; i < freeItemList.Count; i++ )
         {
             GameExtern.Instance.m_szUseFreeItem += freeItemList[i].ToString()+"|";
-            // Free items go into m_UseItemList at once. Init cleared that list, so repeated starts
-            // within one popup can add the same entries again only if this runs again.
-            GameExtern.Instance.m_UseItemList.Add( freeItemList[i] );
+            // Free items go into m_UseItemList at once. Init cleared that list, and an entry
+            // already added by an earlier start within one popup is not added again.
+            if( !GameExtern.Instance.m_UseItemList.Contains( freeItemList[i] ) )
+                GameExtern.Instance.m_UseItemList.Add( freeItemList[i] );
         }
         if( GameExtern.Instance.m_szUseFreeItem.Length > 0 ) 
             GameExtern.Instance.m_szUseFreeItem = GameExtern.Instance.m_szUseFreeItem.Substring( 0, GameExtern.Instance.m_szUseFreeItem.Length - 1 );
