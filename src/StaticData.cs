@@ -72,7 +72,13 @@ public class StaticData : MonoBehaviour {
 				} 
 				else {
 					data = Extern.LoadFile( path );
-					loaddata = Convert.FromBase64String( data );
+					try {
+						loaddata = Convert.FromBase64String( data );
+					}
+					catch( Exception ) {
+						m_DownloadList.Add( download_bson[item] as BSONObject );
+						continue;
+					}
 				}
 
 				SHA1 sha1 = new SHA1CryptoServiceProvider();

@@ -106,6 +106,19 @@ namespace Game.Tests
 			}
 		}
 
+		// A stored data file that no longer decodes (cut short on the phone) is downloaded again.
+		[Fact]
+		public void ADamagedStoredFileIsDownloadedAgain()
+		{
+			play.SignUp();
+			string file = Path.Combine(Application.persistentDataPath, "MySource_A_0003.txt");
+			File.WriteAllText(file, "cut sho");
+
+			play.Launch();
+			Assert.True(Play.RunUntil(() => play.Shows("TouchScreenUI")), "no touch screen:\n" + play.Out);
+			Assert.Equal(System.Text.Encoding.ASCII.GetString(play.Server.Data.Files["MySource_A_0003.txt"]), File.ReadAllText(file));
+		}
+
 		// Forwards to the server, with the notice pointing the game at the proxy, and answers 500 to game.txt.
 		sealed class Proxy : IDisposable
 		{
