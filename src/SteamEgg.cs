@@ -170,6 +170,7 @@ public class SteamEgg : MonoBehaviour {
 	
 	void CreateGoods()
 	{
+		int made = 0;
 		for( int i=0; i<m_MachineInfo.SlotCount; i++ )
 		{
 			int empty = -1;
@@ -189,14 +190,18 @@ public class SteamEgg : MonoBehaviour {
 
 			MyCallBack cb		 = m_CompleteGoods.AddComponent<MyCallBack>();
 			cb.SetCallBack(DeleteGoods);
+			made++;
 		}
+
+		if( made == 0 )
+			SetSteamEggMotion( STEAM_EGG_MOTION.WAIT );
 	}
 
 	void DeleteGoods( string str )
 	{
-		if( str.Equals("success") )
+		if( str.Equals("success") && m_CurMotion == STEAM_EGG_MOTION.COMPLETE )
 		{
-			// Any one dish taken successfully returns the machine to WAIT.
+			// A dish taken successfully while goods wait returns the machine to WAIT.
 			SetSteamEggMotion( STEAM_EGG_MOTION.WAIT );
 		}
 	}
