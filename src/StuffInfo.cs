@@ -97,7 +97,7 @@ public class StuffInfo
 		{
 			// 通常アイテム
 			if ( Lv == -1 ) {
-				return m_rule.GetImageName();
+				return m_rule != null ? m_rule.GetImageName() : string.Empty;
 			}
 			// ボウル系アイテム
 			else {
