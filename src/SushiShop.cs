@@ -351,10 +351,10 @@ public class SushiShop : GameManager
 	void CreateEggTable(int slot)
 	{
 		List<Vector3> pos = new List<Vector3>();
-		// Only one position is listed, so a SlotCount above 1 would index past the end of this
-		// list.
+		// Only one position is listed, so no more tables than listed positions are created even
+		// when SlotCount is above 1.
 		pos.Add(new Vector3(-443f, -212f, -160f));
-		for (int i = 0; i < slot; i++)
+		for (int i = 0; i < slot && i < pos.Count; i++)
 		{
 			GameObject	tableObj = new GameObject();
 			Tables		tables = tableObj.AddComponent<Tables>();
@@ -384,7 +384,7 @@ public class SushiShop : GameManager
 	{
 		List<Vector3> pos = new List<Vector3>();
 		pos.Add(new Vector3(423f, -297f, -160f));
-		for (int i = 0; i < slot; i++)
+		for (int i = 0; i < slot && i < pos.Count; i++)
 		{
 			GameObject	tableObj	= new GameObject();
 			Tables		tables		= tableObj.AddComponent<Tables>();
@@ -414,7 +414,7 @@ public class SushiShop : GameManager
 	{
 		List<Vector3> pos = new List<Vector3>();
 		pos.Add(new Vector3(674f, -310f, -160f));
-		for (int i = 0; i < slot; i++)
+		for (int i = 0; i < slot && i < pos.Count; i++)
 		{
 			GameObject	tableObj	= new GameObject();
 			Tables		tables		= tableObj.AddComponent<Tables>();
