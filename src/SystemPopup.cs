@@ -54,6 +54,8 @@ public class SystemPopup : MonoBehaviour {
 
 	void CreatePopup()
 	{
+		if(objPrefab != null)
+			Destroy(objPrefab);
 		objPrefab = (GameObject)Instantiate(Resources.Load("Over100/UI/SystemPopup"));
 		GameObject UI_ROOT = GameObject.Find("UI Root");
 		objPrefab.transform.parent = UI_ROOT.transform;
@@ -82,11 +84,15 @@ public class SystemPopup : MonoBehaviour {
 	{	
 		Sound.Play(SND.SELECT_BT_SND, false, false);
 
+		GameObject shownPopup = objPrefab;
 		if(_CallBackFunc != null)
 		{
 			// Runs before the window is removed, so the callback can still see the popup in place.
 			_CallBackFunc();
 		}
+
+		if(objPrefab != shownPopup)
+			return;
 
 		PopupUIManager.Instance.RemoveObject(this.gameObject);
 		Release();
