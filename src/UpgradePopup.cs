@@ -714,6 +714,8 @@ public class UpgradePopup : MonoBehaviour
 		{
 			this.curCellCount = 0;
 			this.maxCellCount = this._UpgradeList[(int)UPGRADE_TAP_KIND.Kitchen].Count;
+			(this.btnKitchenTap.enabled) = false;
+			(this.btnInteriorTap.enabled) = false;
 
 			this.StartCoroutine("CreateScroll");
 		}
@@ -743,6 +745,8 @@ public class UpgradePopup : MonoBehaviour
 		{
 			this.curCellCount = 0;
 			this.maxCellCount = this._UpgradeList[(int)UPGRADE_TAP_KIND.Interior].Count;
+			(this.btnKitchenTap.enabled) = false;
+			(this.btnInteriorTap.enabled) = false;
 
 			this.StartCoroutine("CreateScroll");
 		}
