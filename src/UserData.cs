@@ -265,7 +265,7 @@ public class UserData
 		int e2 = e1 * charge;
 		// 体力回復時間
 		_EnergyChargingTime = _EnergyChargingTime.AddSeconds( e2 );
-		_EnergyNextChargeTime = _EnergyNextChargeTime.AddSeconds( charge );
+		_EnergyNextChargeTime = _EnergyChargingTime.AddSeconds( charge );
 		// 体力を反映
 		Energy += e1;
 
