@@ -334,10 +334,14 @@ public class UserMoneyUI : MonoBehaviour
 
             int MaxEnegy = JsonParse.Instance.GetSettingValue(SettingType.MaxEnergy);
             // At or above MaxEnergy there is no next charge to count down, so the timer background
-            // is hidden. This branch never re-shows it; only the free-time branch does.
+            // is hidden. Below MaxEnergy it is shown again.
             if (ModelManager.Instance.GetUserData().Energy >= MaxEnegy)
             {
                 sprEnergyTime.gameObject.SetActive(false);
+            }
+            else
+            {
+                sprEnergyTime.gameObject.SetActive(true);
             }
 
             skaniEnergy.skeleton.SetSkin("normal");
