@@ -101,7 +101,7 @@ public class UserRankScrollView : MonoBehaviour {
 	//スクロールビューを作る
 	void CreateRankScroll(){
 		//フレンド情報を取得
-		List<FacebookFriend> lstFriend = GameExtern.Instance.m_FaceBookFriend.GetFriendScore( GameExtern.Instance.AreaItem, GameExtern.Instance.NormalStage );
+		List<FacebookFriend> lstFriend = GameExtern.Instance.m_FaceBookFriend.GetFriendScore( GameExtern.Instance.AreaItem, GameExtern.Instance.m_GameMode == GameMode.MASTER ? GameExtern.Instance.MasterStage : GameExtern.Instance.NormalStage );
 
 		//一度登録されたフレンドは表示しない
 		List<FacebookFriend> lstFilter = new List<FacebookFriend>();
