@@ -533,12 +533,15 @@ public class VirtualServer : MonoBehaviour {
   }
   void DoWork()
   {
-    if (ModelManager.Instance.GetSessionKey().Equals(string.Empty) == false)
+    while (m_ReqList.Count > 0)
     {
-      m_ReqList[0].ChangeKey(ModelManager.Instance.GetSessionKey());
+      if (ModelManager.Instance.GetSessionKey().Equals(string.Empty) == false)
+      {
+        m_ReqList[0].ChangeKey(ModelManager.Instance.GetSessionKey());
+      }
+      m_ReqList[0].JsonAsk();
+      m_ReqList.RemoveAt(0);
     }
-    m_ReqList[0].JsonAsk();
-    m_ReqList.RemoveAt(0);
   }
   public void ChangePushInfo( bool game, bool night, string user_id )
   {
@@ -580,6 +583,10 @@ public class VirtualServer : MonoBehaviour {
     if (string.IsNullOrEmpty(www.error))
     {
       RecvMergePushPacket(www.text);
+    }
+    else if (m_NextProcess)
+    {
+      CheckTestServer();
     }
     m_NextProcess = true;
     www.Dispose();
