@@ -177,7 +177,11 @@ public class Wine : MonoBehaviour
 
 			int output = 0;
 			if (!m_MachineInfo.Making(out output))
+			{
+				m_CollisionStuff.GetComponent<MeshRenderer>().enabled = true;
+				m_MachineInfo.Clear();
 				return false;
+			}
 
 			SetWineMotion(WINE_MOTION.PLAY);
 		}
