@@ -625,6 +625,7 @@ public class WorldWaste : MonoBehaviour
 
 	private Spine.Unity.SkeletonAnimation		m_Ani;
 	private WORLD_WASTE_MOTION					m_CurMotion = WORLD_WASTE_MOTION.NONE;
+	private bool								m_bTouchQueued = false;
 	private Vector3								m_ClickPos	= Vector3.zero;
 
 	#endregion
@@ -702,6 +703,7 @@ public class WorldWaste : MonoBehaviour
 				// The touch is queued after the current animation and not started at once, so a
 				// tap waits for the current wait cycle to end.
 				m_Ani.state.AddAnimation(0, "waste_touch", false, 0);
+				m_bTouchQueued = true;
 				break;
 		}
 	}
@@ -714,6 +716,12 @@ public class WorldWaste : MonoBehaviour
 				SetWorldWasteMotion(WORLD_WASTE_MOTION.WAIT);
 				break;
 			case WORLD_WASTE_MOTION.TOUCH:
+				// The first completion ends the wait cycle before the queued touch; let the touch play.
+				if (m_bTouchQueued)
+				{
+					m_bTouchQueued = false;
+					break;
+				}
 				SetWorldWasteMotion(WORLD_WASTE_MOTION.WAIT);
 				break;
 		}
