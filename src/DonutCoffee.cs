@@ -63,7 +63,7 @@ public class DonutCoffee : MonoBehaviour {
 		m_InputStuff = GameExtern.InputSutff( StuffItems.S_5016 );
 
 		m_Ani									= this.gameObject.GetComponentInChildren<SkeletonAnimation>();
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate( EndDonutCoffeeMotion );
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate( EndDonutCoffeeMotion );
 		m_Ani.skeleton.SetSkin( info.OperationLv.ToString() );
 
 		string strAniName						= m_InputStuff.Image.Replace( "_", string.Empty );
@@ -154,7 +154,7 @@ public class DonutCoffee : MonoBehaviour {
 	}
 	
 	
-	void EndDonutCoffeeMotion( AnimationState state, int trackIndex, int loopCount )
+	void EndDonutCoffeeMotion( Spine.AnimationState state, int trackIndex, int loopCount )
 	{
 		switch( m_CurMotion )
 		{

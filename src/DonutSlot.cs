@@ -227,7 +227,7 @@ public class DonutSlot : MonoBehaviour {
 
 		m_Ani 		= this.gameObject.GetComponentInChildren<SkeletonAnimation>();
 		// This adds a handler on every new donut, so handlers build up, but the handler is empty.
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate( EndDonutMotion );
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate( EndDonutMotion );
 		if( m_SelectItem == StuffItems.S_5001 )
 		{
 			m_Ani.skeleton.SetSkin( "1" );
@@ -351,7 +351,7 @@ public class DonutSlot : MonoBehaviour {
 		}
 	}
 
-	void EndDonutMotion( AnimationState state, int trackIndex, int loopCount )
+	void EndDonutMotion( Spine.AnimationState state, int trackIndex, int loopCount )
 	{
 	}
 

@@ -110,7 +110,7 @@ public class DuckOven : MonoBehaviour
         }
     }
 
-    private void EndDuckOvenMotion(AnimationState state, int trackIndex, int loopcnt)
+    private void EndDuckOvenMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
 	{
 		switch (m_CurMotion)
 		{

@@ -98,7 +98,7 @@ public class NachoBox : MonoBehaviour
 		m_Open = false;
 		m_Ani = gameObject.GetComponentInChildren<SkeletonAnimation>();
 		m_Ani.skeleton.SetSkin("nacho_1");
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate(CompleteCookerMotion);
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate(CompleteCookerMotion);
 	
 		gameObject.name = "M_8003";
 		gameObject.transform.position = new Vector3(658, -16, -140);
@@ -116,7 +116,7 @@ public class NachoBox : MonoBehaviour
 		int priceLv = ModelManager.Instance.GetItemData().GetPriceLv("S_8014");
 		m_Ani = gameObject.GetComponentInChildren<SkeletonAnimation>();
 		m_Ani.skeleton.SetSkin("nacho_"+priceLv);
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate(CompleteCookerMotion); //콜백생성
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate(CompleteCookerMotion); //콜백생성
 
 		m_Time = 0;
 		m_MakeTime = info.OperationTime;
@@ -178,7 +178,7 @@ public class NachoBox : MonoBehaviour
 	/// Only START and END advance on their own; PLAY leaves through the timer and the other motions
 	/// stay until clicked.
 	/// </summary>
-	private void CompleteCookerMotion(AnimationState state, int trackIndex, int loopcnt)
+	private void CompleteCookerMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
 	{
 		switch(m_CurMotion)
 		{

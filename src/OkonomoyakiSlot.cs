@@ -269,7 +269,7 @@ public class OkonomoyakiSlot : MonoBehaviour
     private Sound m_Sound = null;
 
     // 오코노미야키 모션 끝났을때
-    void EndOkonomoyakiMotion(AnimationState state, int trackIndex, int loopcnt)
+    void EndOkonomoyakiMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
     {
         // The looping stages are advanced by CheckTimer. Only the one-shot START, ACTION and
         // FAIL_START animations advance from here.

@@ -54,7 +54,7 @@ public class PotatoFry : MonoBehaviour
 		m_MakeTime = info.OperationTime/2f;
 
 		m_Ani = gameObject.GetComponentInChildren<SkeletonAnimation>();
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate(CompletePotatoFryMotion);
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate(CompletePotatoFryMotion);
 
 		int priceLv = ModelManager.Instance.GetItemData().GetPriceLv("S_8007");
 		m_Ani.skeleton.SetSkin(priceLv.ToString());
@@ -93,7 +93,7 @@ public class PotatoFry : MonoBehaviour
 		}
 	}
 
-	private void CompletePotatoFryMotion(AnimationState state, int trackIndex, int loopcnt)
+	private void CompletePotatoFryMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
 	{
 		switch(m_CurMotion)
 		{

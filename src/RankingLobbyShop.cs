@@ -183,7 +183,7 @@ public class RankingLobbyShop : MonoBehaviour {
 	/// Fires when any track completes; only the one-shot touch motion reacts, returning to wait and
 	/// telling the manager which data entry was chosen.
 	/// </summary>
-	void EndWorldShopMotion(AnimationState state, int trackIndex, int loopCount)
+	void EndWorldShopMotion(Spine.AnimationState state, int trackIndex, int loopCount)
 	{
 		
 		switch (m_CurMotion) 

@@ -130,7 +130,7 @@ public class SakeWine : MonoBehaviour {
     }
 
 
-    void EndSakeWineMotion(AnimationState state, int trackIndex, int loopcnt)
+    void EndSakeWineMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
     {
         // The cycle runs WAIT → START → PLAY (timed) → END → COMPLETE. Only the one-shot
         // animations advance from here.

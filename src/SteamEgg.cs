@@ -75,7 +75,7 @@ public class SteamEgg : MonoBehaviour {
 		m_Ani.skeleton.SetSkin( steam.Lv.ToString() );
 		// Every finished clip drives the next step through EndSteamEggMotion, so each state must
 		// set a non-looping clip or the chain stalls.
-		m_Ani.state.Complete += new AnimationState.CompleteDelegate( EndSteamEggMotion );
+		m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate( EndSteamEggMotion );
 
 		Spine.Animation pAnimation = m_Ani.Skeleton.Data.FindAnimation( "3_play_lv"+m_MachineInfo.OperationLv );
 		// The play clip's speed is stretched so it lasts OperationTime seconds: a 2 s clip with
@@ -129,7 +129,7 @@ public class SteamEgg : MonoBehaviour {
 		}
 	}
 	
-	void EndSteamEggMotion( AnimationState state, int trackIndex, int loopCount )
+	void EndSteamEggMotion( Spine.AnimationState state, int trackIndex, int loopCount )
 	{
 		switch( m_CurMotion )
 		{

@@ -116,7 +116,7 @@ public class TacoPan : MonoBehaviour
         m_MakeTime = info.OperationTime;
 
         m_Ani = gameObject.GetComponentInChildren<SkeletonAnimation>();
-        m_Ani.state.Complete += new AnimationState.CompleteDelegate(CompleteTacoPanMotion);
+        m_Ani.state.Complete += new Spine.AnimationState.CompleteDelegate(CompleteTacoPanMotion);
         // Name includes the slot id, so pans of the same machine get distinct names such as
         // "<ID>_2".
         gameObject.name = info.ID + "_" + m_SlotID;
@@ -183,7 +183,7 @@ public class TacoPan : MonoBehaviour
         }
     }
 
-    private void CompleteTacoPanMotion(AnimationState state, int trackIndex, int loopcnt)
+    private void CompleteTacoPanMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
     {
         switch(m_CurMotion)
         {

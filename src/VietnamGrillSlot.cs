@@ -344,7 +344,7 @@ public class VietnamGrillSlot : MonoBehaviour
         }
     }
 
-    private void EndSeaFoodGrillMotion(AnimationState state, int trackIndex, int loopCount)
+    private void EndSeaFoodGrillMotion(Spine.AnimationState state, int trackIndex, int loopCount)
     {
         switch(m_CurMotion)
         {

@@ -111,7 +111,7 @@ public class VietnamNoodle : MonoBehaviour
         }
     }
 
-    private void CompleteNoodlePotMotion(AnimationState state, int trackIndex, int loopCount)
+    private void CompleteNoodlePotMotion(Spine.AnimationState state, int trackIndex, int loopCount)
     {
         switch(m_CurMotion)
         {

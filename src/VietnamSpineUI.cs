@@ -64,7 +64,7 @@ public class VietnamSpineUI : MonoBehaviour
         }
     }
 
-    private void CompleteVietnamSpineUIMotion(AnimationState state, int trackIndex, int loopcnt)
+    private void CompleteVietnamSpineUIMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
     {
         switch(m_CurMotion)
         {

@@ -269,7 +269,7 @@ public class Wok : MonoBehaviour
         }
     }
 
-    private void EndWokMotion(AnimationState state, int trackIndex, int loopcnt)
+    private void EndWokMotion(Spine.AnimationState state, int trackIndex, int loopcnt)
 	{
 		switch (m_CurMotion)
 		{
