@@ -280,7 +280,7 @@ public class BarbecueSlot : MonoBehaviour
         else
         {
             m_bCatch = false;
-            PlaySound();
+            ResumeSound();
         }
 
         // "success" leaves the slot empty for the next item. Because it is not "catch", it first

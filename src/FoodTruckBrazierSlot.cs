@@ -191,7 +191,7 @@ public class FoodTruckBrazierSlot : MonoBehaviour
     }
 
     /// <summary>
-    /// Any message other than "catch" clears the catch flag and restarts the sizzle sound.
+    /// Any message other than "catch" clears the catch flag and resumes the sizzle sound.
     /// "success" then stops it again and empties the slot.
     /// </summary>
     public void Moving(string str)
@@ -204,7 +204,7 @@ public class FoodTruckBrazierSlot : MonoBehaviour
         else
         {
             m_bCatch = false;
-            PlaySound();
+            ResumeSound();
         }
         if (str.Equals("success"))
         {

@@ -169,13 +169,13 @@ public class OkonomoyakiSlot : MonoBehaviour
 
     public void Moving(string str)
     {
-        // Any callback other than "catch" clears the held flag and restarts the cooking sound.
+        // Any callback other than "catch" clears the held flag and resumes the cooking sound.
         if ( str.Equals( "catch" ) ) {
             m_bCatch = true;
             StopSound();
         } else {
             m_bCatch = false;
-            PlaySound();
+            ResumeSound();
         }
 
         // "success" means the product was delivered. The slot returns to NONE with empty inputs

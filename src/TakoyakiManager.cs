@@ -364,7 +364,7 @@ public class TakoyakiSlot : MonoBehaviour
 		else
 		{
 			m_bCatch = false;
-			PlaySound();
+			ResumeSound();
 		}
 		
 		if (str.Equals("success"))
