@@ -58,6 +58,11 @@ public class FishCakeManager : MonoBehaviour {
 		}
 		catch
 		{
+			if(m_MachineObj != null)
+			{
+				GameObject.Destroy(m_MachineObj);
+			}
+			m_SlotList.Clear();
 			CreateMachine(1, 1, false);
 		}
 	}

@@ -60,6 +60,11 @@ public class FoodTruckBrazierManager : MonoBehaviour
         }
         catch
         {
+            if (m_MachineObj != null)
+            {
+                Destroy(m_MachineObj);
+            }
+            m_SlotList.Clear();
             CreateMachine(1, 1, false);
         }
     }

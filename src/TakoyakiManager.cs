@@ -59,6 +59,11 @@ public class TakoyakiManager : MonoBehaviour
 		{
 			// On any failure the machine is still created with skin "1" and every collider
 			// disabled, but no slots are built, so m_SlotList stays empty.
+			if (m_MachineObj != null)
+			{
+				Destroy(m_MachineObj);
+			}
+			m_SlotList.Clear();
 			CreateMachine(1, false);
 		}
 	}
