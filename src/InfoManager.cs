@@ -236,12 +236,12 @@ public class InfoManager
 					{
 						foreach(KeyValuePair<StuffItems, int> data in m_StuffDict[m].SubLevel)
 						{
-							parts.Add( data.Key, data.Value );
+							parts[data.Key] = data.Value;
 						}
 					}
 					else
 					{
-						parts.Add( m, m_StuffDict[m].Lv );
+						parts[m] = m_StuffDict[m].Lv;
 					}
 					price += m_StuffDict[m].Price;
 				}
