@@ -121,8 +121,8 @@ public class ChefMissionPopup : MonoBehaviour
 		GameObject gameObject = GameObject.Find("UI Root");
 		objPrefab.transform.parent = gameObject.transform;
 		objPrefab.transform.localScale = new Vector3(1f, 1f, 1f);
-		UILabel[] componentsInChildren = objPrefab.GetComponentsInChildren<UILabel>();
-		foreach (UILabel uILabel in componentsInChildren)
+		UILabel[] labels = objPrefab.GetComponentsInChildren<UILabel>();
+		foreach (UILabel uILabel in labels)
 		{
 			if (uILabel.name.Contains("Title"))
 			{
@@ -149,8 +149,8 @@ public class ChefMissionPopup : MonoBehaviour
 		_ScrollViewUIPanel = _ScrollView.GetComponent<UIPanel>();
 		largeImage = objPrefab.GetComponentInChildren<UITexture>();
 		progressBar = objPrefab.GetComponentInChildren<UIProgressBar>();
-		UISprite[] componentsInChildren2 = objPrefab.GetComponentsInChildren<UISprite>();
-		foreach (UISprite uISprite in componentsInChildren2)
+		UISprite[] sprites = objPrefab.GetComponentsInChildren<UISprite>();
+		foreach (UISprite uISprite in sprites)
 		{
 			if (uISprite.name.Contains("Reward_"))
 			{
@@ -166,8 +166,8 @@ public class ChefMissionPopup : MonoBehaviour
 				m_sprThemaIcon.gameObject.SetActive(false);
 			}
 		}
-		UIButton[] componentsInChildren3 = objPrefab.GetComponentsInChildren<UIButton>();
-		foreach (UIButton uIButton in componentsInChildren3)
+		UIButton[] buttons = objPrefab.GetComponentsInChildren<UIButton>();
+		foreach (UIButton uIButton in buttons)
 		{
 			if (uIButton.name.Equals("CloseBtn"))
 			{
@@ -217,14 +217,14 @@ public class ChefMissionPopup : MonoBehaviour
 		UITexture componentInChildren = gameObject.GetComponentInChildren<UITexture>();
 		Texture tex = MyAssetBundle.LoadTexture("chefmission", inGameData.ResourceID);
 		GameExtern.ChangeUITextures(componentInChildren, tex, 1f, 1f);
-		UILabel[] componentsInChildren = gameObject.GetComponentsInChildren<UILabel>();
-		foreach (UILabel uILabel in componentsInChildren)
+		UILabel[] labels = gameObject.GetComponentsInChildren<UILabel>();
+		foreach (UILabel uILabel in labels)
 		{
 			uILabel.trueTypeFont = Config.Instance.FONT;
 			uILabel.text = inGameData.Title;
 		}
-		UISprite[] componentsInChildren2 = gameObject.GetComponentsInChildren<UISprite>();
-		foreach (UISprite uISprite in componentsInChildren2)
+		UISprite[] sprites = gameObject.GetComponentsInChildren<UISprite>();
+		foreach (UISprite uISprite in sprites)
 		{
 			if (uISprite.name.Equals("SelectImg"))
 			{
@@ -326,8 +326,8 @@ public class ChefMissionPopup : MonoBehaviour
 		rewardBtn.normalSprite = GetRewardBtnName(inGameData.Status);
 		// The selected cell's icons are refreshed as well, so a claim updates the list without
 		// rebuilding it.
-		UISprite[] componentsInChildren = m_CellDic[key].GetComponentsInChildren<UISprite>();
-		foreach (UISprite uISprite in componentsInChildren)
+		UISprite[] sprites = m_CellDic[key].GetComponentsInChildren<UISprite>();
+		foreach (UISprite uISprite in sprites)
 		{
 			if (uISprite.name.Equals("SelectImg"))
 			{
@@ -362,8 +362,8 @@ public class ChefMissionPopup : MonoBehaviour
 
 	private void UnselectCell(string key)
 	{
-		UISprite[] componentsInChildren = m_CellDic[key].GetComponentsInChildren<UISprite>();
-		foreach (UISprite uISprite in componentsInChildren)
+		UISprite[] sprites = m_CellDic[key].GetComponentsInChildren<UISprite>();
+		foreach (UISprite uISprite in sprites)
 		{
 			if (uISprite.name.Equals("SelectImg"))
 			{
