@@ -76,8 +76,8 @@ public class ComeBackRewardPopup : MonoBehaviour
 		PopupUIManager.Instance.AddPopup(base.gameObject);
 		objStempCell = Resources.Load("Over100/WorldUI/StempCell") as GameObject;
 		CreatePopup();
-		UIWidget[] componentsInChildren = objPrefab.GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget uIWidget in componentsInChildren)
+		UIWidget[] widgets = objPrefab.GetComponentsInChildren<UIWidget>();
+		foreach (UIWidget uIWidget in widgets)
 		{
 			if (uIWidget.name.Equals("Container"))
 			{
@@ -149,14 +149,14 @@ public class ComeBackRewardPopup : MonoBehaviour
 		bool comebackBonusNew = ModelManager.Instance.GetDailyData().GetComebackBonusNew();
 		for (int i = 0; i < 7; i++)
 		{
-			GameObject gameObject2 = Object.Instantiate(objStempCell);
+			GameObject stampCell = Object.Instantiate(objStempCell);
 			int num = i;
-			gameObject2.name = "Day_" + num;
-			gameObject2.transform.parent = componentInChildren.gameObject.transform;
-			gameObject2.transform.localScale = new Vector3(1f, 1f, 1f);
-			gameObject2.transform.localPosition = m_StempPos[i];
-			UISprite[] componentsInChildren = gameObject2.GetComponentsInChildren<UISprite>();
-			foreach (UISprite uISprite in componentsInChildren)
+			stampCell.name = "Day_" + num;
+			stampCell.transform.parent = componentInChildren.gameObject.transform;
+			stampCell.transform.localScale = new Vector3(1f, 1f, 1f);
+			stampCell.transform.localPosition = m_StempPos[i];
+			UISprite[] sprites = stampCell.GetComponentsInChildren<UISprite>();
+			foreach (UISprite uISprite in sprites)
 			{
 				if (!uISprite.name.Equals("Stamp"))
 				{
@@ -170,9 +170,9 @@ public class ComeBackRewardPopup : MonoBehaviour
 					uISprite.enabled = true;
 					// Random.Range with ints excludes the upper bound, so offsets are -10..9 to
 					// vary each stamp's placement.
-					int num2 = Random.Range(-10, 10);
-					int num3 = Random.Range(-10, 10);
-					uISprite.transform.localPosition = new Vector3(num2, num3, 0f);
+					int offsetX = Random.Range(-10, 10);
+					int offsetY = Random.Range(-10, 10);
+					uISprite.transform.localPosition = new Vector3(offsetX, offsetY, 0f);
 				}
 				else if (comebackBonusDays - 1 == i)
 				{
@@ -187,9 +187,9 @@ public class ComeBackRewardPopup : MonoBehaviour
 					else
 					{
 						uISprite.enabled = true;
-						int num2 = Random.Range(-10, 10);
-						int num3 = Random.Range(-10, 10);
-						uISprite.transform.localPosition = new Vector3(num2, num3, 0f);
+						int offsetX = Random.Range(-10, 10);
+						int offsetY = Random.Range(-10, 10);
+						uISprite.transform.localPosition = new Vector3(offsetX, offsetY, 0f);
 					}
 					// cnt is the 0-based today index logged below; it stays 0 if the days value is
 					// outside 1..7.
@@ -201,8 +201,8 @@ public class ComeBackRewardPopup : MonoBehaviour
 				}
 			}
 		}
-		UIButton[] componentsInChildren2 = objPrefab.GetComponentsInChildren<UIButton>();
-		foreach (UIButton uIButton in componentsInChildren2)
+		UIButton[] buttons = objPrefab.GetComponentsInChildren<UIButton>();
+		foreach (UIButton uIButton in buttons)
 		{
 			if (uIButton.name.Equals("CloseBtn"))
 			{
