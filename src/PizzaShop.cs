@@ -713,8 +713,8 @@ public class PizzaShop : GameManager
 			// Each fryer slot is 5% smaller than the one before it. Slot 3 gets 1 - 3 * 0.05 =
 			// 0.85, the same factor CreateFryedTable used to build that table, so a bowl matches
 			// the table it sits on.
-			float num2 = 1f - (float)idx * 0.05f;
-			vector = new UnityEngine.Vector3(num2, num2, 1f);
+			float scale = 1f - (float)idx * 0.05f;
+			vector = new UnityEngine.Vector3(scale, scale, 1f);
 			break;
 		}
 		}
