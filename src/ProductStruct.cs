@@ -25,31 +25,31 @@ public class ProductStruct
         m_effect = (FX_Effect)node["effect"].int32Value;
 
         // set sauce
-        BSONArray array1 = node["group1"] as BSONArray;
-        BSONArray array2 = node["group2"] as BSONArray;
-        BSONArray array3 = node["group3"] as BSONArray;
-        BSONArray array4 = node["group4"] as BSONArray;
-        BSONArray array5 = node["group5"] as BSONArray;
+        BSONArray group1 = node["group1"] as BSONArray;
+        BSONArray group2 = node["group2"] as BSONArray;
+        BSONArray group3 = node["group3"] as BSONArray;
+        BSONArray group4 = node["group4"] as BSONArray;
+        BSONArray group5 = node["group5"] as BSONArray;
 
-        for (int i = 0; i < array1.Count; i++)
+        for (int i = 0; i < group1.Count; i++)
         {
-            m_group1.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), array1[i].stringValue));
+            m_group1.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), group1[i].stringValue));
         }
-        for (int i = 0; i < array2.Count; i++)
+        for (int i = 0; i < group2.Count; i++)
         {
-            m_group2.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), array2[i].stringValue));
+            m_group2.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), group2[i].stringValue));
         }
-        for (int i = 0; i < array3.Count; i++)
+        for (int i = 0; i < group3.Count; i++)
         {
-            m_group3.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), array3[i].stringValue));
+            m_group3.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), group3[i].stringValue));
         }
-        for (int i = 0; i < array4.Count; i++)
+        for (int i = 0; i < group4.Count; i++)
         {
-            m_group4.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), array4[i].stringValue));
+            m_group4.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), group4[i].stringValue));
         }
-        for (int i = 0; i < array5.Count; i++)
+        for (int i = 0; i < group5.Count; i++)
         {
-            m_group5.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), array5[i].stringValue));
+            m_group5.Add((StuffItems)System.Enum.Parse(typeof(StuffItems), group5[i].stringValue));
         }
 
         // total stuff list
