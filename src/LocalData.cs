@@ -56,11 +56,6 @@ public class LocalData : MonoBehaviour {
     public void SetDefaultHash(HashItems item) { m_Hash[item] = Crypt.SHA1_HASH("null"); }
 
     public void SetDefaultHash(AreaItems area, HashItems item) {
-        if (!m_AreaData.ContainsKey(area)) {
-            m_AreaData[area] = new Dictionary<HashItems, string>();
-            m_AreaHash[area] = new Dictionary<HashItems, string>();
-            DataLoad(area);
-        }
         m_AreaHash[area][item] = Crypt.SHA1_HASH("null");
         m_AreaHash[area][item] = Crypt.SHA1_HASH("null");
     }
