@@ -395,7 +395,7 @@ public class Network : MonoBehaviour
 	
 	/// <summary>
 	/// Waits for the request each frame, then either hands the body to the current request or turns
-	/// the failure into m_ErrorCode. An empty body counts as an error.
+	/// the failure into m_ErrorCode. An empty body counts as an unstable network.
 	/// </summary>
 	IEnumerator WaitForRequest(WWW www)
 	{
@@ -408,6 +408,7 @@ public class Network : MonoBehaviour
 			{
 				if (www.text.Length <= 0) {
 					m_Req.SetState((int)NETWORK_STATE.ERROR);
+					m_ErrorCode = Errors.UNSTABLE_NETWORK;
 				}else {
 					m_ErrorCnt = 0;
 					try

@@ -1,6 +1,7 @@
 // The server protocol and the static data through the game's own classes: the Rijndael-256 cipher the
 // commands and save files rest on, a command sent through Request, VirtualServer, Network and ModelManager
-// changing the user model, and the data set the server stand-in serves loaded by StaticData and JsonParse.
+// changing the user model, an empty reply taken as an unstable network, and the data set the server
+// stand-in serves loaded by StaticData and JsonParse.
 using System;
 using SimpleJSON;
 using UnityEngine;
@@ -46,6 +47,28 @@ namespace Game.Tests
 			WorldObjectManager.Instance.SendDailyInComePacket(AreaItems.A_0003, () => done = true);
 			Assert.True(Play.RunUntil(() => done), play.Out.ToString());
 			Assert.True(ModelManager.Instance.GetUserData().Coin > coin);
+		}
+
+		[Fact]
+		public void AnEmptyReplyIsAnUnstableNetwork()
+		{
+			play.SignUp();
+			// A command whose address answers 200 with no body.
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			var empty = new System.Net.HttpListener();
+			empty.Prefixes.Add(url);
+			empty.Start();
+			empty.BeginGetContext(r => empty.EndGetContext(r).Response.Close(), null);
+			Request req = new GameObject("Request").AddComponent<Request>();
+			req.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+			req.m_nCmd = Cmds.USER_INFO;
+			req.JsonAsk();
+			req.URL = url;
+			Assert.True(Play.RunUntil(() => play.Shows(Extern.GetMsg("UNSTABLE_NETWORK"))), play.Out.ToString());
+			empty.Stop();
 		}
 
 		[Fact]
