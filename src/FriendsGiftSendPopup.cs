@@ -378,7 +378,8 @@ public class FriendsGiftSendPopup : MonoBehaviour
 		UnityEngine.Transform checker = btnAllSelect.transform.Find("Checker");
 
 		// The marker's visibility is the select-all state. Deselect only clears CHECK, and select
-		// checks every friend not yet sent, so sent friends are never touched.
+		// checks the friends not yet sent, as many as today's sends have left, so sent friends are
+		// never touched.
 		if (checker.gameObject.activeInHierarchy)
 		{
 			// 전체 선택 해제
@@ -398,7 +399,7 @@ public class FriendsGiftSendPopup : MonoBehaviour
 			for (int i = 0; i < iMaxCellCount; ++i)
 			{
 				if (giftFriendsList[i].SEND_TICKET != (int)TICKET_GIFT_STATE.SEND)
-					giftFriendsList[i].SEND_TICKET = (int)TICKET_GIFT_STATE.CHECK;
+					giftFriendsList[i].SEND_TICKET = (int)(RemainCnt-- > 0 ? TICKET_GIFT_STATE.CHECK : TICKET_GIFT_STATE.NONE);
 			}
 		}
 

@@ -1,7 +1,8 @@
 // A player signed in with Facebook (the Facebook stand-in's GAME_FB_USER and GAME_FB_FRIENDS) from the
 // program's start: the title's Facebook login and the next start, the friends window's tabs with
-// friends, gift tickets sent to a friend who plays here too and taken on the friend's phone, and the
-// friends chosen for the competition with their scores on the start and result popups.
+// friends, select-all kept to the day's sends, gift tickets sent to a friend who plays here too and
+// taken on the friend's phone, and the friends chosen for the competition with their scores on the
+// start and result popups.
 using System;
 using System.IO;
 using Facebook.Unity;
@@ -103,6 +104,17 @@ namespace Game.Tests
 			Assert.Equal("2/50", Play.Text("LabelCount"));
 			play.Do("press FriendsPopupBase/Back/CloseBtn", "wait 2");
 			Assert.False(play.Shows("FriendsPopupBase"));
+		}
+
+		[Fact]
+		public void SelectAllChecksNoMoreFriendsThanTheDaysSendsLeave()
+		{
+			// Six friends; the setting facebookgiftcount allows five sends a day.
+			Phone("save", "100:Ann", "200:Bob,300:Cid,400:Dan,500:Eve,600:Fay,700:Gus");
+			SignIn();
+			ToWorld();
+			play.Do("press BtnFriends", "wait 2", "press AllCheckBtn");
+			Assert.Equal("5/6", Play.Text("SendLimitCount"));
 		}
 
 		[Fact]
