@@ -206,10 +206,6 @@ public class FriendsReceivePopup : MonoBehaviour
 		eventData.Add("Receive Count", Count);
 		eventData.Add("Friend Count", giftFriendsList.Count);
 		FacebookSDKManager.Instance.LogEvent("Friends Gift Receive", eventData);
-
-        // Gifts are deleted on the SDK side as soon as the request is queued, before the server
-        // confirms, so a failed claim does not bring them back here.
-        FacebookSDKManager.Instance.DeleteGift();
     }
 
     void RecvGiftPacket(JSONNode response, Errors error)
@@ -217,6 +213,8 @@ public class FriendsReceivePopup : MonoBehaviour
         isSending = false;
 
         if (error == Errors.OK) {
+            // Gifts are deleted on the SDK side once the server has confirmed the claim.
+            FacebookSDKManager.Instance.DeleteGift();
             UserMoneyUI.Instance.UpdateUserMoney();
             WorldMenuUI.Instance.CompleteFriendsGift(false);
 			
