@@ -278,17 +278,15 @@ public class SeaFoodPot : MonoBehaviour {
 					break;
 				}
 
-				SetSeaFoodPotMotion(SEAFOOD_POT_MOTION.START);
-
 				int makeTime = 0;
-				// If Making fails the pot has already switched to START, but m_BurnTime is not
-				// updated.
+				// If Making fails the pot stays READY and the drop is refused.
 				if (!m_MachineInfo.Making(out makeTime))
 				{
 					return false;
 				}
 
 				m_BurnTime = makeTime;
+				SetSeaFoodPotMotion(SEAFOOD_POT_MOTION.START);
 			}
 			else
 			{
