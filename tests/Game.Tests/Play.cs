@@ -25,10 +25,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_RANKING_EVENT", rankingEvent);
 			Dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(Dir, "save"));
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			int port = FreePort();
 			string dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
 			if (data != null)
 			{
@@ -45,6 +42,16 @@ namespace Game.Tests
 			Server = GameServer.Server.Start(port, dataDir, Path.Combine(Dir, "server"));
 			Environment.SetEnvironmentVariable("GAME_SERVER", Server.Url);
 			Player.Program.Out = Out;
+		}
+
+		// A port on this machine that nothing listens on.
+		public static int FreePort()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		// Starts the program at the logo, as a fresh launch.

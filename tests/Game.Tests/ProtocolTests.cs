@@ -54,10 +54,7 @@ namespace Game.Tests
 		{
 			play.SignUp();
 			// A command whose address answers 200 with no body.
-			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
+			string url = "http://127.0.0.1:" + Play.FreePort() + "/";
 			var empty = new System.Net.HttpListener();
 			empty.Prefixes.Add(url);
 			empty.Start();
